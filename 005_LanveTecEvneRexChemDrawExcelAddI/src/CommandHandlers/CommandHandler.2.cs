@@ -1,0 +1,855 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+
+using Microsoft.Win32;
+
+using LanveTec.EvneRex.ChemDrawExcelAddIn;
+using LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs;
+using LanveTec.EvneRex.ChemDrawExcelAddIn.UIHandlers.TaskPane;
+using LanveTec.EvneRex.ChemDrawExcelAddIn.UndoRedoClasses;
+using LanveTec.EvneRex.Interop.AxChemDrawControl;
+using LanveTec.EvneRex.Interop.ChemDrawControl;
+using LanveTec.ChemScript22;
+
+using Microsoft.Office.Interop.Excel;
+
+using Font = Microsoft.Office.Interop.Excel.Font;
+using Window = Microsoft.Office.Interop.Excel.Window;
+using Application = Microsoft.Office.Interop.Excel.Application;
+using LibChemDrawWrapper = LanveTec.EvneRex.ChemDrawExcel.LibChemDrawWrapper;
+
+namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
+{
+	partial class CommandHandler
+    {
+        #region Private Methods
+        /// <summary>
+        /// Re-renders every structure cell in the selection using a style sheet the user picks. The
+        /// global style buffer is swapped only for the duration of the re-render.
+        /// </summary>
+        void MoleculeStyle()
+        {
+            if (!SelectionIsRange()) return;
+
+			byte[] styleSheet = null, originalStyleBuffer = null;
+			using (
+				System.Windows.Forms.OpenFileDialog fileDialog = new System.Windows.Forms.OpenFileDialog
+				{
+					Title = Resources.StyleSheetDialogTitle,
+					Filter = Resources.StyleSheetDialogFilter
+				})
+			{
+				//	read initial directory from registry info
+				RegistryKey styleSheetKey;
+
+				// The ChemDraw style-sheet folder is looked up machine-wide first, then per user.
+				// If neither key exists, the dialog opens at its default folder.
+				using (
+					styleSheetKey =
+						Registry.LocalMachine.OpenSubKey(RegistryPath.ChemDrawStyleSheetInfoKey))
+				{
+					if (styleSheetKey == null)
+					{
+						styleSheetKey =
+							Registry.CurrentUser.OpenSubKey(RegistryPath.ChemDrawStyleSheetInfoKey);
+					}
+
+					if (styleSheetKey != null)
+						fileDialog.InitialDirectory =
+							styleSheetKey.GetValue("ChemDraw Items Default Path") as string;
+				}
+
+				if (DialogResult.Cancel == fileDialog.ShowDialog())
+					return;
+
+				using (FileStream stream = new FileStream(fileDialog.FileName, FileMode.Open,
+				                                          FileAccess.Read))
+				{
+					// The whole style-sheet file is held in memory and handed to the renderer as
+					// raw bytes.
+					styleSheet = new byte[stream.Length];
+					stream.Read(styleSheet, 0, (int) stream.Length);
+				}
+			}
+
+            if (styleSheet != null)
+			{
+				try
+				{
+					// The previous buffer is kept so the finally block can put it back. Without
+					// that, the chosen style would stay active for every later picture.
+					originalStyleBuffer = Globals.StyleBuffer;
+					Globals.StyleBuffer = styleSheet;
+
+					Globals.CheckCDAXActivation();
+					// Trimming to the used range keeps whole-column or whole-row selections from
+					// walking about a million empty cells.
+					_Selection = _Selection.LimitToUsedRange();
+					int totalCells = _Selection.Cells.Count;
+					int processed = 0;
+					_Selection.ForEachCSCell((cell, cellData) =>
+					{
+						AddPicture(_ActiveSheet, cellData.Data, cell, cellData.Text);
+						// The progress is an integer percent of the trimmed cell count. For
+						// example, the 3rd of 8 cells shows 3 * 100 / 8 = 37.
+						ClassFactory.ThisApplication.StatusBar = string.Format(Resources.Msg_ApplyingStyle,
+							++processed * 100 / totalCells);
+					});
+				}
+				finally
+				{
+					// The buffer is restored only when one was set before, so a null original
+					// never replaces the style that was just loaded.
+					if (null != originalStyleBuffer)
+						Globals.StyleBuffer = originalStyleBuffer;
+				}
+            }
+        }
+
+        /// <summary>
+        /// Opens the active cell's structure in the ChemDraw control out of place, or starts a new
+        /// one, and waits until editing ends. It then writes the picture back, plus the formula
+        /// text when the cell still shows the structure's default text, and records one undo step.
+        /// </summary>
+        void AddMolecule()
+        {
+            bool savedEditDirectlyInCell = false;
+            UndoRedoClasses.UndoRedoState newUndoRedoState = null;
+            AxChemDrawCtl ctl = ClassFactory.ChemDrawControl;
+            try
+            {
+                //Disable the Edit Directly property so that the 
+                //update to the cell with the embedded object does not
+                //cause a insitu edit session to start
+                savedEditDirectlyInCell = ClassFactory.ThisApplication.EditDirectlyInCell;
+                // This is restored in the finally block whatever path leaves the method, including
+                // the early returns.
+                ClassFactory.ThisApplication.EditDirectlyInCell = false;
+                
+                //Clean up any prior data
+                ctl.Objects.Clear();
+                //Need to disable ViewOnly property as it stops out of place
+                //edits on the control
+                ctl.ViewOnly = false;
+
+                CellData cellData = Globals.GetCellData(_ActiveCell);
+
+                // A cell without an object name gets a new structure. A cancelled confirmation
+                // returns before any cell state is saved or any undo step is recorded.
+                if (cellData.ObjectName == null)
+                {
+                    //This is the case where we add new object to the worksheet 
+                    newUndoRedoState = new UndoRedoClasses.UndoRedoState("EditMolecule", Resources.UndoStr_AddMolecule);
+                    if (Properties.Settings.Default.AskBeforeAddingMolecule
+                        &&
+                        DialogResult.No ==
+                        MessageBox.Show(Resources.Msg_AddNewMolecule,
+                                        Resources.MsgBoxTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question)
+                        )
+                    {
+                        return;
+                    }
+                }
+                else
+                {
+                    //This is the case where we are going to edit existing object 
+                    newUndoRedoState = new UndoRedoClasses.UndoRedoState("EditMolecule", Resources.UndoStr_EditMolecule);
+                    // Only CDX data is loaded into the control. A new structure starts from the
+                    // cleared, empty control.
+                    ctl.set_Data("chemical/x-cdx", cellData.Data);
+                }
+
+                // Toggle on the OutOfPlace edit mode in the control
+                ctl.EditOutOfPlaceRun();
+                //While we are editing the molecule, Office should not be interactive.
+                ClassFactory.ThisApplication.Interactive = false;
+                // This is a busy-wait on the UI thread. DoEvents keeps the ChemDraw window
+                // responsive, and the sleep keeps the loop from spinning a core. The loop only
+                // ends when the control leaves out-of-place mode.
+                while (ctl.EditOutOfPlaceStatus)
+                {
+                    System.Windows.Forms.Application.DoEvents();
+                    System.Threading.Thread.Sleep(10);
+                }
+
+                //We may reach here due to the fact that user closed the ChemDraw control
+                //window, or there is no chemical stucture data in the control. hence we show
+                //the user a message to that effect.
+                if (ctl.Objects.Count == 0 || ctl.Objects.Atoms.Count == 0)
+                {
+                    MessageBox.Show(Resources.Msg_NotValidStructure,
+                                    Resources.MsgBoxTitle,
+                                    MessageBoxButtons.OK,
+                                    MessageBoxIcon.Exclamation);
+                    return;
+                }
+
+                int captions = ctl.Objects.Captions.Count;
+                // Every caption except "+" is deleted, walking down from the last index. After a
+                // delete the count is re-read and the walk restarts from the new end, because the
+                // collection's indices shift.
+                while (captions >= 1)
+                {
+                    if (ctl.Objects.Captions.Item(captions).Text != "+")
+                    {
+                        ctl.Objects.Captions.Item(captions).Delete();
+                        captions = ctl.Objects.Captions.Count;
+                    }
+                    else
+                    {
+                        captions--;
+                    }
+                }
+
+                //Get the modified structure data from the control.
+                byte[] data = (byte[]) ctl.DataObject.GetData(ClipboardHelper.ClipboardManager.Formats.CDIFFormatIdentifier);
+
+                //Get the Data and properties from the passed range.If the RTFformula of the
+                //acive range of cell is still matching to the cell data object, only then proceed.
+                cellData = Globals.GetCellData(_ActiveCell);
+                // The cell data is re-read after editing, because it is compared with the cell's
+                // current text to decide whether the formula may overwrite it.
+                byte[] formatFlags;
+                string rtfFormula = GetFormulaFromClipboardMol(data, out formatFlags);
+
+                // The undo snapshot is taken before the cell value or picture changes. The redo
+                // snapshot is taken after both, so the pair spans exactly this edit.
+                newUndoRedoState.UndoState.SaveRangeState(_ActiveCell);
+                // The formula replaces the cell text only while the cell still shows the
+                // structure's default text. A name the user typed is kept.
+                if (cellData != null && null != rtfFormula && (_ActiveCell.Value2 as string) == cellData.Text)
+                {
+                    _ActiveCell.Value2 = rtfFormula;
+                    FormatFormulaWithFlags(_ActiveCell, formatFlags);
+                }
+
+                //Insert the deleted one after modification.
+                AddPicture(_ActiveSheet,
+                           data,
+                           _ActiveCell,
+                           rtfFormula).Select(true);
+                // Re-selecting the cell moves focus off the newly selected picture.
+                _ActiveCell.Select();
+                newUndoRedoState.RedoState.SaveRangeState(_ActiveCell);
+                _undoRedoManager.CurrentState = newUndoRedoState;
+            }
+            finally
+            {
+                // Clearing the control here leaves no edited structure behind for the next
+                // command. Dirty forces Excel to recalculate formulas that depend on this cell.
+                ctl.Objects.Clear();
+                //Enable the EditDirectlyInCell property again
+                ClassFactory.ThisApplication.EditDirectlyInCell = savedEditDirectlyInCell;
+                ClassFactory.ThisApplication.Interactive = true;
+                _ActiveCell.Dirty();
+            }
+        }
+
+        void MoleculeProperties()
+        {
+            CellData cdxData = Globals.GetCellData(_ActiveCell);
+            if (cdxData.Data != null) Globals.ShowProperties(cdxData.Data);
+        }
+
+        void Preferences()
+        {
+            using (frmOptions dialog = new frmOptions(new AddInOption()))
+            {
+                // Settings are saved and applied only on OK. On cancel they are reloaded, which
+                // discards whatever the dialog changed in memory.
+                if (DialogResult.OK == dialog.ShowDialog(ClassFactory.Win32hWnd))
+                {
+                    Properties.Settings.Default.Save();
+                    Globals.RefreshStyleBuffer(Properties.Settings.Default.DefaultStyleSheet);
+                    // The double-click hook is installed only on cdxl sheets with the option
+                    // turned on. The empty string clears any existing hook.
+                    ClassFactory.ThisApplication.OnDoubleClick = _ActiveSheet.IsCdxlSheet() && Properties.Settings.Default.DoubleClickToAddMolecule ? "ChemDrawExcel22.xla!'Execute \"1003\", 0'" : string.Empty;
+                }
+                else
+                {
+                    Properties.Settings.Default.Reload();
+                }
+            }
+        }
+
+        void NameMolecule()
+        {
+            if (!SelectionIsRange()) return;
+            
+            using (frmRename dialog = new frmRename())
+            {
+                Range range = ClassFactory.ThisApplication.Selection as Range;
+
+				// A single-cell selection pre-fills the dialog with the cell's current text. A
+				// multi-cell selection starts blank.
+				if (range.Cells.GetCountLarge() == 1)
+				{
+					Globals.GetCellData(_ActiveCell);
+					dialog.StructureName= _ActiveCell.Value2 as string;
+				}
+				else
+					dialog.StructureName= string.Empty;
+
+				if (DialogResult.Cancel == dialog.ShowDialog())
+					return;
+
+				ClassFactory.ThisApplication.ScreenUpdating = false;
+                // One row past the bottom of the used range. The loop stops there, so selecting
+                // whole columns does not visit every empty row.
+                int usedUpIRows = _ActiveSheet.UsedRange.Row + _ActiveSheet.UsedRange.Rows.Count;
+                foreach (Range cell in range.Cells)
+                {
+                    CellData cellData = Globals.GetCellData(cell);
+                    // Only cells that carry structure data are renamed. Other cells in the
+                    // selection are left untouched.
+                    if (cellData.Data != null)
+                    {
+                        cell.Value2 = dialog.UseDefaultText
+                                          ? cellData.Text
+                                          : dialog.StructureName;
+                    }
+
+                    if (cell.Row > usedUpIRows)
+                        break;
+                }
+
+                if (dialog.UseDefaultText) 
+                {
+                    // Formula formatting is applied only when default text was restored, because a
+                    // custom name is not a formula.
+                    if (Properties.Settings.Default.AlwaysFormatFormula)
+                    {
+                        FormatFormulaColumn(range);
+                    }
+                }
+            }
+        }
+
+        void CombiSelectIDColumn()
+        {
+            using (frmSelectIDHeader dialog = new frmSelectIDHeader())
+            {
+                dialog.ShowDialog();
+            }
+        }
+
+        void AboutChemDrawExcel()
+        {
+            using (frmAbout dialog = new frmAbout())
+            {
+                dialog.ShowDialog();
+            }
+        }
+
+        void ActivateEvneRex()
+        {
+            LibChemDrawWrapper.Globals.Activate();
+        }
+
+        void ShowChemDrawFunctions()
+        {
+            ExcelAddIn.TaskPaneController.ShowPane(UIHandlers.TaskPane.Panes.Functions);
+        }
+
+        void ShowExperiments()
+        {
+            ExcelAddIn.TaskPaneController.ShowPane(UIHandlers.TaskPane.Panes.CombiChem);    
+        }
+
+        void Help()
+        {
+            ShowHelpInternal(null, HelpFileName, null);
+        }
+
+        void CombiHelp()
+        {
+            ShowHelpInternal(null, CombiHelpFileName, "19");
+        }
+
+        #region Private Methods To Handle PDFHelp
+        /// <summary>
+        /// Returns the data block around the selection, trimmed so it starts at the last header
+        /// column whose text matches the first entry of TableHeaderText. Returns null when a header
+        /// is empty or the first header does not match. A single-row block falls back to the raw
+        /// selection.
+        /// </summary>
+        Range GetTable()
+        {
+            if (!SelectionIsRange()) return null;
+            
+            Range table = _Selection.CurrentRegion();
+            if (table.Rows.GetCountLarge() > 1)
+            {
+                int hdrColLeft = 0;
+
+                // On master reactant sheets the first column is excluded before the headers are
+                // checked.
+                if ((_ActiveSheet.GetCdxlProperty()).SheetType == EvneRexSheetType.MasterReactant)
+                {
+                    //Skip the first column and start parsing the table from the second column
+                    //for the reactant columns.
+                    table = table.Worksheet.Range[table.Cells[1, 2], table.Cells[table.Rows.Count, table.Columns.Count]];
+                }
+
+                string headerColumn = null;
+                int hdrColRight = hdrColLeft;
+                string[] hdrToParse = Resources.TableHeaderText.Split(',');
+                // Header cells are read 1-based, so column i of the loop is cell (1, i + 1).
+                for (int i = hdrColLeft; i < table.Columns.Count; i++)
+                {
+                    headerColumn = (table.Cells[1, i + 1] as Range).Value2 as string;
+                    if (string.IsNullOrEmpty(headerColumn))
+                    {
+                        table = null;
+                        break;
+                    }
+                    else if (hdrColLeft == i && headerColumn.ToLower().CompareTo(hdrToParse[0].ToLower()) != 0)
+                    {
+                        table = null;
+                        break;
+                    }
+                    else if (i != hdrColLeft && headerColumn.ToLower().CompareTo(hdrToParse[0].ToLower()) == 0)
+                    {
+                        //if this is the final header column
+                        hdrColRight = i;
+                    }
+                }
+
+                // If the matching header repeats, the table is narrowed to start at the last
+                // repeat. For example, a match in the first and third columns keeps columns 3
+                // onward.
+                if (hdrColLeft != hdrColRight && null != table)
+                {
+                    table = table.Range[table.Cells[1, hdrColRight + 1],
+                        table.Cells[table.Rows.Count, table.Columns.Count]];
+                }
+            }
+            else
+            {
+                table = ClassFactory.ThisApplication.Selection as Range;
+            }
+
+            return table;
+        }
+
+        internal string GetFormulaFromClipboardMol(byte[] cdxData, out byte[] formatFlags)
+        {
+            string formulaText = null;
+            IntPtr cdxBinaryBuff = System.IntPtr.Zero;
+            LibChemDrawWrapper.ClipboardMol clipboardMol = null;
+            try
+            {
+                // The native wrapper reads the CDX data from unmanaged memory. The copy is freed,
+                // and the wrapper released, in finally even when formula extraction throws.
+                cdxBinaryBuff = Marshal.AllocHGlobal(cdxData.Length);
+                Marshal.Copy(cdxData, 0, cdxBinaryBuff, cdxData.Length);
+                clipboardMol = new LibChemDrawWrapper.ClipboardMol(cdxBinaryBuff);
+                formulaText = clipboardMol.GetFormulaWithFormatting(out formatFlags);
+            }
+            finally
+            {
+                if (System.IntPtr.Zero != cdxBinaryBuff)
+                    Marshal.FreeHGlobal(cdxBinaryBuff);
+
+                if (null != clipboardMol)
+                    clipboardMol.Release();
+            }
+            return formulaText;
+        }
+        #endregion
+        internal void ShowHelpInternal(Control parent, string helpFile, string keyword)
+        {
+            if (File.Exists(helpFile))
+            {
+                // A file ending in "pdf" opens at a named destination. An unknown or missing
+                // keyword falls back to the combinatorial-chemistry destination. Any other file
+                // goes through WinForms help by topic id.
+                if (!string.IsNullOrEmpty(helpFile) && helpFile.Length > 4 && helpFile.Substring(helpFile.Length - 3) == "pdf")
+                {
+                    string helpLinkDest = "nameddest=\"";
+                    if (!string.IsNullOrEmpty(keyword) && _PDFHelpMap.ContainsKey(keyword))
+                    {
+                        helpLinkDest += _PDFHelpMap[keyword];
+                    }
+                    else
+                    {
+                        helpLinkDest += "ChemDrawExcelCombiChem";
+                    }
+                    helpLinkDest += "\"";
+                    LibChemDrawWrapper.Globals.ShowHelpPDF(helpFile, helpLinkDest);
+                }
+                else
+                {
+                    System.Windows.Forms.Help.ShowHelp(parent, helpFile, HelpNavigator.TopicId, keyword);
+                }
+            }
+            else
+            {
+                MessageBox.Show(Resources.Msg_NoHelpFile, Resources.MsgBoxTitle,
+                                MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            }
+        }
+
+        /// <summary>
+        /// Add new cdxl formatted excel worksheet to the active document.
+        /// </summary>
+        void NewWorksheet()
+        {
+            // New sheets are named from the WorksheetName resource plus the first unused integer.
+            AddWorksheet(EvneRexSheetType.Normal).Name = GetNextWorksheetName();
+            Globals.LastWorksheetWasCdxl = true;
+        }
+
+        void CombiNewWorkSheet()
+        {
+            // The combi reaction sheet is only added to an open workbook, even though AddWorksheet
+            // can create a workbook itself.
+            if (ClassFactory.ThisApplication.Workbooks.Count == 0)
+            {
+                MessageBox.Show(Resources.Msg_NoWorkbook,
+                                Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+
+            _CFReactantSearch = null;
+
+            Worksheet addedWorksheet = AddWorksheet(EvneRexSheetType.Reaction);
+            addedWorksheet.Name = Resources.CombiWorksheetName;
+            //Special case to save this worksheet as the reaction scheme sheet.
+            ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name]._ReactionSheet = addedWorksheet;
+
+            FormatCombiWorksheet(addedWorksheet, EvneRexSheetType.Reaction);
+            (addedWorksheet.Cells[2, 1] as Range).Select();
+        }
+
+        /// <summary>
+        /// Rebuilds one master reactant sheet for each generic component of the reaction drawn in
+        /// cell A2 of the active sheet. The existing reactant and experiment sheets must be deleted
+        /// first, or the command stops.
+        /// </summary>
+        void CombiMakeReactantSheets()
+        {
+            //Reset the CFCombiReact search flag
+            _CombiSearchPerformed = false;
+            
+            List<Worksheet> workSheetList = new List<Worksheet>();
+            foreach (Worksheet worksheet in ClassFactory.ThisApplication.Worksheets)
+            {
+                EvneRexSheetType sheetType = (worksheet.GetCdxlProperty()).SheetType;
+                if (sheetType == EvneRexSheetType.MasterReactant
+                    || sheetType == EvneRexSheetType.ExptReactant
+                    || sheetType == EvneRexSheetType.ExptProd)
+                {
+                    workSheetList.Add(worksheet);
+                }
+            }
+
+            if (workSheetList.Count != 0)
+            {
+                if (DialogResult.Yes == MessageBox.Show(Resources.Msg_CombiDeleteSheets, Resources.MsgBoxTitle,
+                                                        MessageBoxButtons.YesNo,
+                                                        MessageBoxIcon.Question))
+                {
+                    try
+                    {
+                        // Alerts are off so that each Delete does not raise Excel's confirmation
+                        // prompt. They are turned back on even if a delete fails.
+                        ClassFactory.ThisApplication.DisplayAlerts = false;
+                        workSheetList.ForEach(
+                            worksheet => worksheet.Delete());
+                        workSheetList.Clear();
+                    }
+                    finally
+                    {
+                        ClassFactory.ThisApplication.DisplayAlerts = true;
+                    }
+                }
+                else
+                {
+                    return; //User doesnt want to delete already existing ReactiveSheet.
+                }
+            }
+            
+            WorkbookData workbookData = ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name];
+            CellData reactionCellData = Globals.GetCellData(_ActiveSheet.Cells[2, 1] as Range);
+            
+            ReactionData reactionData = null;
+            if (reactionCellData.ObjectName != null)
+            {
+                // A cell with an object name but no data still loads, from an empty Base64 string.
+                string cdxBase64 = "";
+                if (null != reactionCellData.Data)
+                {
+                    cdxBase64 = Convert.ToBase64String(reactionCellData.Data);
+                }
+                reactionData = ReactionData.LoadData(cdxBase64);
+                workbookData._CSEnumerator = new CombiChem(reactionData);
+            }
+            //If we have valid data, we start to add things to this worksheet.
+            if (null != reactionData)
+            {
+                ClassFactory.ThisApplication.ScreenUpdating = false;
+
+                //First need to validate the reaction structure in the scheme
+                IntVector genComps = workbookData._CSEnumerator.GenericComponents ();
+                // The reaction needs at least one generic component. Otherwise no reactant sheet
+                // is made, and the previous master sheet list is left as it is.
+                if (null == genComps || genComps.Count == 0)
+                {
+                    MessageBox.Show(Resources.Msg_NoGenericComponents,
+                                    Resources.MsgBoxTitle,
+                                    MessageBoxButtons.OK,
+                                    MessageBoxIcon.Exclamation);
+                    return;
+                }
+
+                workbookData._MasterReactantSheets.Clear();
+                workbookData.CleanupSearchMap();
+
+                Range cell = null;
+                Worksheet newReactantSheet = null;
+                //Worksheets for each generic ID (reactant structure) needs to be added and formatted
+                for (short idx = 1; idx <= workbookData._CSEnumerator.GenericComponents ().Count; idx++)
+                {
+                    IntVector genmComps = workbookData._CSEnumerator.GenericComponents ();
+                    //Add, rename and prepare reactant sheets.
+                    newReactantSheet = AddWorksheet(EvneRexSheetType.MasterReactant);
+                    newReactantSheet.Name = string.Format("{0}{1}", Resources.ReactantWorksheetName, idx);
+                    workbookData._MasterReactantSheets.Add(
+                        newReactantSheet);
+                    newReactantSheet.SetReactantIndex(idx);
+
+                    FormatCombiWorksheet(newReactantSheet, EvneRexSheetType.MasterReactant);
+
+                    //Paste the clipboatd molecule on the 2nd row of the sheet.
+                    byte[] reactantData = 
+                        System.Convert.FromBase64String(((ChemicalData)reactionData.Components [genmComps[idx - 1]]).CDXBase64);
+                    cell = newReactantSheet.Cells[2, 1] as Range;
+                    Shape reactionAddedToNewSheet = 
+                        AddPicture(newReactantSheet,
+                                   reactantData,
+                                   cell,
+                                   string.Empty);
+                    //Fix for 1331: Use Column Width was not working with the paste option
+                    SetUseColumnWidth(newReactantSheet.Cells[1,1] as Range, reactionAddedToNewSheet);
+                    //Fix for 929413: Symbols with cdx position attribute should be anchored properly.
+                    reactionAddedToNewSheet.Placement = XlPlacement.xlMove;
+                    (newReactantSheet.Cells[3, 1] as Range).Select();
+                    Marshal.ReleaseComObject(cell);
+                }
+
+                _AddedShapes.Clear();
+                (workbookData._MasterReactantSheets[0]).Activate();
+            }
+        } 
+
+        /// <summary>
+        /// Adds a worksheet after the last sheet, tags it with the cdxl version and type, and hooks
+        /// key handlers. With no workbook open, it creates a one-sheet workbook and tags that
+        /// sheet.
+        /// </summary>
+        Worksheet AddWorksheet(EvneRexSheetType sheettype)
+        {
+            Worksheet tempWorksheet = null;
+            Application app = ClassFactory.ThisApplication;
+            Workbook workbook = app.ActiveWorkbook;
+            if (ClassFactory.ThisApplication.Workbooks.Count == 0)
+            {
+                int sheetCountPerBook = app.SheetsInNewWorkbook;
+                // SheetsInNewWorkbook is an application-wide setting. It is set to 1 only for this
+                // Add, then put back.
+                app.SheetsInNewWorkbook = 1;
+                workbook = app.Workbooks.Add(Missing.Value);
+                app.SheetsInNewWorkbook = sheetCountPerBook;
+
+                tempWorksheet = (Worksheet)workbook.ActiveSheet;
+            }
+            else                
+            {
+                tempWorksheet = workbook.Worksheets.Add(Missing.Value,
+                                                             app.Worksheets[app.Worksheets.Count],
+                                                             1,
+                                                             XlSheetType.xlWorksheet) as Worksheet;
+            }
+            tempWorksheet.SetCdxlProperty(new CdxlSheetProperty
+            {
+                Version = Globals.CdxlVersion,
+                SheetType = sheettype
+            });
+
+            Globals.SetKeyHandlers(tempWorksheet);
+
+            return tempWorksheet;
+        }
+
+        private string GetNextWorksheetName()
+        {
+            string addedSheetName = string.Empty;
+
+            //Create a stem for the new worksheet name using the original worksheet name
+            //Find a combination of the stem and integers that has not been used as a worksheet name in 
+            //this workbook.
+            int index = 1;
+            bool exitLoop = true;
+            // Names are tried in the order stem1, stem2, and so on, until one matches no worksheet
+            // name in the active workbook. A match restarts the scan with the next index.
+            while (exitLoop)
+            {
+                exitLoop = false;
+                addedSheetName = Resources.WorksheetName + (index++).ToString();
+                foreach (Worksheet worksheet in ClassFactory.ThisApplication.Worksheets)
+                {
+                    //Does this name exist?
+                    if (worksheet.Name.CompareTo(addedSheetName) == 0)
+                    {
+                        //it does, try again.
+                        exitLoop = true;
+                        break;
+                    }
+                    Marshal.ReleaseComObject(worksheet);
+                }
+            }
+            return addedSheetName;
+        }
+        
+        /// <summary>
+        /// Formats the Reaction & Reactant Sheets.
+        /// </summary>
+        /// <param name="worksheet"></param>
+        internal void FormatCombiWorksheet(Worksheet worksheet, EvneRexSheetType sheetType)
+        {
+            ((Range)worksheet.Cells[1, 1]).EntireRow.Merge(Type.Missing);
+            ((Range)worksheet.Cells[2, 1]).EntireRow.Merge(Type.Missing);
+            ((Range)worksheet.Cells[3, 1]).EntireRow.Merge(Type.Missing);
+
+            //Additionally set freeze panes on 4th row such that it is not blocked by the Title
+            //and the reaction.This will be done after the Merge operations(else its nullified)
+            ClassFactory.ThisApplication.ActiveWindow.SplitRow = 4;
+            // Panes are frozen only after the merges, since merging afterwards undoes the freeze.
+            // Rows 1 to 3 stay visible.
+            ClassFactory.ThisApplication.ActiveWindow.FreezePanes = true;
+			
+            //Add the cell text/Instruction Cell
+            Range cell = ((Range)worksheet.Cells[1, 1]); 
+			if (Properties.Settings.Default.AddInstToCombiSheet)
+			{
+				string combiText = null;
+				switch (sheetType)
+				{
+					case EvneRexSheetType.Reaction:
+						combiText = Resources.CombiReactionSheetText;
+						break;
+					case EvneRexSheetType.MasterReactant:
+						combiText = Resources.CombiReactantSheetText;
+						break;
+					case EvneRexSheetType.ExptReactant:
+						combiText = Resources.CombiExperimentReactantText;
+						break;
+					case EvneRexSheetType.ExptProd:
+						combiText = Resources.CombiExperimentProductText;
+						break;
+				}
+				cell.WrapText = true;
+				cell.RowHeight = 60;
+				// The resource text is split into title, description and instructions by '|',
+				// which becomes a line break. The ranges below expect at least three '|' in the
+				// text.
+				cell.Value2 = combiText.Replace('|', '\n');
+				cell.HorizontalAlignment = XlHAlign.xlHAlignLeft;
+				cell.VerticalAlignment = XlVAlign.xlVAlignCenter;
+					
+				//Format Title Part. text starts after the first | character
+				int startAt = 0;
+				// The 0-based index of the first '|' equals the title length, so Characters(1,
+				// endAt) covers exactly the title. For "AB|CDE|FG|" the first '|' is at index 2,
+				// which selects "AB".
+				int endAt = combiText.IndexOf('|');
+				Characters instText = cell.get_Characters(1, endAt);
+
+				Font instTextFont = null;
+				instTextFont = instText.Font;
+				instTextFont.Name = "Bookman Old Style";
+				instTextFont.Size = 12;
+				instTextFont.Bold = true;
+				instTextFont.ColorIndex = 43;
+
+				//Format Description Part and so on until all formatting are done.
+				startAt = endAt;
+				endAt = combiText.IndexOf('|', endAt + 1);
+				// The +2 turns the 0-based separator index into the 1-based position after the
+				// line break. For "AB|CDE|FG|" this gives start 4 and length 6 - 2 - 1 = 3, which
+				// selects "CDE".
+				Characters instDesc = cell.get_Characters(startAt + 2, endAt - startAt - 1);
+				Font instDescFont = null;
+				instDescFont = instDesc.Font;
+				instDescFont.Name = "Bookman Old Style";
+				instDescFont.Size = 10;
+				instDescFont.Bold = true;
+				instDescFont.ColorIndex = 43;
+					
+				startAt = endAt;
+				endAt = combiText.IndexOf('|', endAt + 1);
+
+				Characters inst = cell.get_Characters(startAt + 2, endAt - startAt - 1);
+				Font instFont = null;
+				instFont = inst.Font;
+				instFont.Name = "Arial";
+				instFont.Size = 10;
+
+				Marshal.ReleaseComObject(cell);
+			}
+			
+            //For reaction sheet the second row has a row of text omitting the reaction picture.
+            if (sheetType == EvneRexSheetType.Reaction)
+            {
+                cell = ((Range)worksheet.Cells[2, 1]);
+                cell.RowHeight = 60;
+                cell.Value2 = Resources.Msg_ReactionSheet;
+                Marshal.ReleaseComObject(cell);
+            }
+            else if (sheetType == EvneRexSheetType.MasterReactant)
+            {
+                Range tableFormat = 
+                    (worksheet.Range[(worksheet.Cells[4, 1] as Range), (worksheet.Cells[4, 2] as Range)]);
+                (tableFormat.Cells[1, 1] as Range).Value2 = Resources.UseColumnText;
+                (tableFormat.Cells[1, 2] as Range).Value2 = Resources.StructurePrefix;
+                // The header is two cells, the use-column flag and the structure column.
+                tableFormat.AutoFormat((XlRangeAutoFormat)Properties.Settings.Default.TableHeaderFormatStyle,
+                    false,true,false,true,true,false);
+            }
+            else
+            {
+                // A one-column used range is widened to two, so the header autoformat always spans
+                // at least columns A and B of row 4.
+                int usedColumns = worksheet.UsedRange.Columns.Count + (worksheet.UsedRange.Columns.Count == 1 ? 1 : 0);
+                worksheet.Range[(worksheet.Cells[4, 1] as Range), (worksheet.Cells[4, usedColumns] as Range)].AutoFormat
+                    ((XlRangeAutoFormat)Properties.Settings.Default.TableHeaderFormatStyle,
+                        false, true, false, true, true, false);
+            }
+        }
+        
+        /// <summary>
+        /// The added reactant sheets needs to use their columns to set with the width of the reactant chemical sheets.
+        /// So, we first need to set the placement of the chemical shape to freefloating, set the column width to the
+        /// desired value and then revert back to the earlier placement property.
+        /// </summary>
+        /// <param name="cell">The 1st cell of the worksheet after the Title row.</param>
+        private void SetUseColumnWidth(Range cell, Shape reactionShape)
+        {
+            // The shape is made free-floating so the column resize does not stretch it. Its
+            // placement is put back afterwards. The width of 10 is in standard character units.
+            XlPlacement placementStyle = reactionShape.Placement;
+            reactionShape.Placement = XlPlacement.xlFreeFloating;
+            cell.EntireColumn.ColumnWidth = 10;
+            reactionShape.Placement = placementStyle;
+        }
+        #endregion
+    }
+}

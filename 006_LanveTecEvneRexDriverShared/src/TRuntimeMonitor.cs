@@ -1,0 +1,91 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Text.RegularExpressions;
+
+
+namespace LanveTec.EvneRex.DriverShared
+{
+	/// <summary>
+	/// Base for monitors that report a running calculation; the finalizer calls Close, so Close
+	/// must tolerate being called without Open.
+	/// </summary>
+	public abstract class TRuntimeMonitor
+	{
+		protected bool addModel;
+
+		protected string title = null;
+
+		public bool AddModel
+		{
+			get
+			{
+				return addModel;
+			}
+			set
+			{
+				addModel = value;
+			}
+		}
+	
+		public string Title
+		{
+			set
+			{
+				this.title = value;
+			}
+		}
+
+		public abstract bool Open();
+		public abstract void Close();
+		public abstract bool SendIterationInfo();
+		public abstract bool SendIterationCoord();
+
+		~TRuntimeMonitor()	{Close();}
+
+		/// <summary>
+		/// Default assumes failure; subclasses override to report success.
+		/// </summary>
+		public virtual bool CheckFailed(out string info)
+		{
+			info = null;
+			return true;
+		}
+
+		/// <summary>
+		/// Maps upper-cased names of running processes that match any pattern, case-insensitively,
+		/// to whole seconds of user CPU time.
+		/// </summary>
+		public static Dictionary<string,double> GetProcesses(string[] processNamePatterns)
+		{            
+            Dictionary<string, double> ret = new Dictionary<string, double>();
+            
+			ArrayList reArr = new ArrayList();
+			
+            for(int i = 0;i<processNamePatterns.Length;i++)
+            {                
+				reArr.Add(new Regex(processNamePatterns[i],RegexOptions.Compiled|RegexOptions.IgnoreCase));
+            }
+
+			Process[] processes = Process.GetProcesses();
+
+			foreach(Process p in processes)
+			{
+				foreach(Regex re in reArr)
+				{
+                    if(re.Match(p.ProcessName).Success)
+                    {
+                        // Add throws on a duplicate key, so two processes with the same name make
+                        // the whole lookup throw. Seconds is the seconds part only: 75 seconds of
+                        // CPU gives 15.
+                        ret.Add(p.ProcessName.ToUpper(),p.UserProcessorTime.Seconds);
+						break;
+                    }
+				}
+			}
+
+			return ret;
+		}
+	}
+}

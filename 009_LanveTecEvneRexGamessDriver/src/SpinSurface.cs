@@ -1,0 +1,35 @@
+using System;
+
+
+using LanveTec.EvneRex.COEA;
+using LanveTec.EvneRex.DriverShared;
+
+
+namespace LanveTec.EvneRex.GamessDriver
+{
+    /// <summary>
+    /// Visualization of Spin Density.
+    /// </summary>
+    internal class SpinSurface : Surface, IProperty
+    {
+        public SpinSurface(Driver driver)
+            : base( driver)
+        {
+
+        }
+
+        public override String Name
+        {
+            get
+            {
+                return "SpinSurface";
+            }
+        }
+        
+        public override bool Reader(ReaderArgs args, CEXML results)
+        {
+            // An empty key makes ReadSurface return false straight away, so nothing is read.
+            return ReadSurface(args, "", 2, results);
+        }
+    }
+}

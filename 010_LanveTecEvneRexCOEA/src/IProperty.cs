@@ -1,0 +1,71 @@
+using System.Runtime.InteropServices;
+
+namespace LanveTec.EvneRex.COEA
+{
+    /// <summary>Properties class.</summary>
+    public enum PropertyClass
+    {  
+        /// <summary>Electronic properties.</summary>
+        Electronic = 0, 
+        /// <summary>Steric properties.</summary>
+        Steric = 1, 
+        /// <summary>Thermodynamic properties.</summary>
+        Themodynamic = 2, 
+        /// <summary>Minimization properties.</summary>
+        Minimization = 3, 
+        /// <summary>Atomic properties.</summary>
+        Atomic = 4, 
+        /// <summary>Spectrum properties.</summary>
+        Spectrum = 5, 
+        /// <summary>Surface properties.</summary>
+        Surface = 6, 
+        /// <summary>Report properties.</summary>
+        Report = 7,
+        /// <summary>Others properties.</summary>
+        Reserved = 8
+    }; 
+    /// <summary>Property number type.</summary>
+    public enum PropertyNumeric
+    {  
+        /// <summary>Not a number.</summary>
+        PNNone = 0, 
+        /// <summary>An integer number.</summary>
+        PNInteger = 1, 
+        /// <summary>A floating number.</summary>
+        PNFloat = 2, 
+        /// <summary>A vector.</summary>
+        PNVector = 3 
+    }; 
+
+    /// <summary>
+    /// A single computable value that a driver exposes; ComputeValue reads the structure through
+    /// the agent.
+    /// </summary>
+    public interface IProperty
+    {
+        [DispId(1)]
+        string Name { get; }
+        [DispId(2)]
+        string HelpString { get; }
+        /// <summary>
+        /// Used by IPropertyBroker.Filter to show or hide groups of properties.
+        /// </summary>
+        [DispId(3)]
+        PropertyClass Class { get; }
+        [DispId(4)]
+        string Unit { get; }
+        [DispId(5)]
+        IParameters Parameters { get; }
+        /// <summary>
+        /// The return type is object because the result may be an integer, a float, a vector or a
+        /// non-numeric value.
+        /// </summary>
+        [DispId(6)]
+        object ComputeValue(IAppAgent appAgent);
+        /// <summary>
+        /// Tells the caller how to interpret the object returned by ComputeValue.
+        /// </summary>
+        [DispId(7)]
+        PropertyNumeric Numeric { get; }
+    }
+}
