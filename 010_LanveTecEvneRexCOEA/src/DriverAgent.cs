@@ -111,8 +111,9 @@ namespace LanveTec.EvneRex.COEA
 			ResultStatus ret = property.Compute2(showStatusBar, timeout);
 			if (ret == ResultStatus.Succeed)
 				retsult = property.Result();
-			// A Succeed status with a null result is still reported as Failed.
-			return retsult != null ? ret : ResultStatus.Failed;
+			// A Succeed status with a null result is still reported as Failed; a timeout or
+			// cancel keeps its own status.
+			return (retsult != null || ret != ResultStatus.Succeed) ? ret : ResultStatus.Failed;
 		}
 
 		public void About()

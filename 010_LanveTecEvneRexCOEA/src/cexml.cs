@@ -105,10 +105,11 @@ namespace LanveTec.EvneRex.COEA
 
 		// xml
 
-		// escape the '<' in text node
+		// escape the '&', '<' and '>' in text node, '&' first so that the
+		// entities written after it are not escaped again
 		// <text value="1<2">
 		// <text value=" 1&lt; 2">
-		// escape the '&' and '"' in attribute
+		// escape the '"' and the apostrophe in attribute as well
 		// <text value=' "1' 5"' will be 
 		// <text value="&quot;1&apos; 5&quot;">		
 		// carriage return
@@ -118,14 +119,14 @@ namespace LanveTec.EvneRex.COEA
 		// 
 		private string Escape(string s, bool bracketonly)
 		{
+			// replace the '&'
+			s = s.Replace("&", "&amp;");
 			// replace the '<'
 			s = s.Replace("<", "&lt;");
 			// replace the '>'
 			s = s.Replace(">", "&gt;");
 			if (!bracketonly)
 			{
-				// replace the '&'
-				s = s.Replace("&", "&amp;");
 				s = s.Replace("\"", "&quot;");
 				s = s.Replace("'", "&apos;");
 				s = s.Replace("\n", "&#010;");
@@ -168,7 +169,7 @@ namespace LanveTec.EvneRex.COEA
 						// Only text children are written as raw text. CDATA, comments and other
 						// named children go through the element path.
 						if (n.Name == "#text")
-							sw.Write(Escape(n.Value, true));	// '&' and '"' are fine
+							sw.Write(Escape(n.Value, true));	// '"' is fine
 						else
 						{
 							// whole body escape
