@@ -1773,7 +1773,7 @@ namespace LanveTec.EvneRex.GaussianDriver
         bool IDriver.OnComputeResults(out CEXML results)
         {
             results = null;
-            return base.OnComputeResults(ref results);
+            return base.OnComputeResults(out results);
         }
 
         #endregion

@@ -4,35 +4,46 @@ using LanveTec.EvneRex.COEA;
 namespace LanveTec.EvneRex.DriverShared
 {
 	/// <summary>
-	/// Default driver that answers every command and compute hook with "nothing to do", so a driver
-	/// only overrides what it supports.
+	/// The base of every driver: the IDriver members, with the shared commands, dialogs and job
+	/// steps in TDriver.cs; a driver overrides what its engine needs.
 	/// </summary>
-	public class TPropertyDriver
+	public abstract partial class TDriver
 	{		
 		protected IProperties properties = CreateProperties.Create();
 	
 		#region Commands
         public string Commands()
         {
-            return null;
+            CEXML cexml = new CEXML();
+            AddCommands(cexml);
+            return cexml.Xml();
         } 
         #endregion
 
         #region Update command in menu
-        public void UpdateCommand
+        public virtual void UpdateCommand
                 (IAppAgent _appAgent, string cmd, out bool enable, out bool check)
         {
-            enable = check = false;
+            // Every listed command is offered while no job of this driver runs.
+            enable = !IsRunning();
+            check = false;
         }
         #endregion
 
         #region About
         public void About(IAppAgent agent)
 		{
+			About();
 		}	
 		
 		public void About()
 		{
+			AboutBox box = new AboutBox();
+			box.Version = GlobalConstants.FileVersionForDisplay;
+			box.Feature = Name;
+			box.LicensedTo = box.Expires = "";
+			box.ShowDialog();
+			box.Dispose();
 		}
 		#endregion
 
@@ -45,31 +56,33 @@ namespace LanveTec.EvneRex.DriverShared
 
         #region COE's Interface
 
-        /// <summary>
-        /// All compute hooks report failure by returning false, and results come back null.
-        /// </summary>
-        public bool OnComputePrepare(string cmd,IAppAgent appAgent,Messager messager)
+        public virtual bool OnComputePrepare(string cmd,IAppAgent appAgent,Messager messager)
 		{
-			return false;
+			return Prepare(cmd, appAgent, messager);
 		}	
-		public  bool OnCompute()
+		public virtual bool OnCompute()
 		{
-            return false;
+            return StartJob();
 		}
 		
+		/// <summary>
+		/// Results are never null, so the worker always has a message to send.
+		/// </summary>
 		public bool OnComputeResults(out CEXML results)
 		{
-            results = null;
-			return false;
+            results = CreateCEXML();
+			return GatherResults(results);
 		}
 		
 		public bool OnComputeStop()
 		{
-            return false;
+            stopped = true;
+            KillExtensionProcess();
+            return true;
 		}
 
 
-        public bool CanCompute
+        public virtual bool CanCompute
         {
             get { return true; }
         }

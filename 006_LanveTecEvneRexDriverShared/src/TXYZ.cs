@@ -8,6 +8,8 @@ namespace LanveTec.EvneRex.DriverShared
 		public double	X;
 		public double	Y;
 		public double	Z;
+		/// <summary> The axis index of each coordinate (X 0, Y 1, Z 2). </summary>
+		public enum axes { kXAxis, kYAxis, kZAxis }
 
 		public XYZ(double x,double y,double z)
 		{

@@ -9,7 +9,8 @@ namespace LanveTec.EvneRex.COEA
         /// <summary>Parameter is a number.</summary>
         Number,
         /// <summary>Parameter is a boolean.</summary>
-        Boolean
+        Boolean,
+        kNumber = Number, kBoolean = Boolean
     };
     /// <summary>
     /// One user-settable input to a property computation.

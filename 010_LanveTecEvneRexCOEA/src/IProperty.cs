@@ -22,7 +22,9 @@ namespace LanveTec.EvneRex.COEA
         /// <summary>Report properties.</summary>
         Report = 7,
         /// <summary>Others properties.</summary>
-        Reserved = 8
+        Reserved = 8,
+        /// <summary>Numeric kinds, whose values TProperty returns as numbers.</summary>
+        kInteger = 9, kReal = 10, kVector = 11
     }; 
     /// <summary>Property number type.</summary>
     public enum PropertyNumeric
@@ -34,7 +36,8 @@ namespace LanveTec.EvneRex.COEA
         /// <summary>A floating number.</summary>
         PNFloat = 2, 
         /// <summary>A vector.</summary>
-        PNVector = 3 
+        PNVector = 3, 
+        kObjectProperty = PNNone
     }; 
 
     /// <summary>

@@ -38,7 +38,8 @@ namespace LanveTec.EvneRex.COEA
 		{
 			Crash,
 			Error,
-			Warning
+			Warning,
+			kInfo = Warning
 		};
 
 		// constructors
@@ -332,7 +333,7 @@ namespace LanveTec.EvneRex.COEA
 				return null;
             return xmlDoc.FirstChild.SelectNodes(kProperty);
 		}
-		public void AddMolProperty(string name, string property, string unit)
+		public void AddMolProperty(string name, string property, string unit = null)
 		{
 			if (!IsValid())
 				return;
@@ -591,7 +592,7 @@ namespace LanveTec.EvneRex.COEA
 			void AddProperty(int id, string property);
 			XmlNodeList SelectAtoms();
 		}
-		public virtual IBlock AddBlock(string name, string description)
+		public virtual IBlock AddBlock(string name, string description = null)
 		{
 			if (!IsValid())
 				return null;
