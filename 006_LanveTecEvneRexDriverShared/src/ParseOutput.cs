@@ -285,7 +285,7 @@ namespace LanveTec.EvneRex.DriverShared
 				// line feed is dropped.
 				if (previewPos != 0)
 				{
-					p0 = p1 + 2;
+					p0 = p1 + 1;
 					p1 = text.IndexOf('\n', p0);
 				}
 				sePreview.Text = "";
@@ -297,7 +297,7 @@ namespace LanveTec.EvneRex.DriverShared
 					// Steps past the line feed so the substring keeps it.
 					p1++;
 					tmpText += text.Substring(p0, p1-p0);
-					p0 = p1+1;
+					p0 = p1;
 					if((count) >= 19)
 						break;
 					p1 = (int)text.IndexOf('\n', p0);
