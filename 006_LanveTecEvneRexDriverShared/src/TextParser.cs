@@ -332,7 +332,7 @@ namespace LanveTec.EvneRex.DriverShared
 				s.Position = len;
 				int n = s.Read(bf, 0, size);
 				pre = new string(encoder.GetChars(bf, 0, n)) + pre;
-				int pos = pre.IndexOf(key);
+				int pos = pre.LastIndexOf(key);
 				if(pos >= 0)
 				{
 					len += pos;

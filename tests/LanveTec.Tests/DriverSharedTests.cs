@@ -1,0 +1,198 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using LanveTec.EvneRex.COEA;
+using LanveTec.EvneRex.DriverShared;
+using Xunit;
+
+namespace LanveTec.Tests
+{
+	public class DriverSharedTests
+	{
+		const string kWater = "<cexml title=\"water\">" +
+			"<atom id=\"1\" symbol=\"O\" x=\"0\" y=\"0\" z=\"0\" charge=\"-1\" selected=\"true\"/>" +
+			"<atom id=\"2\" symbol=\"H\" x=\"0.9572\" y=\"0\" z=\"0\"/>" +
+			"<atom id=\"3\" symbol=\"H\" x=\"-0.2399872\" y=\"0.9266272\" z=\"0\"/>" +
+			"<bond atom1=\"1\" atom2=\"2\" order=\"single\"/><bond atom1=\"1\" atom2=\"3\" order=\"single\"/></cexml>";
+
+		[Fact]
+		public void KeywordDecksPrintAndEditKeyValues()
+		{
+			KeywordGroups kgs = new KeywordGroups();
+			kgs.Create("#", "\n", " ").Create("Opt", "Tight");
+			kgs["#"].Create("SP");
+			kgs.Create(" $CONTRL", " $END\n", " ").Create("RUNTYP", "ENERGY");
+			Assert.Equal("# Opt=Tight SP \n $CONTRL RUNTYP=ENERGY  $END\n", kgs.ToString());
+
+			string route = "# opt=tight freq";
+			Assert.Equal("tight", KeywordGroups.GetKeyValue(route, "opt"));
+			Assert.True(KeywordGroups.SetKeyValue(ref route, "opt", "loose"));
+			Assert.Equal("#  opt=loose freq", route);
+			Assert.False(KeywordGroups.SetKeyValue(ref route, "nmr", "giao"));
+			Assert.Equal("#   freq", KeywordGroups.RemoveKeyword(route, "opt"));
+			Assert.Equal(-1, KeywordGroups.FindKey("# optimize", "opt"));
+		}
+
+		[Fact]
+		public void MoleculeAndZMatrixComeFromTheStructure()
+		{
+			Molecule mol = new Molecule(new CEXML(kWater));
+			Assert.Equal(3, mol.AtomCount);
+			Assert.Equal("water", mol.Title);
+			Assert.Equal(-1.0, mol.FormalCharge);
+			Assert.True(mol.NthAtom(0).Selected);
+			Assert.False(mol.NthAtom(1).Selected);
+			Assert.Equal(2, mol.BondCount);
+
+			ZMatrix zm = new ZMatrix(mol);
+			Assert.Equal(3, zm.NodeCount);
+			Assert.Equal(0.9572, zm.NthNode(1).BondLength, 3);
+			Assert.Equal(1.5139, zm.NthNode(2).BondLength, 3);
+			Assert.Equal(37.74, zm.NthNode(2).Angle, 1);
+		}
+
+		[Fact]
+		public void PeriodTableFindsElementsBySymbolAndNumber()
+		{
+			Assert.Equal(6, PeriodTable.GetElement("C").Mass);
+			Assert.Equal("Oxygen", PeriodTable.GetElement("O").Name);
+			Assert.Equal("Og", PeriodTable.GetElement(118).Symbol);
+			Assert.Null(PeriodTable.GetElement("c"));
+			Assert.Null(PeriodTable.GetElement(119));
+		}
+
+		[Fact]
+		public void OutputReadersFindFirstLastAndFollowingLines()
+		{
+			string file = Path.GetTempFileName();
+			File.WriteAllText(file, " SCF Done:  E = -1.0\n Step 2\n SCF Done:  E = -2.0\n Dipole moment\n X= 1 Y= 2\n\n Total\n");
+			using (FileStream fs = HalfFileStream.OpenSharedFile(file))
+			{
+				string line = null;
+				LineReader lr = new LineReader(fs);
+				Assert.True(lr.SearchLine("SCF Done", ref line));
+				Assert.Equal(" SCF Done:  E = -1.0", line);
+				Assert.True(lr.SearchLine("Dipole", ref line, true));
+				Assert.Equal(" X= 1 Y= 2", lr.ReadLine());
+				Assert.False(lr.SearchLine("Total", ref line, 1));
+
+				RLineReader rl = new RLineReader(fs);
+				Assert.True(rl.SearchLine("SCF Done", ref line));
+				Assert.Equal(" SCF Done:  E = -2.0", line);
+				Assert.Equal(" Step 2", rl.ReadLine());
+
+				StreamReader sr = TReaderArgs.GetTextStream(fs);
+				Assert.True(TextParser.SearchLast(sr, "SCF Done"));
+				Assert.Equal("SCF Done:  E = -2.0", sr.ReadLine());
+				Assert.Equal("-1.0", TextParser.ReadEqualValue(sr, "SCF Done"));
+			}
+			File.Delete(file);
+		}
+
+		[Fact]
+		public void CommandsListWhatTheDriverAdds()
+		{
+			Assert.Equal("<cexml version=\"1.0\"><command name=\"Minimization\"/><command name=\"-\"/>" +
+				"<command name=\"Run input file ...\"/></cexml>", new FakeDriver().Commands());
+		}
+
+		[Fact]
+		public void PropertyJobWritesInputRunsAndReadsTheValue()
+		{
+			FakeDriver driver = new FakeDriver();
+			object value = driver.Properties().Which("Energy").ComputeValue(new Agent(kWater));
+
+			Assert.Equal(-1.5, value);
+			string output = File.ReadAllText(driver.OutputFile());
+			Assert.Contains("# SP \nwater\n-1\nO 0.00\nH 0.96\nH -0.24", output);
+			Assert.False(File.Exists(driver.InputFile()));
+		}
+
+		[Fact]
+		public void DialogsLoadTheirLayouts()
+		{
+			Assembly asm = typeof(TDriver).Assembly;
+			Form[] forms = {
+				(Form)Activator.CreateInstance(asm.GetType("LanveTec.EvneRex.DriverShared.RunFile"), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { "Fake Interface", "*.inp|*.inp", true }, null),
+				(Form)Activator.CreateInstance(asm.GetType("LanveTec.EvneRex.DriverShared.RunKeywords"), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { "Fake Interface", "# SP", true }, null),
+				(Form)Activator.CreateInstance(asm.GetType("LanveTec.EvneRex.DriverShared.AboutBox"), true),
+				new ParseOutput(new FakeDriver().Properties(), "*.out|*.out"),
+				new NMRRef(new FakeDriver()) };
+			foreach (Form f in forms)
+			{
+				Assert.True(f.Text.Length > 0 && f.ClientSize.Width > 300 && f.Controls.Count > 1, f.Name);
+				f.Dispose();
+			}
+		}
+
+		class Agent : IAppAgent
+		{
+			string structure;
+			public Agent(string s) { structure = s; }
+			public string AppName() { return "test"; }
+			public CEXML GetStructure() { return new CEXML(structure); }
+			public bool IsBlankModel() { return false; }
+		}
+
+		/// <summary> A driver whose "engine" writes the energy and echoes the input it was given. </summary>
+		class FakeDriver : TDriver
+		{
+			public override string Name { get { return "Fake Interface"; } }
+			protected override void AddCommands(CEXML cexml)
+			{
+				cexml.AddCommand(kMinimization);
+				cexml.AddCommand("-");
+				cexml.AddCommand(kRunInputFile);
+			}
+			public override string InputTemplate(KeywordGroups kgs, string title)
+			{
+				return kgs.ToString() + "[No Title]\n[FormalCharge]\n[MolSpecific]";
+			}
+			protected override string InputZMatrix(ZMatrix zm) { return null; }
+			protected override string InputCartesian(Molecule mol)
+			{
+				string s = null;
+				for (int i = 0; i < mol.AtomCount; i++)
+					s += mol.NthAtom(i).Symbol + " " + mol.NthAtom(i).Coordinate.X.ToString("0.00") + "\n";
+				return s;
+			}
+			protected override TReaderArgs OpenOutputReader(string file) { return new Args(file); }
+			protected override void InitProperties() { properties.Add(new Energy(this)); }
+			public override bool OnCompute()
+			{
+				base.OnCompute();
+				File.WriteAllText(OutputFile(), " Energy = -1.5\n" + File.ReadAllText(InputFile()));
+				return true;
+			}
+		}
+
+		class Args : TReaderArgs
+		{
+			public StreamReader Out;
+			public Args(string file)
+			{
+				streams = new Stream[] { HalfFileStream.OpenSharedFile(file) };
+				Out = GetTextStream(streams[0]);
+			}
+		}
+
+		class Energy : TProperty, IProperty
+		{
+			public Energy(TDriver driver) : base(driver) { }
+			public override string Name { get { return "Energy"; } }
+			public string HelpString { get { return "Energy of the structure."; } }
+			public override PropertyClass Class { get { return PropertyClass.kReal; } }
+			public override bool AddPropKeywords(KeywordGroups kgs)
+			{
+				kgs.Create("#", "\n", " ").Create("SP");
+				return true;
+			}
+			public override bool Reader(TReaderArgs args, CEXML results)
+			{
+				results.AddMolProperty(TagName, TextParser.ReadEqualValue(((Args)args).Out, "Energy"));
+				return true;
+			}
+		}
+	}
+}
