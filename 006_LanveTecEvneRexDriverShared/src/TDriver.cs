@@ -732,6 +732,8 @@ namespace LanveTec.EvneRex.DriverShared
 			results = null;
 			if (!CanCompute)
 				return false;
+			// This job has no command and no messager; what it finds comes back in results.
+			messager = null;
 			KeywordGroups kgs = new KeywordGroups();
 			prop.AddPropKeywords(kgs);
 			bool show = showOutput, send = sendBackOutput;
