@@ -759,7 +759,7 @@ namespace LanveTec
 			}
             bool flag = false;
             // True means the user has a pointer selection to build a group from.
-            flag = CoordiDelegate1.Invoke();
+            flag = SThreeDFlag.Invoke();
             //Save previous controls values
             bool valuesSaved = SavePreviousValues();
             //If user changes nothing and creates a group then valuesSaved returns false because
@@ -773,7 +773,7 @@ namespace LanveTec
             {
                 //Group on label as been chosen with help of mouse              
                 string str_atomLabel="";
-                str_atomLabel=CoordiDelegate2.Invoke();
+                str_atomLabel=SAtomLabelEvent.Invoke();
                 if (str_atomLabel == "")
                 {
                     ErrorStatusLog("Could not create a group as the atoms selected are improper");
@@ -952,7 +952,7 @@ namespace LanveTec
             toolTip1.SetToolTip(txtAtomName, txtAtomName.Text);
             String strAtomLabel = txtAtomName.Text;
             // The label is passed on so the group's atoms can be shown when its field is focused.
-            CoordiDelegate3.Invoke(strAtomLabel);
+            bAtomSel.Invoke(strAtomLabel);
         }
 
         private void grpControl_GotFocus(object sender, EventArgs e)

@@ -152,7 +152,7 @@ namespace LanveTec
                 // then skips the Invoke and deletion continues.
                 string ids = controlIDGroupID[nameSymbolSel];
                 int id = Convert.ToInt32(ids);
-                this.al.Invoke(id);
+                this.C3XMLAtomPropertyEvent.Invoke(id);
             }
             catch
             {

@@ -322,7 +322,7 @@ namespace LanveTec
 
             WriteDefinedGroupToFile();
 
-            aj();
+            retrieveReceptorC3XMLEvent();
 
             // The lock file marks a running job. While it exists, a click only offers to kill the
             // job, and only when autodockID is positive.
