@@ -205,7 +205,7 @@ namespace LanveTec
                 }
             }
 
-            autodockToolsDir = checkRegistry(AutoDockPaths.regAutodockKey, "ToolsPath");
+            autodockToolsDir = checkRegistry(AutoDockPaths.regAutodockKey, "TOOLSPath");
             if (autodockToolsDir != "")
             {
                 label_AutodockToolsDir.Text = autodockToolsDir;

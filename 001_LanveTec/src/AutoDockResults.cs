@@ -1020,12 +1020,17 @@ namespace LanveTec
             double ret = 0;
             try
             {
-                // "... = -7.23 kcal/mol" splits to "-7.23 kcal/mol" and yields -7.23. A line with
-                // no '=', or an unparsable number, yields 0.
+                // "... = -7.23 kcal/mol" splits to "-7.23 kcal/mol" and yields -7.23. The first
+                // '=' followed by a number counts, so "Unbound System's Energy  [=(2)] = -0.51"
+                // yields -0.51. A line with no such '=' yields 0.
                 string[] a = eS.Split(new[] { '=' });
-                string s = a[1].Trim();
-                string[] realE = Regex.Split(s, "\\s+");
-                double.TryParse(realE[0], out ret);
+                for (int i = 1; i < a.Length; i++)
+                {
+                    string s = a[i].Trim();
+                    string[] realE = Regex.Split(s, "\\s+");
+                    if (double.TryParse(realE[0], out ret))
+                        break;
+                }
             }
             catch
             { }
@@ -1034,7 +1039,7 @@ namespace LanveTec
 
         public bool parseNamedGroups(string namedGroupsFilePath)
         {
-            string namedGroupsFile = namedGroupsFilePath + "\\NamedGroups.csv";
+            string namedGroupsFile = namedGroupsFilePath + "\\NamedGroups.json";
             if (File.Exists(namedGroupsFile))
             {
                 try

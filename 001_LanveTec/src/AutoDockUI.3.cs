@@ -310,17 +310,20 @@ namespace LanveTec
         {
 
             TabPage tabselect = tabControl1.SelectedTab;
-            // Only loads the CSV while no groups are defined, so selecting the tab again does not
-            // add duplicate rows.
+            // Only loads the saved groups while no groups are defined, so selecting the tab again
+            // does not add duplicate rows.
             if (tabselect.Text == "Define Groups" && dictDefinedGroup.Count <= 0)
             {
-                if (File.Exists(WorkingDIR + "NamedGroups.csv"))
+                if (File.Exists(WorkingDIR + "NamedGroups.json"))
                 {
-                    string[] readText = File.ReadAllLines(WorkingDIR + "NamedGroups.csv");
+                    // WriteDefinedGroupToFile stores the inside button under "outside" and the
+                    // outside one under "inside"; each group becomes one row of the form below.
+                    DefinedGroups saved = (DefinedGroups)createJSONObjectBy<DefinedGroups>(WorkingDIR + "NamedGroups.json");
+                    string[] readText = saved.namedgroups.Select(g => String.Join(",", String.Join(".", g.atomDetails) + ":" + String.Join("\n", g.atomPose) + ":" + g.groupID, g.name, g.outside, g.inside, g.radius)).ToArray();
                     string[] datavalues;
                     foreach (string _ in readText)
                     {
-                        // Each CSV row is atom names, group name, inside flag, outside flag,
+                        // Each row is atom names, group name, inside flag, outside flag,
                         // radius, in that column order.
                         datavalues = _.Split(',');
                         // The header labels and tooltip are created once, before the first row is
@@ -1104,8 +1107,22 @@ namespace LanveTec
             strmLigandDPFBatch.Close();
         }
 
+        /// <summary>
+        /// Entering the Prepare DPF or Run AutoDock tab brings the docking commands and the
+        /// ligand list up to date. The commands name the template, so it is written first.
+        /// </summary>
         private void tabPrepaareDPF_Enter(object sender, EventArgs e)
         {
+            if (receptor == null || !receptorPrepared)
+            {
+                return;
+            }
+            if (!updateTemplateDPFStatus)
+            {
+                updateTemplateDPF();
+            }
+            updateDPFCommands();
+            prepareAutodockFiles();
         }
 
         public void createTemplateDPF()

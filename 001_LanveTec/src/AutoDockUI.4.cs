@@ -89,7 +89,7 @@ namespace LanveTec
         private void writeAutoGridCommand()
         {
             var fileName = Path.GetFileNameWithoutExtension(workingDIR + receptor.gpfFileName);
-            deleteFile(fileName);
+            deleteFile(workingDIR + fileName + ".glg");
 
             // The log is named after the gpf base name, for example receptor.gpf gives
             // receptor.glg.
@@ -272,10 +272,11 @@ namespace LanveTec
             }
 
             StreamWriter Writer = new StreamWriter(batFile);
+            dlgPathNames.Clear();
 
             //Write the autogrid command
             var fileName = Path.GetFileNameWithoutExtension(workingDIR + receptor.gpfFileName);
-            deleteFile(fileName);
+            deleteFile(workingDIR + fileName + ".glg");
             string command = autogridEXE + " -p " + "\"" + workingDIR + receptor.gpfFileName + "\"" + " -l " + "\"" + workingDIR + fileName + ".glg" + "\"" + " ~";
             Writer.WriteLine(command);
 
@@ -292,9 +293,9 @@ namespace LanveTec
                         string receptorBaseName = Path.GetFileNameWithoutExtension(receptor.outputFileName);
 
                         // For a dpf named lig1.dpf and a receptor output rec.pdbqt this gives
-                        // lig1_rec.dlg in the work folder. The field ends up holding the path of
-                        // the last ligand written.
+                        // lig1_rec.dlg in the work folder; the completion check reads every one.
                         dlgPathName = workingDIR + ligandBaseName + "_" + receptorBaseName + ".dlg";
+                        dlgPathNames.Add(dlgPathName);
 
                         deleteFile(dlgPathName);
                         string autodockCommand = string.Format("{0} -p \"{1}\" -l \"{2}\" ~", autodockEXE, dpfFileName, dlgPathName);

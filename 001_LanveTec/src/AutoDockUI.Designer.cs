@@ -954,6 +954,7 @@ namespace LanveTec
             this.tabPrepareDPF.TabIndex = 4;
             this.tabPrepareDPF.Text = "Prepare DPF";
             this.tabPrepareDPF.UseVisualStyleBackColor = true;
+            this.tabPrepareDPF.Enter += new System.EventHandler(this.tabPrepaareDPF_Enter);
             // 
             // groupBox9
             // 
@@ -1131,6 +1132,7 @@ namespace LanveTec
             this.tabRunAutoDock.TabIndex = 5;
             this.tabRunAutoDock.Text = "Run AutoDock";
             this.tabRunAutoDock.UseVisualStyleBackColor = true;
+            this.tabRunAutoDock.Enter += new System.EventHandler(this.tabPrepaareDPF_Enter);
             // 
             // groupBox11
             // 

@@ -27,6 +27,7 @@ namespace LanveTec
         private string adt_PATH;
         private string autodock_PATH;
         private string dlgPathName;
+        private List<string> dlgPathNames = new List<string>();
         private int minutes;
         private int hours;
         private bool addMinute;
@@ -266,6 +267,7 @@ namespace LanveTec
                         // its end. Earlier lines are kept.
                         StreamWriter writer = System.IO.File.AppendText(lockFilePath);
                         writer.WriteLine("Autodock-PID\t" + scriptprocess.Id);
+                        autodockID = scriptprocess.Id;
                         writer.WriteLine("Status\tRunning");
                         writer.Close();
                         autogridStartTime = System.DateTime.Now;
@@ -415,6 +417,13 @@ namespace LanveTec
         this.buttonRunAutoDock.Enabled = true;
         bool _process_interupted = false;
 
+        // Every ligand's log is checked in turn; the results are shown once the last one passes.
+        // With no log at all, the null path fails the check as before.
+        int checkedLogs = 0;
+        foreach (string dlgPathName in dlgPathNames.DefaultIfEmpty(null))
+        {
+        if (_process_interupted) break;
+        checkedLogs++;
         if (System.IO.File.Exists(dlgPathName))
         {
             try
@@ -429,8 +438,11 @@ namespace LanveTec
                     // Anything else is treated as an interrupted run.
                     if (reader.ReadToEnd().Contains("Successful Completion"))
                     {
-                        writeDoneStatus();
-                        showResultsEvent();
+                        if (checkedLogs == dlgPathNames.Count)
+                        {
+                            writeDoneStatus();
+                            showResultsEvent();
+                        }
                     }
                     else
                     {
@@ -449,6 +461,7 @@ namespace LanveTec
         {
             _process_interupted = true;
             MessageBox.Show("Docking job not been properly completed", "Error!");
+        }
         }
 
         // The lock file is removed only on failure, so a later run does not see a stale Running
