@@ -47,8 +47,9 @@ namespace LanveTec
             autodockWorkFolder = System.Environment.GetFolderPath
                                             (System.Environment.SpecialFolder.Personal);
 
-            // The trailing separator lets callers append file names directly.
-            autodockWorkFolder += "\\AutoDock\\";
+            // The trailing separator lets callers append file names directly. The system's own
+            // separator keeps the path usable where a backslash is not one (the folder watcher).
+            autodockWorkFolder += Path.DirectorySeparatorChar + "AutoDock" + Path.DirectorySeparatorChar;
 
             String tempFolder = System.IO.Path.GetTempPath();
             String lFile = "autodock.lock";

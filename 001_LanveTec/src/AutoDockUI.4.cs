@@ -582,9 +582,9 @@ namespace LanveTec
             folderBrowserDialog1.SelectedPath = WorkingDIR;
             if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
             {
-                // The trailing backslash is required because later paths are built by plain
+                // The trailing separator is required because later paths are built by plain
                 // concatenation, such as workingDIR + receptor.gpfFileName.
-                WorkingDIR = folderBrowserDialog1.SelectedPath + "\\";
+                WorkingDIR = folderBrowserDialog1.SelectedPath + Path.DirectorySeparatorChar;
                 textBox_WorkingDirectory.Text = workingDIR;
                 checkWorkingDirectoryOK();
             }

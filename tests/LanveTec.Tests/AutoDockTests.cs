@@ -215,6 +215,32 @@ namespace LanveTec.Tests
 		}
 
 		[Fact]
+		public void NamedGroupsAreSavedAndComeBackWithTheTab()
+		{
+			AutoDockUI ui = NewWindow();
+			ui.ProcessReceptorPDB(Data("rec.pdb"));
+			Settle(ui);
+			ui.bSelected += () => true;
+			ui.SAtomLabel += () => "N.CA:pose1:7";
+			Call(ui, "AddNewGroup_Click", null, EventArgs.Empty);
+			Call(ui, "grpControl_Leave", ui.panelDefineControls.Controls["grpControl0"], EventArgs.Empty);
+			ui.WriteDefinedGroupToFile();
+			DefinedGroups saved = (DefinedGroups)ui.createJSONObjectBy<DefinedGroups>(wd + "NamedGroups.json");
+			NamedgroupProperties group = saved.namedgroups.Single();
+			Assert.Equal(new object[] { "Group 0", 3.5, 7, "N,CA", "pose1" }, new object[] { group.name, group.radius, group.groupID, string.Join(",", group.atomDetails), group.atomPose.Single() });
+
+			AutoDockUI again = NewWindow();
+			again.tabControl1.SelectedIndex = 2;
+			Call(again, "Tab_selected", null, EventArgs.Empty);
+			Control row = again.panelDefineControls.Controls["grpControl0"];
+			Assert.Equal("N.CA:pose1:7", row.Controls["txtAtomName0"].Text);
+			Assert.Equal("Group 0", row.Controls["txtGrpName0"].Text);
+			Assert.Equal("3.5", row.Controls["txtRadius0"].Text);
+			Assert.True(((RadioButton)row.Controls["ChkPosOutside0"]).Checked);
+			Assert.False(((RadioButton)row.Controls["ChkPosInside0"]).Checked);
+		}
+
+		[Fact]
 		public void WorkFolderMustBeWritableEmptyAndFreeOfSpaces()
 		{
 			AutoDockUI ui = NewWindow();
