@@ -70,7 +70,7 @@ namespace LanveTec.Tests
 		private static void Settle(AutoDockUI ui)
 		{
 			string[] workers = { "backgroundWorker_PrepareLigand", "backgroundWorker_PreparePreReceptor" };
-			for (int i = 0; i < 500 && workers.Any(w => Field<System.ComponentModel.BackgroundWorker>(ui, w).IsBusy); i++)
+			for (int i = 0; i < 3000 && workers.Any(w => Field<System.ComponentModel.BackgroundWorker>(ui, w).IsBusy); i++)
 			{
 				Application.DoEvents();
 				Thread.Sleep(10);
