@@ -208,7 +208,7 @@ namespace msclr.interop
 
 namespace LanveTec.EvneRex.ChemDrawExcel.LibChemDrawWrapper
 {
-    public class Globals
+    public partial class Globals
     {
         public static bool IsEvneRexProfessionalSKU()
         {
@@ -469,7 +469,7 @@ namespace LanveTec.EvneRex.ChemDrawExcel.LibChemDrawWrapper
         }
     }
 
-    public class MDLSDFileWriterWrapper
+    public partial class MDLSDFileWriterWrapper
     {
         private unsafe std.ii* m_outputStream;
         private unsafe MDLSDFileWriter* m_MDLSDFileWriter;
@@ -490,6 +490,8 @@ namespace LanveTec.EvneRex.ChemDrawExcel.LibChemDrawWrapper
             kMDLWriteESCAsNormal = 0,
             kMDLWriteESCWithoutAddingDefaultAbs = 1,
             kMDLWriteESCSuppressed = 2,
+            Default = kMDLWriteESCAsNormal,
+            WriteESCOnly = kMDLWriteESCWithoutAddingDefaultAbs,
         }
     }
 }
