@@ -1,4 +1,4 @@
-namespace LanveTec.ChemScript14 {
+namespace LanveTec.ChemScript22 {
 public class ChemScript {
 
   /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace LanveTec.ChemScript14 {
+namespace LanveTec.ChemScript22 {
 
 
 /// <summary>

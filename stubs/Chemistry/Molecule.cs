@@ -272,8 +272,15 @@ namespace Stubs.Chemistry
 		/// </summary>
 		public bool Contains(Molecule query, bool full)
 		{
+			return Match(query, full) != null;
+		}
+
+		/// <summary> The atom of this molecule each query atom maps to (-1 for hydrogens), or null. </summary>
+		public int[] Match(Molecule query, bool full)
+		{
 			var q = Enumerable.Range(0, query.Atoms.Count).Where(i => query.Atoms[i].Symbol != "H").ToList();
-			return q.Count > 0 && Map(query, q, 0, new int[query.Atoms.Count].Select(x => -1).ToArray(), new HashSet<int>(), full);
+			int[] map = Enumerable.Repeat(-1, query.Atoms.Count).ToArray();
+			return q.Count > 0 && Map(query, q, 0, map, new HashSet<int>(), full) ? map : null;
 		}
 
 		bool Map(Molecule query, List<int> q, int k, int[] map, HashSet<int> used, bool full)
