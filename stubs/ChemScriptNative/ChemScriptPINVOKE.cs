@@ -196,19 +196,7 @@ class ChemScriptPINVOKE {
 
   public static string ChemicalData_Name_get(HandleRef p) { return Call(() => Of<Data>(p).S.Name); }
 
-  public static string ChemicalData_FormulaHTML_get(HandleRef p) {
-    return Call(() => {
-      var flags = new List<byte>();
-      string formula = Of<Data>(p).S.Formula(flags);
-      var sb = new StringBuilder();
-      for (int i = 0; i < formula.Length; i++) {
-        string tag = flags[i] == 1 ? "sub" : flags[i] == 2 ? "sup" : null;
-        bool open = tag != null && (i == 0 || flags[i - 1] != flags[i]), close = tag != null && (i == formula.Length - 1 || flags[i + 1] != flags[i]);
-        sb.Append(open ? "<" + tag + ">" : "").Append(formula[i]).Append(close ? "</" + tag + ">" : "");
-      }
-      return sb.ToString();
-    });
-  }
+  public static string ChemicalData_FormulaHTML_get(HandleRef p) { return Call(() => Of<Data>(p).S.FormulaHtml()); }
 
   public static bool ChemicalData_IsEmpty_get(HandleRef p) { return Call(() => Of<Data>(p).S.IsEmpty); }
   public static int ChemicalData_ID_get(HandleRef p) { return Call(() => Of<Data>(p).ID); }

@@ -383,6 +383,21 @@ namespace Stubs.Chemistry
 			}
 		}
 
+		/// <summary> The formula with counts in &lt;sub&gt; and the charge in &lt;sup&gt;. </summary>
+		public string FormulaHtml()
+		{
+			var flags = new List<byte>();
+			string formula = Formula(flags);
+			var sb = new StringBuilder();
+			for (int i = 0; i < formula.Length; i++)
+			{
+				string tag = flags[i] == 1 ? "sub" : flags[i] == 2 ? "sup" : null;
+				bool open = tag != null && (i == 0 || flags[i - 1] != flags[i]), close = tag != null && (i == formula.Length - 1 || flags[i + 1] != flags[i]);
+				sb.Append(open ? "<" + tag + ">" : "").Append(formula[i]).Append(close ? "</" + tag + ">" : "");
+			}
+			return sb.ToString();
+		}
+
 		public string Smiles()
 		{
 			if (!IsReaction)
