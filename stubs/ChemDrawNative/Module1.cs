@@ -144,7 +144,7 @@ internal static unsafe class Module1
 		}
 		else
 		{
-			memory->mol.structure = Keep(s == null ? null : MolText.Parse(MolText.Write(s, true)));
+			memory->mol.structure = Keep(s == null ? null : MolText.Parse(MolText.Write(s, false)));
 		}
 		return memory;
 	}
