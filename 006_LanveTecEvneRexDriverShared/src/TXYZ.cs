@@ -775,6 +775,9 @@ namespace LanveTec.EvneRex.DriverShared
         All,
         Selected,
         Unselected
+        , kAll = All // 008
+        , kSelected = Selected // 008
+        , kUnSelected = Unselected // 008
     };
 
 }

@@ -28,7 +28,7 @@ namespace LanveTec.EvneRex.MopacDriver
 		public override bool Open()
 		{
 			if (outputStream == null)
-				outputStream = GetTextStream(HalfFileStream.OpenSharedFile(outputFile));
+				outputStream = TReaderArgs.GetTextStream(HalfFileStream.OpenSharedFile(outputFile));
 
 			return outputStream != null;
 		}

@@ -576,9 +576,7 @@ namespace LanveTec.EvneRex.MopacDriver
 						SendError("Cannot create input file as the working directory '" + Path.GetDirectoryName(inputfile) + "' does not exist!", CEXML.ErrorLevel.kMajor);
 					}
 				}
-				// OpenOrCreate does not truncate, so a longer existing file keeps its old trailing
-				// bytes after the new text.
-				ifs = new FileStream(inputfile, FileMode.OpenOrCreate);
+				ifs = new FileStream(inputfile, FileMode.Create);
 				ofs = new System.IO.StreamWriter(ifs);
 				sr = System.IO.File.OpenText(originalFile);
 				

@@ -11,6 +11,8 @@ namespace LanveTec.EvneRex.COEA
         /// <summary>Parameter is a boolean.</summary>
         Boolean,
         kNumber = Number, kBoolean = Boolean
+        , Bool = Boolean // 008
+        , Double = Number // 008
     };
     /// <summary>
     /// One user-settable input to a property computation.

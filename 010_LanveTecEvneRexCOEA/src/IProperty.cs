@@ -25,6 +25,16 @@ namespace LanveTec.EvneRex.COEA
         Reserved = 8,
         /// <summary>Numeric kinds, whose values TProperty returns as numbers.</summary>
         kInteger = 9, kReal = 10, kVector = 11
+        , Scalar = kReal // 008
+        , XYGraph = Atomic // 008
+        , ColorArrays = Surface // 008
+        , Polarizability = Electronic // 008
+        , Charges = Atomic // 008
+        , eGeometry = Minimization // 008
+        , eProperties = Surface // 008
+        , ePhysical = Electronic // 008
+        , eThermodynamic = Themodynamic // 008
+        , eSpectral = Spectrum // 008
     }; 
     /// <summary>Property number type.</summary>
     public enum PropertyNumeric

@@ -40,6 +40,8 @@ namespace LanveTec.EvneRex.COEA
 			Error,
 			Warning,
 			kInfo = Warning
+			, kMajor = Error // 008
+			, kMinor = Warning // 008
 		};
 
 		// constructors
