@@ -72,6 +72,8 @@ namespace LanveTec.EvneRex.DriverShared
 		protected TDriver()
 		{
 			workFolder = PathAppendSlash(Path.Combine(Path.GetTempPath(), Name));
+			// The user's choice to keep the input and output commands when the engine cannot run.
+			alwaysShowMenus = new RegControl(Name).ReadValue(null, "AlwaysShowMenus") == "True";
 			InitProperties();
 		}
 

@@ -183,6 +183,7 @@ namespace LanveTec.EvneRex.MopacDriver
 				cexml.AddCommand(kOptimizeToTransitionState);
 				cexml.AddCommand(kComputeProperties);
 				cexml.AddCommand(kPredictIR);
+				cexml.AddCommand(kESPSurfaceSettings);
 				cexml.AddCommand("-");
 				cexml.AddCommand(kRunInputFile);
 				cexml.AddCommand(kCreateInputFile);
