@@ -52,27 +52,33 @@ namespace LanveTec.Tests
 		[Fact]
 		public void LoadsAndListsTheCommandsOfAnUnlicensedDriver()
 		{
-			Adapter adapter = new Adapter();
-			adapter.SetAppProxy(new Proxy());
-			Assert.True(adapter.LoadDriver(typeof(MopacDriver).Assembly.Location));
-			IDriverAgent mopac = adapter.WhichDriver("Mopac Interface");
-			Assert.Equal("<cexml version=\"1.0\"><command name=\"Buy Online or Learn More\"/></cexml>", mopac.Commands());
-			Assert.Equal(19, mopac.Properties().Count);
-			Assert.False(mopac.CanCompute);
-
-			// the user's setting keeps the input and output commands
 			string path = new RegControl("Mopac Interface").GetRegPath();
-			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(path))
-				key.SetValue("AlwaysShowMenus", "True");
+			object saved = Registry.CurrentUser.CreateSubKey(path).GetValue("AlwaysShowMenus");
 			try
 			{
+				Registry.CurrentUser.CreateSubKey(path).SetValue("AlwaysShowMenus", "False");
+				Adapter adapter = new Adapter();
+				adapter.SetAppProxy(new Proxy());
+				Assert.True(adapter.LoadDriver(typeof(MopacDriver).Assembly.Location));
+				IDriverAgent mopac = adapter.WhichDriver("Mopac Interface");
+				Assert.Equal("<cexml version=\"1.0\"><command name=\"Buy Online or Learn More\"/></cexml>", mopac.Commands());
+				Assert.Equal(19, mopac.Properties().Count);
+				Assert.False(mopac.CanCompute);
+
+				// the user's setting keeps the input and output commands
+				Registry.CurrentUser.CreateSubKey(path).SetValue("AlwaysShowMenus", "True");
 				Assert.Equal("<cexml version=\"1.0\"><command name=\"Creating input file ...\"/><command name=\"Parsing output file ...\"/>" +
 					"<command name=\"-\"/><command name=\"Buy Online or Learn More\"/></cexml>", new MopacDriver().Commands());
 			}
 			finally
 			{
-				using (RegistryKey key = Registry.CurrentUser.OpenSubKey(path, true))
-					key.DeleteValue("AlwaysShowMenus");
+				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(path))
+				{
+					if (saved == null)
+						key.DeleteValue("AlwaysShowMenus");
+					else
+						key.SetValue("AlwaysShowMenus", saved);
+				}
 			}
 		}
 
