@@ -120,6 +120,21 @@ namespace LanveTec.Tests
 			Assert.Equal(2, xml.Split(new string[] { "z=\"0.1173\"" }, StringSplitOptions.None).Length);
 		}
 
+		[Fact]
+		public void RunInputFileRewritesTheKeywordsOverTheOldInput()
+		{
+			Mopac driver = new Mopac(work);
+			string original = Path.Combine(work, "user.dat");
+			File.WriteAllText(original, "PM7 NOXYZ 1SCF\nmine\n\nO 0 1 0 1 0 1\n");
+			File.WriteAllText(driver.InputFile(), new string('x', 200));
+
+			Assert.True(driver.CopyInput(original, driver.InputFile()));
+			string[] deck = File.ReadAllText(driver.InputFile()).Split('\n');
+			Assert.Equal(new string[] { "1SCF", "PM7", "XYZ" }, Words(deck[0]));
+			Assert.Equal(new string[] { "mine", "", "O 0 1 0 1 0 1", "" }, new string[] { deck[1], deck[2], deck[3], deck[4] });
+			Assert.Equal(5, deck.Length);
+		}
+
 		[Theory]
 		[InlineData(kWater, "Heat of Formation", "name=\"Mopac Interface: Heat of Formation\" unit=\"Kcal/Mol\">-")]
 		[InlineData(kWater, "COSMO Area", "name=\"Mopac Interface: COSMO Area\" unit=\"A^2\">")]
@@ -228,6 +243,11 @@ namespace LanveTec.Tests
 			public void Move(MoveAtoms which)
 			{
 				moveWhich = which;
+			}
+
+			public bool CopyInput(string original, string input)
+			{
+				return RunFileCopyInput(original, input);
 			}
 
 			public string Write(string template, string structure)
