@@ -13,7 +13,6 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
     using Microsoft.Office.Core;
     using Microsoft.Office.Interop.Excel;
     using Microsoft.Win32;
-    using OfficeCOM = LanveTec.EvneRex.ChemDrawExcelAddIn.OfficeCOM;
     using Extensions = System.Xml.Linq.Extensions;
 
     using UndoRedoClasses;
@@ -186,7 +185,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
                 // ActiveSheet may be a chart sheet, so the cast can give null; UpdateCommandUI is
                 // passed that null.
                 Worksheet activeSheet = _applicationObject.ActiveSheet as Worksheet;
-                Globals.UpdateCommandUI(activeSheet, null, null);
+                Globals.UpdateCommandUI(activeSheet, null);
 
                 _clipboardMonitor = new Controls.ClipboardMonitorControl();
                 System.Windows.Forms.Application.EnableVisualStyles();

@@ -22,7 +22,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
         /// 
         /// <param name="breakCondition">Optional.  If provided the looping will end the first time the condition is met
         /// for the current cell being iterated.</param>
-        public static void ForEach(this Excel.Range selection, Func<Excel.Range, int, bool> action, bool ignoreHidden, bool limitAreaToUsedRange, Func<Excel.Range, bool> breakCondition)
+        public static void ForEach(this Excel.Range selection, Func<Excel.Range, int, bool> action, bool ignoreHidden, bool limitAreaToUsedRange = true, Func<Excel.Range, bool> breakCondition = null)
         {
             // The counter runs across all areas and starts at 1. Two areas of 3 cells give indexes
             // 1 to 6.

@@ -247,7 +247,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
       this.SetIfAvailable(Commands.SelectTable, validSheet);
 
       //// The ExcelAddIn.TaskPaneController is not disposed if the on-start-up dialog box is canceled. Thus we cannot rely on NULL checking. We need to check if it is available.
-      if (ExcelAddIn.TaskPaneController != null && ExcelAddIn.TaskPaneController.Available(TaskPane.Panes.Search))
+      if (ExcelAddIn.TaskPaneController != null && ExcelAddIn.TaskPaneController.Available(UIHandlers.TaskPane.Panes.Search))
       {
         ExcelAddIn.TaskPaneController.Search.EnableSearchButton(rangeInTable);
       }//// end if

@@ -421,7 +421,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
                 if (!Sh.IsCdxlSheet())
                     return;
 
-                if (ExcelAddIn.TaskPaneController.Available(TaskPane.Panes.Search))
+                if (ExcelAddIn.TaskPaneController.Available(UIHandlers.TaskPane.Panes.Search))
                 {
                     ExcelAddIn.TaskPaneController.Search.HideCdaxToolbar();
                 }
@@ -458,7 +458,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
             // "evnerex…" while the NewSheet command is active. The source sheet is looked up by
             // the same name in the workbook that was deactivated last.
             if (wks.Name.ToLower().StartsWith("evnerex") &&
-                ClassFactory.CommandHandler._CommandName == Commands.NewSheet &&
+                ClassFactory.CommandHandler._CommandName == Commands.NewWorksheet &&
                 wks.Application.ActiveWorkbook.Worksheets.Count == 1 && !wks.IsCdxlSheet())
             {
                 try

@@ -8,9 +8,6 @@ using System.Reflection;
 
 using LanveTec.EvneRex.Interop.ChemFinder;
 using LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs;
-using LanveTec.EvneRex.ChemDrawExcelAddIn.KeyPairTags;
-using ChemDrawSDValidator;
-using LanveTec.EvneRex.ChemDrawExcelAddIn.ChemFinderAddin;
 using LanveTec.EvneRex.ChemDrawExcelAddIn.FileReader;
 using LanveTec.EvneRex.ChemDrawExcelAddIn.ClipboardHelper;
 
@@ -289,7 +286,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
         /// Hidden pictures are not recorded. A missing or unreadable shape clears the cell's object
         /// name. The method always returns true.
         /// </summary>
-        bool ResizePicture(Microsoft.Office.Interop.Excel.Range cell, int loopIndex)
+        bool SavePictureSize(Microsoft.Office.Interop.Excel.Range cell, int loopIndex)
         {
             Microsoft.Office.Interop.Excel.Shape s = null;
             CellData cd = Globals.GetCellData(cell);

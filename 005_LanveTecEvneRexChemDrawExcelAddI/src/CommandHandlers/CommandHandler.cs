@@ -12,9 +12,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
     using System.Reflection;
     using System.Windows.Forms;
     using LanveTec.EvneRex.ChemDrawExcel.LibChemDrawWrapper;
-    using LanveTec.EvneRex.Utils;
     using LanveTec.EvneRex.ChemDrawExcelAddIn;
-    using LanveTec.EvneRex.ChemDrawExcelAddIn.FileFormatConverter;
     using LanveTec.EvneRex.ChemDrawExcelAddIn.FileWriters;
     using LanveTec.EvneRex.Interop.ChemDraw;
     using LanveTec.EvneRex.Interop.ChemFinder;
@@ -23,6 +21,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
     using Microsoft.Office.Interop.Word;
     using LanveTec.EvneRex.ChemDrawExcelAddIn.ClipboardHelper;
     using LanveTec.EvneRex.ChemDrawExcelAddIn.UndoRedoClasses;
+    using Globals = LanveTec.EvneRex.ChemDrawExcelAddIn.Globals;
 
     internal partial class CommandHandler
     {
@@ -170,7 +169,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
             {
                 // This runs on success, failure and early return alike, so the UI, progress
                 // dialog, cached ranges and Excel application flags are always restored.
-                Globals.UpdateCommandUI(ClassFactory.ThisApplication.ActiveSheet as Microsoft.Office.Interop.Excel.Worksheet, ClassFactory.ThisApplication.Selection as Microsoft.Office.Interop.Excel.Range, null);
+                Globals.UpdateCommandUI(ClassFactory.ThisApplication.ActiveSheet as Microsoft.Office.Interop.Excel.Worksheet, ClassFactory.ThisApplication.Selection as Microsoft.Office.Interop.Excel.Range);
                 OperationComplete(this, null);
                 ProcessingCommand(false);
                 this._ActiveCell = null;
@@ -593,18 +592,18 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                     byte formatValue = formatFlags[i];
                     switch (formatValue)
                     {
-                        case (byte)LanveTec.EvneRex.ChemDrawExcelAddIn.ClipboardHelper.ClipboardManager.TextFormatFlags.Standard:
+                        case (byte)FormatFlags.Normal:
                             characterRange.Font.Subscript = characterRange.Font.Superscript = 0;
                             characterRange.Font.Color = 0;
                             break;
-                        case (byte)LanveTec.EvneRex.ChemDrawExcelAddIn.ClipboardHelper.ClipboardManager.TextFormatFlags.Subscript:
+                        case (byte)FormatFlags.Subscript:
                             // Word uses -1 as true for these font properties.
                             characterRange.Font.Subscript = -1;
                             break;
-                        case (byte)LanveTec.EvneRex.ChemDrawExcelAddIn.ClipboardHelper.ClipboardManager.TextFormatFlags.Superscript:
+                        case (byte)FormatFlags.Superscript:
                             characterRange.Font.Superscript = -1;
                             break;
-                        case (byte)LanveTec.EvneRex.ChemDrawExcelAddIn.ClipboardHelper.ClipboardManager.TextFormatFlags.Bracket:
+                        case (byte)FormatFlags.Greyed:
                             characterRange.Font.Color = (WdColor)0x808080;
                             break;
                         default:

@@ -1,4 +1,3 @@
-using AggregateDisplayOptions.Properties;
 using LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs;
 using System;
 using System.ComponentModel;

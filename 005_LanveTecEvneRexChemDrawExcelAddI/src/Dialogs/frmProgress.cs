@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Threading;
-using LanveTec.EvneRex.ChemDrawExcelAddIn.Parsing;
 
 namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
 {

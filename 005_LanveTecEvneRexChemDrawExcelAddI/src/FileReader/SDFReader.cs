@@ -1,6 +1,7 @@
 namespace LanveTec.EvneRex.ChemDrawExcelAddIn.FileReader
 {
     using LanveTec.EvneRex.ChemDrawExcel.LibChemDrawWrapper;
+    using Globals = LanveTec.EvneRex.ChemDrawExcelAddIn.Globals;
     using System;
     using System.Collections.Generic;
     using System.IO;

@@ -33,6 +33,8 @@ namespace Microsoft.Office.Interop.Excel
 		/// <summary> What get_Caller returns: the name of the shape whose OnAction macro is running. </summary>
 		public object Caller { get; set; }
 		public string UndoText, UndoProcedure, RepeatText, RepeatProcedure;
+		/// <summary> The macros OnKey assigned, by key ("{DEL}"); a key without one does what Excel does. </summary>
+		public readonly Dictionary<string, string> KeyMacros = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
 		private WorksheetClass ActiveWorksheet { get { return ActiveBook == null ? null : ActiveBook.Active; } }
 		public Range ActiveCell { get { return ActiveWorksheet == null ? null : ActiveWorksheet.ActiveCell; } }
@@ -92,6 +94,15 @@ namespace Microsoft.Office.Interop.Excel
 		{
 			UndoText = Text;
 			UndoProcedure = Procedure;
+		}
+
+		/// <summary> Assigns the macro Procedure to the key, or gives the key back to Excel when Procedure is missing. </summary>
+		public void OnKey(string Key, [Optional] object Procedure)
+		{
+			if (RangeClass.IsMissing(Procedure))
+				KeyMacros.Remove(Key);
+			else
+				KeyMacros[Key] = (string)Procedure;
 		}
 
 		public void OnRepeat(string Text, string Procedure)

@@ -78,6 +78,7 @@ namespace Microsoft.Office.Interop.Excel
 		Workbooks Workbooks { get; }
 		Sheets Worksheets { get; }
 		Range Intersect(Range Arg1, Range Arg2, [Optional] object Arg3);
+		void OnKey(string Key, [Optional] object Procedure);
 		void OnRepeat(string Text, string Procedure);
 		void OnUndo(string Text, string Procedure);
 		object Run([Optional] object Macro, [Optional] object Arg1, [Optional] object Arg2);
@@ -221,6 +222,8 @@ namespace Microsoft.Office.Interop.Excel
 		object ColorIndex { get; set; }
 		object Name { get; set; }
 		object Size { get; set; }
+		object Subscript { get; set; }
+		object Superscript { get; set; }
 	}
 
 	public interface CustomProperties : IEnumerable

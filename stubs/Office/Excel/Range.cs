@@ -672,5 +672,7 @@ namespace Microsoft.Office.Interop.Excel
 		public object ColorIndex { get { return Get("ColorIndex"); } set { Set("ColorIndex", value); } }
 		public object Name { get { return Get("Name"); } set { Set("Name", value); } }
 		public object Size { get { return Get("Size"); } set { Set("Size", value); } }
+		public object Subscript { get { return Get("Subscript"); } set { Set("Subscript", value); } }
+		public object Superscript { get { return Get("Superscript"); } set { Set("Superscript", value); } }
 	}
 }
