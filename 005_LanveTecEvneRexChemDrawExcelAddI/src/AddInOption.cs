@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Configuration;
+using System.Windows.Forms;
 using LanveTec.EvneRex.ChemDrawExcelAddIn.Properties;
 
 namespace LanveTec.EvneRex.ChemDrawExcelAddIn
@@ -8,7 +9,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 	/// <summary>
 	/// The options the preference dialogs bind to. Each property reads and writes its setting in
 	/// Settings.Default, so the dialog's caller saves them or reloads them to drop the changes. The
-	/// combo box options are the names of the opt* enum members; ImportTable,
+	/// combo box options are the names of the opt* enum members and the check box options check
+	/// states (which the dialogs bind to their boxes' CheckState); ImportTable,
 	/// RecordImportCount and AddInstructionsToEverySheet are the settings ImportTableType,
 	/// AskIfImportingCount and AddInstToCombiSheet.
 	/// </summary>
@@ -27,10 +29,10 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 			set { Settings.Default.AlignPicture = EnumValue<optAlignPictures>(value, Settings.Default.AlignPicture); }
 		}
 
-		public bool AutoGeneratePictures
+		public CheckState AutoGeneratePictures
 		{
-			get { return Settings.Default.AutoGeneratePictures; }
-			set { Settings.Default.AutoGeneratePictures = value; }
+			get { return Settings.Default.AutoGeneratePictures ? CheckState.Checked : CheckState.Unchecked; }
+			set { Settings.Default.AutoGeneratePictures = value == CheckState.Checked; }
 		}
 
 		public string DefaultStyleSheet
@@ -39,28 +41,28 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 			set { Settings.Default.DefaultStyleSheet = value; }
 		}
 
-		public bool DoubleClickToAddMolecule
+		public CheckState DoubleClickToAddMolecule
 		{
-			get { return Settings.Default.DoubleClickToAddMolecule; }
-			set { Settings.Default.DoubleClickToAddMolecule = value; }
+			get { return Settings.Default.DoubleClickToAddMolecule ? CheckState.Checked : CheckState.Unchecked; }
+			set { Settings.Default.DoubleClickToAddMolecule = value == CheckState.Checked; }
 		}
 
-		public bool AskBeforeAddingMolecule
+		public CheckState AskBeforeAddingMolecule
 		{
-			get { return Settings.Default.AskBeforeAddingMolecule; }
-			set { Settings.Default.AskBeforeAddingMolecule = value; }
+			get { return Settings.Default.AskBeforeAddingMolecule ? CheckState.Checked : CheckState.Unchecked; }
+			set { Settings.Default.AskBeforeAddingMolecule = value == CheckState.Checked; }
 		}
 
-		public bool AskBeforeClearingCells
+		public CheckState AskBeforeClearingCells
 		{
-			get { return Settings.Default.AskBeforeClearingCells; }
-			set { Settings.Default.AskBeforeClearingCells = value; }
+			get { return Settings.Default.AskBeforeClearingCells ? CheckState.Checked : CheckState.Unchecked; }
+			set { Settings.Default.AskBeforeClearingCells = value == CheckState.Checked; }
 		}
 
-		public bool UseFileNameInLoadMolecule
+		public CheckState UseFileNameInLoadMolecule
 		{
-			get { return Settings.Default.UseFileNameInLoadMolecule; }
-			set { Settings.Default.UseFileNameInLoadMolecule = value; }
+			get { return Settings.Default.UseFileNameInLoadMolecule ? CheckState.Checked : CheckState.Unchecked; }
+			set { Settings.Default.UseFileNameInLoadMolecule = value == CheckState.Checked; }
 		}
 		#endregion
 
@@ -115,22 +117,22 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 			set { Settings.Default.AssignCompoundsFrom = EnumValue<optAssignType>(value, Settings.Default.AssignCompoundsFrom); }
 		}
 
-		public bool ShowFullReaction
+		public CheckState ShowFullReaction
 		{
-			get { return Settings.Default.ShowFullReaction; }
-			set { Settings.Default.ShowFullReaction = value; }
+			get { return Settings.Default.ShowFullReaction ? CheckState.Checked : CheckState.Unchecked; }
+			set { Settings.Default.ShowFullReaction = value == CheckState.Checked; }
 		}
 
-		public bool AddInstructionsToEverySheet
+		public CheckState AddInstructionsToEverySheet
 		{
-			get { return Settings.Default.AddInstToCombiSheet; }
-			set { Settings.Default.AddInstToCombiSheet = value; }
+			get { return Settings.Default.AddInstToCombiSheet ? CheckState.Checked : CheckState.Unchecked; }
+			set { Settings.Default.AddInstToCombiSheet = value == CheckState.Checked; }
 		}
 
-		public bool DiscardDuplicateProducts
+		public CheckState DiscardDuplicateProducts
 		{
-			get { return Settings.Default.DiscardDuplicateProducts; }
-			set { Settings.Default.DiscardDuplicateProducts = value; }
+			get { return Settings.Default.DiscardDuplicateProducts ? CheckState.Checked : CheckState.Unchecked; }
+			set { Settings.Default.DiscardDuplicateProducts = value == CheckState.Checked; }
 		}
 		#endregion
 

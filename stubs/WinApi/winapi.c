@@ -4,8 +4,18 @@
  *
  * user32 system menu (AutoDock.cs: "Always on Top"): each window gets one menu, a small table of
  * items kept in memory, so appending and checking items behave as on Windows.
+ *
+ * The Excel add-in (005): kernel32 GetCommandLine gives the process's command line; user32
+ * clipboard format names get ids from 0xC000 up (the same name, ignoring case, the same id); the
+ * clipboard viewer chain is one window kept here. The clipboard itself is Mono's (managed), which
+ * this library cannot see: IsClipboardFormatAvailable answers "not available", and no clipboard
+ * change message is ever sent.
  */
 #include <stdint.h>
+#include <stdio.h>
+#include <string.h>
+#include <strings.h>
+#include <stdlib.h>
 
 #define MF_CHECKED 0x8
 #define MAX_MENUS 64
@@ -79,4 +89,72 @@ int CheckMenuItem(intptr_t hmenu, int uIDCheckItem, int uCheck)
 		}
 	}
 	return -1;
+}
+
+/* The command line of this process: its arguments (/proc/self/cmdline) joined by spaces. */
+const char *GetCommandLine(void)
+{
+	static char line[32768];
+	FILE *f;
+	size_t n, i;
+	if (line[0] != 0)
+		return line;
+	f = fopen("/proc/self/cmdline", "rb");
+	if (f == 0)
+		return line;
+	n = fread(line, 1, sizeof(line) - 1, f);
+	fclose(f);
+	for (i = 0; i + 1 < n; i++)
+		if (line[i] == 0)
+			line[i] = ' ';
+	line[n] = 0;
+	return line;
+}
+
+#define MAX_FORMATS 256
+static char *formatNames[MAX_FORMATS];
+static int formatCount;
+
+/* Registered formats are numbered from 0xC000 in the order first asked for; 0 when the table is full. */
+int RegisterClipboardFormat(const char *name)
+{
+	int i;
+	for (i = 0; i < formatCount; i++)
+		if (strcasecmp(formatNames[i], name) == 0)
+			return 0xC000 + i;
+	if (formatCount == MAX_FORMATS)
+		return 0;
+	formatNames[formatCount] = strdup(name);
+	return 0xC000 + formatCount++;
+}
+
+int IsClipboardFormatAvailable(unsigned int format)
+{
+	(void)format;
+	return 0;
+}
+
+static intptr_t clipboardViewer;
+
+/* Makes the window the first clipboard viewer and returns the one before it. */
+intptr_t SetClipboardViewer(intptr_t hWndNewViewer)
+{
+	intptr_t previous = clipboardViewer;
+	clipboardViewer = hWndNewViewer;
+	return previous;
+}
+
+/* Takes the window out of the chain (the next viewer takes its place). */
+int ChangeClipboardChain(intptr_t hWndRemove, intptr_t hWndNewNext)
+{
+	if (clipboardViewer == hWndRemove)
+		clipboardViewer = hWndNewNext;
+	return 1;
+}
+
+/* Mono's windows get their messages through Mono itself; nothing is delivered from here. */
+intptr_t SendMessage(intptr_t hWnd, int msg, intptr_t wParam, intptr_t lParam)
+{
+	(void)hWnd; (void)msg; (void)wParam; (void)lParam;
+	return 0;
 }
