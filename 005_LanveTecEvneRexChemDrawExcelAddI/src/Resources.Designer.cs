@@ -4309,9 +4309,9 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn {
         /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
-        internal static System.Drawing.Bitmap ResetPictures_mask {
+        internal static System.Drawing.Bitmap ResetPicture_mask {
             get {
-                object obj = ResourceManager.GetObject("ResetPictures_mask", resourceCulture);
+                object obj = ResourceManager.GetObject("ResetPicture_mask", resourceCulture);
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
