@@ -1230,7 +1230,7 @@ namespace LanveTec.EvneRex.GaussianDriver
 			// [JobTitle] and [MolSpecific] are placeholders filled in later; the charge and
 			// multiplicity default to 0 and 1, and memory starts at the 20 MW minimum.
 			return
-				"%Chk=" + "[JobTitle]" +
+				"%Chk=" + "[JobTitle]" + CHKFILE +
 				"\n" + "%Mem=" + kMinMemoryMW + "MW" +
                 "\n" + "%NProcShared=" + this.maxCPU +
 				"\n" + (kgs == null ? "# \n" : kgs.ToString()) +

@@ -509,7 +509,7 @@ namespace LanveTec.EvneRex.GaussianDriver
                         case 1:
                             return MoveAtoms.Last;
                         case 2:
-                            return MoveAtoms.All;
+                            return MoveAtoms.Unselected;
                     }
                 }
                 return MoveAtoms.First; 
@@ -522,7 +522,7 @@ namespace LanveTec.EvneRex.GaussianDriver
                     case MoveAtoms.Last:
                         index = 1;
                         break;
-                    case MoveAtoms.All:
+                    case MoveAtoms.Unselected:
                         index = 2;
                         break;
                 }

@@ -30,6 +30,12 @@ namespace LanveTec.EvneRex.GaussianDriver
 			return "Opt";
 		}
 
+		public override void AddKeywords(KeywordGroup kg)
+		{
+			base.AddKeywords(kg);
+			kg.Create("Opt");
+		}
+
 		public override bool Reader(ReaderArgs args, CEXML results)
 		{
 			// Coordinates and energy come from the checkpoint file, so nothing is read without it.
@@ -132,6 +138,15 @@ namespace LanveTec.EvneRex.GaussianDriver
 		public override string HelpString
 		{
 			get { return "Optimize To Transition State."; }
+		}
+
+		public override void AddKeywords(KeywordGroup kg)
+		{
+			base.AddKeywords(kg);
+			Keyword opt = kg["Opt"];
+			opt.Add("TS");
+			opt.Add("CalcAll");
+			opt.Add("noeigentest");
 		}
 	}
 }

@@ -183,16 +183,17 @@ namespace LanveTec.EvneRex.GaussianDriver
 						&& !line.StartsWith("---", StringComparison.Ordinal))
 					{
 						String[] words = TextParser.Split(line, ' ');
-						// Only six-column rows are read: index, element, a field left unused, then
-						// X, Y, Z. The first row of any other shape ends the table.
+						// Only six-column rows are read: index, atomic number, a field left unused,
+						// then X, Y, Z. The first row of any other shape ends the table.
 						if (words.Length == 6)
 						{
+							PeriodTable.Element element = PeriodTable.GetElement(TextParser.ToInt(words[1]));
 							result.AddAtom(
 								TextParser.ToInt(words[0]),
 								TextParser.ToDouble(words[3]),
 								TextParser.ToDouble(words[4]),
 								TextParser.ToDouble(words[5]),
-								words[1],
+								element == null ? words[1] : element.Symbol,
 								null);
 						}
 						else

@@ -30,6 +30,7 @@ namespace LanveTec.EvneRex.DriverShared
 		public static readonly string kParseOutputFile = resString.kParseOutputFile;
 		private const string kBuyOnline = "Buy Online or Learn More";
 		private const string kNMRRefKey = "NMRRef";
+		private const string kAlwaysShowMenusKey = "AlwaysShowMenus";
 		#endregion
 
 		#region State
@@ -67,11 +68,13 @@ namespace LanveTec.EvneRex.DriverShared
 
 		/// <summary>
 		/// The work folder starts under the temp folder; the driver's properties are registered
-		/// here, before the driver's own constructor body runs.
+		/// here, before the driver's own constructor body runs. The driver's settings key may ask
+		/// for the file commands to be listed even when the engine is missing.
 		/// </summary>
 		protected TDriver()
 		{
 			workFolder = PathAppendSlash(Path.Combine(Path.GetTempPath(), Name));
+			alwaysShowMenus = new RegControl(Name).ReadValue(null, kAlwaysShowMenusKey) == bool.TrueString;
 			InitProperties();
 		}
 

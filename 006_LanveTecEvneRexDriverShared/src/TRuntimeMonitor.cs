@@ -72,16 +72,24 @@ namespace LanveTec.EvneRex.DriverShared
 
 			foreach(Process p in processes)
 			{
-				foreach(Regex re in reArr)
+				// Mono reads a process's name and times only when asked, so one that has exited
+				// since the list was taken throws here; it is no longer running and is skipped.
+				try
 				{
-                    if(re.Match(p.ProcessName).Success)
-                    {
-                        // Add throws on a duplicate key, so two processes with the same name make
-                        // the whole lookup throw. Seconds is the seconds part only: 75 seconds of
-                        // CPU gives 15.
-                        ret.Add(p.ProcessName.ToUpper(),p.UserProcessorTime.Seconds);
-						break;
-                    }
+					foreach(Regex re in reArr)
+					{
+						if(re.Match(p.ProcessName).Success)
+						{
+							// Add throws on a duplicate key, so two processes with the same name
+							// make the whole lookup throw. Seconds is the seconds part only: 75
+							// seconds of CPU gives 15.
+							ret.Add(p.ProcessName.ToUpper(),p.UserProcessorTime.Seconds);
+							break;
+						}
+					}
+				}
+				catch (InvalidOperationException)
+				{
 				}
 			}
 

@@ -774,7 +774,12 @@ namespace LanveTec.EvneRex.DriverShared
     {
         All,
         Selected,
-        Unselected
+        Unselected,
+        kNoMove = All, // 004
+        kMoveSelected = Selected, // 004
+        kMoveUnselected = Unselected, // 004
+        First = All, // 004
+        Last = Selected, // 004
     };
 
 }

@@ -10,7 +10,8 @@ namespace LanveTec.EvneRex.COEA
         Number,
         /// <summary>Parameter is a boolean.</summary>
         Boolean,
-        kNumber = Number, kBoolean = Boolean
+        kNumber = Number, kBoolean = Boolean,
+        kString = String, // 004
     };
     /// <summary>
     /// One user-settable input to a property computation.

@@ -24,7 +24,20 @@ namespace LanveTec.EvneRex.COEA
         /// <summary>Others properties.</summary>
         Reserved = 8,
         /// <summary>Numeric kinds, whose values TProperty returns as numbers.</summary>
-        kInteger = 9, kReal = 10, kVector = 11
+        kInteger = 9, kReal = 10, kVector = 11,
+        Energy = kReal, // 004
+        Charges = Atomic, // 004
+        Generic = Spectrum, // 004
+        Packed = Spectrum, // 004
+        Geometry = Minimization, // 004
+        wavefunction = Surface, // 004
+        Molecular = kReal, // 004
+        NMR = Spectrum, // 004
+        Polar = Electronic, // 004
+        Thermodynamic = kReal, // 004
+        Collection = Reserved, // 004
+        kInputKeyword = Reserved, // 004
+        kOutputKeyword = Reserved, // 004
     }; 
     /// <summary>Property number type.</summary>
     public enum PropertyNumeric

@@ -39,7 +39,8 @@ namespace LanveTec.EvneRex.COEA
 			Crash,
 			Error,
 			Warning,
-			kInfo = Warning
+			kInfo = Warning,
+			Fatal = Crash, // 004
 		};
 
 		// constructors
