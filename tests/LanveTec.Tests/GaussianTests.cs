@@ -98,7 +98,6 @@ namespace LanveTec.Tests
 		[InlineData("Thermodynamic Energy", "<property name=\"Gaussian Interface: Thermodynamic Energy\" unit=\"Kcal/Mol\">[1-9][0-9.]+</property>")]
 		[InlineData("13C NMR Spectrum", "<block name=\"Gaussian Interface: 13C NMR Spectrum\"><atom id=\"1\" value=\"1[0-9]{2}\\.[0-9]+\"/></block><spectrum ")]
 		[InlineData("UV/Visible Spectrum", "(?s)<spectrum name=\"UVVis\">.*<property name=\"UV/Visible Spectrum Species\">Oscillator Strength")]
-		[InlineData("Minimization", "<message>Finished @ Energy = -[0-9.]+ Kcal/Mol")]
 		public void PropertyJobRunsGaussianAndReadsTheResult(string property, string expected)
 		{
 			CEXML results = new Gated().Run(new Agent(kFormaldehyde), property);
@@ -114,6 +113,7 @@ namespace LanveTec.Tests
 
 			MatchCollection atoms = Regex.Matches(xml, "<atom id=\"(\\d)\" x=\"([-0-9.E]+)\" y=\"([-0-9.E]+)\" z=\"([-0-9.E]+)\"");
 			Assert.Equal(4, atoms.Count);
+			Assert.Matches("<message>Finished @ Energy = -[0-9.]+ Kcal/Mol", xml);
 			// C=O ends near the sum of the covalent radii the stand-in bonds to (1.42 A), from 1.20.
 			double co = double.Parse(atoms[1].Groups[4].Value) - double.Parse(atoms[0].Groups[4].Value);
 			Assert.InRange(co, 1.35, 1.45);
