@@ -774,10 +774,15 @@ namespace LanveTec.EvneRex.DriverShared
     {
         All,
         Selected,
-        Unselected
-        , kAll = All // 008
-        , kSelected = Selected // 008
-        , kUnSelected = Unselected // 008
+        Unselected,
+        kNoMove = All, // 004
+        kMoveSelected = Selected, // 004
+        kMoveUnselected = Unselected, // 004
+        First = All, // 004
+        Last = Selected, // 004
+        kAll = All, // 008
+        kSelected = Selected, // 008
+        kUnSelected = Unselected, // 008
     };
 
 }

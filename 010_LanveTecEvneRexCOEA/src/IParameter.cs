@@ -10,9 +10,10 @@ namespace LanveTec.EvneRex.COEA
         Number,
         /// <summary>Parameter is a boolean.</summary>
         Boolean,
-        kNumber = Number, kBoolean = Boolean
-        , Bool = Boolean // 008
-        , Double = Number // 008
+        kNumber = Number, kBoolean = Boolean,
+        kString = String, // 004
+        Bool = Boolean, // 008
+        Double = Number, // 008
     };
     /// <summary>
     /// One user-settable input to a property computation.

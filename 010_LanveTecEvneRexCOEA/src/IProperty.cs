@@ -24,17 +24,29 @@ namespace LanveTec.EvneRex.COEA
         /// <summary>Others properties.</summary>
         Reserved = 8,
         /// <summary>Numeric kinds, whose values TProperty returns as numbers.</summary>
-        kInteger = 9, kReal = 10, kVector = 11
-        , Scalar = kReal // 008
-        , XYGraph = Atomic // 008
-        , ColorArrays = Surface // 008
-        , Polarizability = Electronic // 008
-        , Charges = Atomic // 008
-        , eGeometry = Minimization // 008
-        , eProperties = Surface // 008
-        , ePhysical = Electronic // 008
-        , eThermodynamic = Themodynamic // 008
-        , eSpectral = Spectrum // 008
+        kInteger = 9, kReal = 10, kVector = 11,
+        Energy = kReal, // 004
+        Charges = Atomic, // 004, 008
+        Generic = Spectrum, // 004
+        Packed = Spectrum, // 004
+        Geometry = Minimization, // 004
+        wavefunction = Surface, // 004
+        Molecular = kReal, // 004
+        NMR = Spectrum, // 004
+        Polar = Electronic, // 004
+        Thermodynamic = kReal, // 004
+        Collection = Reserved, // 004
+        kInputKeyword = Reserved, // 004
+        kOutputKeyword = Reserved, // 004
+        Scalar = kReal, // 008
+        XYGraph = Atomic, // 008
+        ColorArrays = Surface, // 008
+        Polarizability = Electronic, // 008
+        eGeometry = Minimization, // 008
+        eProperties = Surface, // 008
+        ePhysical = Electronic, // 008
+        eThermodynamic = Themodynamic, // 008
+        eSpectral = Spectrum, // 008
     }; 
     /// <summary>Property number type.</summary>
     public enum PropertyNumeric

@@ -39,9 +39,10 @@ namespace LanveTec.EvneRex.COEA
 			Crash,
 			Error,
 			Warning,
-			kInfo = Warning
-			, kMajor = Error // 008
-			, kMinor = Warning // 008
+			kInfo = Warning,
+			Fatal = Crash, // 004
+			kMajor = Error, // 008
+			kMinor = Warning, // 008
 		};
 
 		// constructors
