@@ -805,7 +805,9 @@ namespace LanveTec.EvneRex.DriverShared {
         /// cube file.
         /// </summary>
         protected class CubeGenerator {
-            public enum BasisType { kCartesianGaussian, kRadialSlater };
+            public enum BasisType { kCartesianGaussian, kRadialSlater,
+                GAMESS = kCartesianGaussian, // 009
+            };
             BasisType BasisFuntionType;
             XYZ GridOrigin;
             XYZ GridVec;

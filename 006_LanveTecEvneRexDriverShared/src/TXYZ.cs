@@ -747,7 +747,11 @@ namespace LanveTec.EvneRex.DriverShared
         kNone,
         kUV,
         kIR,
-        kIRRaman
+        kIRRaman,
+        Undefined = kNone, // 009
+        UV = kUV, // 009
+        IR = kIR, // 009
+        Raman = kIRRaman, // 009
     };
 
     public enum SpectrumSimulationNormalizeTo
@@ -774,7 +778,12 @@ namespace LanveTec.EvneRex.DriverShared
     {
         All,
         Selected,
-        Unselected
+        Unselected,
+        None = All, // 009
+        NotSelected = Unselected, // 009
+        MoveAll = All, // 009
+        MoveSelected = Selected, // 009
+        MoveUnselected = Unselected, // 009
     };
 
 }

@@ -176,7 +176,7 @@ namespace LanveTec.EvneRex.DriverShared
 		/// <summary>
 		/// Separators collapse as in Split. Returns null when s has fewer than index0+1 words.
 		/// </summary>
-		public static string GetNthWord(string s, int index0, char separator)//0 based
+		public static string GetNthWord(string s, int index0, char separator = ' ')//0 based
 		{
 			int cnt = 0;
 			int pos = -1;

@@ -1885,8 +1885,8 @@ namespace LanveTec.EvneRex.GamessDriver
 					ShowGVB(false);
 				}
 
-				KeywordGroup scf = keywords.Create(" $SCF ", Driver.kENDCrLf);
-				((GVB) popupGVB.ContentPanel).GetKeywords(scf);
+				KeywordGroup gvb = keywords.Create(" $SCF ", Driver.kENDCrLf);
+				((GVB) popupGVB.ContentPanel).GetKeywords(gvb);
 			}
 			else if (RequireDET(cmbMethod.Text))
 			{
@@ -1897,8 +1897,8 @@ namespace LanveTec.EvneRex.GamessDriver
 
 // $DET and $CIDET can contain the same keywords 
                 string det = (cmbMethod.Text == "MCSCF") ? " $DET " : " $CIDET ";
-				KeywordGroup scf = keywords.Create(det, Driver.kENDCrLf);
-				((DET) popupDET.ContentPanel).GetKeywords(scf);
+				KeywordGroup detGroup = keywords.Create(det, Driver.kENDCrLf);
+				((DET) popupDET.ContentPanel).GetKeywords(detGroup);
 			}
 
 			#region Populate $TDDFT and $EGRAD

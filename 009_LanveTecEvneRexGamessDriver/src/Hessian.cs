@@ -6,6 +6,24 @@ using LanveTec.EvneRex.DriverShared;
 
 namespace LanveTec.EvneRex.GamessDriver
 {
+	/// <summary> The line under FREQUENCY: that ReadFreq reads. </summary>
+	internal static class FREQTYPES
+	{
+		public const int FREQTYPES_INFRARED = Hessian.IRSPECTURMLINE_GAMESS13MAY;
+		public const int FREQTYPES_RAMAN = Hessian.RAMANSPECTURMLINE_GAMESS13MAY;
+	}
+
+	/// <summary> The column of the thermochemistry TOTAL row that ReadThermoChemProp reads. </summary>
+	internal static class ETHERMOCHEMPROP
+	{
+		public const int ETHERMOCHEMPROP_ENERGY = 1;
+		public const int ETHERMOCHEMPROP_ENTHALPY = 2;
+		public const int ETHERMOCHEMPROP_GIBBSENERGY = 3;
+		public const int ETHERMOCHEMPROP_CV = 4;
+		public const int ETHERMOCHEMPROP_CP = 5;
+		public const int ETHERMOCHEMPROP_ENTROPY = 6;
+	}
+
 	/// <summary>
 	/// Abstract Hessian property class.
 	/// </summary>
@@ -113,7 +131,6 @@ namespace LanveTec.EvneRex.GamessDriver
             string s = null;
             char[] delims = { ' ', '\t' };
             bool imaginary = true;
-            curlr.ResetLineCounter();
             long saved_point = curlr.Position;
             int iStart = 0;
 
@@ -170,6 +187,12 @@ namespace LanveTec.EvneRex.GamessDriver
             curlr.Position = saved_point;
             return true;
         }
+
+		/// <summary> The frequencies alone, read from the FREQUENCY: lines. </summary>
+		protected bool ReadFreq(ReaderArgs args, SortedDictionary<double, double> freqs)
+		{
+			return ReadFreq(args, freqs, null, 0);
+		}
 
 		protected bool ReadFreq(ReaderArgs args, SortedDictionary<double, double> freqs, SortedDictionary<double, string> vectorDict, int whichline)
 		{

@@ -291,6 +291,7 @@ namespace LanveTec.EvneRex.GamessDriver
 
 						// Save property as a molecular property
 						results.AddMolProperty(this.TagName, val.ToString("0.####"), this.Unit);
+						ret = true;
 					}
 				}
 			}

@@ -108,7 +108,7 @@ namespace LanveTec.EvneRex.GamessDriver
             return false;
         }
 
-        public static bool ReadCoord(LineReader lr, CEXML result, String key, int extralines, bool fromHead, double scale)
+        public static bool ReadCoord(LineReader lr, CEXML result, String key, int extralines, bool fromHead, double scale = 1d)
         {
             bool succeed = false;
             if (lr != null)

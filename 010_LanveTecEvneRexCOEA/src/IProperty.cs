@@ -24,7 +24,17 @@ namespace LanveTec.EvneRex.COEA
         /// <summary>Others properties.</summary>
         Reserved = 8,
         /// <summary>Numeric kinds, whose values TProperty returns as numbers.</summary>
-        kInteger = 9, kReal = 10, kVector = 11
+        kInteger = 9, kReal = 10, kVector = 11,
+        kMinimize = Minimization, // 009
+        kAtomic = Atomic, // 009
+        kDipole = kReal, // 009 (also the class of its energies)
+        Spectra = Spectrum, // 009
+        Vibrational = Spectrum, // 009
+        Thermo = kReal, // 009
+        Numeric = kReal, // 009
+        Polarizibility = Reserved, // 009
+        mcCUBEPCGenerator = Electronic, // 009 (kept out of the job dialog's property list)
+        Thermodynamic = Themodynamic, // 009
     }; 
     /// <summary>Property number type.</summary>
     public enum PropertyNumeric

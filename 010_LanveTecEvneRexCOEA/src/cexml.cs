@@ -39,7 +39,9 @@ namespace LanveTec.EvneRex.COEA
 			Crash,
 			Error,
 			Warning,
-			kInfo = Warning
+			kInfo = Warning,
+			kError = Error, // 009
+			kWarning = Warning, // 009
 		};
 
 		// constructors
