@@ -84,6 +84,12 @@ namespace LanveTec.EvneRex.GamessDriver {
 			// offered and OnCompute refuses to run.
 			if (!IsEvneRexProfessionalActivated())
 				return;
+			FindGamessAndMPI();
+		}
+
+		/// <summary> Looks GAMESS and MPI up in the registry's Uninstall entries. </summary>
+		private void FindGamessAndMPI()
+		{
 			if (!Get64BitOSCheck())
 				return;
 			if (IsOfficialX64GamessInstalled(ref gamessExePath, ref gamessExeNameVersion, ref gamessDisplayName))

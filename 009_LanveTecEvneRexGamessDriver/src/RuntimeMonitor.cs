@@ -82,7 +82,8 @@ namespace LanveTec.EvneRex.GamessDriver
                 {
                     // An NSERCH line is forwarded only when "ENERGY=" sits past its first few
                     // characters, skipping lines that hold no energy value.
-                    if (status.IndexOf("ENERGY=") > 5)
+                    // A single-property job has no messager: its results alone come back.
+                    if (status.IndexOf("ENERGY=") > 5 && driver.Messager != null)
                     {
                         CEXML results = driver.CreateCEXML();
                         results.AddStatus(status.TrimEnd());
@@ -171,7 +172,7 @@ namespace LanveTec.EvneRex.GamessDriver
                 succeed = RuntimeMonitor.ReadCoord(lineReader, results, coordline, 2, false, 1d);
             }
 
-            if (succeed && !results.IsEmpty())
+            if (succeed && !results.IsEmpty() && driver.Messager != null)
             {
                 driver.Messager.SendMsg(results);
             }

@@ -32,8 +32,8 @@ namespace LanveTec.EvneRex.COEA
         Vibrational = Spectrum, // 009
         Thermo = kReal, // 009
         Numeric = kReal, // 009
-        Polarizibility = Reserved, // 009
-        mcCUBEPCGenerator = Electronic, // 009 (kept out of the job dialog's property list)
+        Polarizibility = Report, // 009 (a text report)
+        mcCUBEPCGenerator = Reserved, // 009 (reached by name only)
         Thermodynamic = Themodynamic, // 009
     }; 
     /// <summary>Property number type.</summary>
