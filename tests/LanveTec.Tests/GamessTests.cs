@@ -217,7 +217,7 @@ namespace LanveTec.Tests
 			Assert.False(((IDriver)d).OnComputePrepare(TDriver.kParseOutputFile, new Agent(kWater), new Messager(null, host)));
 			string parsed = string.Join("", host.Messages);
 			Assert.Contains("<atom id=\"2\" symbol=\"H\"", parsed);
-			Assert.Contains("<block name=\"GAMESS Interface: Mulliken Charges\"", parsed);
+			Assert.Contains("<block name=\"Charges\" description=\"Mulliken Charges\"", parsed);
 			File.Delete(output);
 		}
 
