@@ -14,7 +14,8 @@ namespace ComputeHost
 		const string Usage = "ComputeHost <structure.cexml> <driver folder> list\n" +
 			"  | command <driver> <command>\n" +
 			"  | property <driver> <property> [timeout ms]\n" +
-			"  | properties [structure count] [timeout ms]";
+			"  | properties [structure count] [timeout ms]\n" +
+			"  | about <driver>";
 
 		string structureFile;
 
@@ -94,6 +95,11 @@ namespace ComputeHost
 					ResultStatus status = driver.CompProperty(args[4], timeout, false, out result);
 					Console.WriteLine(status + ": " + result);
 					return status == ResultStatus.Succeed ? 0 : 1;
+				case "about":
+					if (driver == null)
+						break;
+					driver.About();
+					return 0;
 				case "properties":
 					adapter.ComputeProperties(args.Length > 3 ? int.Parse(args[3]) : 1, true, args.Length > 4 ? long.Parse(args[4]) : 0);
 					return 0;

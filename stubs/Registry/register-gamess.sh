@@ -9,7 +9,7 @@ set -euo pipefail
 here="$(cd "$(dirname "$0")/../.." && pwd)"
 folder="${1:-$HOME/GAMESS}"
 folder="${folder%/}"
-for p in stubs/Gamess/Gamess.csproj stubs/Gamess/Rungms/Cmd.csproj; do
+for p in stubs/Gamess/Stubs.Gamess.csproj stubs/Gamess/Rungms/Stubs.Cmd.csproj; do
 	dotnet build -v q -nologo "$here/$p" >/dev/null
 done
 mkdir -p "$folder/auxdata" "$folder/tmp" "$folder/scr"
