@@ -22,6 +22,16 @@ namespace Stubs.Gamess
 		public double Q;						// partial charge
 	}
 
+	/// <summary> An STO-3G shell: three Gaussians fitted to a Slater orbital of exponent Zeta. </summary>
+	class Shell
+	{
+		public int Atom;
+		public char Type;
+		public double Zeta;
+		public double[] Exp = new double[3], Coef = new double[3];
+		public double Energy;
+	}
+
 	class Mode
 	{
 		public double Freq, IR, Raman;
@@ -48,7 +58,8 @@ namespace Stubs.Gamess
 			Line(" * GAMESS STAND-IN: A PLACE HOLDER FOR THE GAMESS PROGRAM *");
 			Line(" ******************************************************");
 			Line("");
-			Line(" INPUT CARD>" + deck.Split('\n')[0]);
+			foreach (string card in deck.Split('\n'))
+				Line(" INPUT CARD>" + card);
 			string runtyp = Key("RUNTYP", "ENERGY");
 			if (!ReadAtoms())
 			{
@@ -81,7 +92,17 @@ namespace Stubs.Gamess
 			Line(" TOTAL NUMBER OF ATOMS              =" + F(atoms.Count, 8, 0));
 			Line("");
 			Line(F(nel / 2, 6, 0) + " ORBITALS ARE OCCUPIED");
+			Line(" NUMBER OF OCCUPIED ORBITALS (ALPHA)          =" + F((nel + 1) / 2, 6, 0));
+			Line(" NUMBER OF OCCUPIED ORBITALS (BETA )          =" + F(nel / 2, 6, 0));
+			List<Shell> basis = Basis();
+			int nbf = 0;
+			foreach (Shell sh in basis)
+				nbf += sh.Type == 'P' ? 3 : 1;
+			Line(" NUMBER OF CARTESIAN GAUSSIAN BASIS FUNCTIONS =" + F(nbf, 6, 0));
 			Line("");
+			bool pltorb = Key("PLTORB", "") == ".TRUE.";
+			if (pltorb)
+				Eigenvalues(basis);
 			if (runtyp == "OPTIMIZE" || runtyp == "SADPOINT")
 				Optimize();
 			double e = Energy();
@@ -119,7 +140,7 @@ namespace Stubs.Gamess
 			Line(" EXECUTION OF GAMESS TERMINATED NORMALLY");
 			File.WriteAllText(args[1], o.ToString());
 			if (restart.Length > 0)
-				File.WriteAllText(Path.Combine(restart, title + ".dat"), Punch(title, e, modes));
+				File.WriteAllText(Path.Combine(restart, title + ".dat"), Punch(title, e, modes) + (pltorb ? PltOrb(basis, nbf) : ""));
 			return 0;
 		}
 
@@ -571,6 +592,103 @@ namespace Stubs.Gamess
 			Line("           KCAL/MOL  KCAL/MOL  KCAL/MOL CAL/MOL-K CAL/MOL-K CAL/MOL-K");
 			Line(" TOTAL " + F(e, 10, 3) + F(h, 10, 3) + F(h - T * s, 10, 3) + F(cv * 1000, 10, 3) + F(cp * 1000, 10, 3) + F(s * 1000, 10, 3));
 			Line("");
+		}
+
+		/// <summary>
+		/// A minimal basis: 1s on every atom, 2s and 2p from lithium on, their Slater exponents from
+		/// Slater's rules, each fitted by the STO-3G Gaussians.
+		/// </summary>
+		static List<Shell> Basis()
+		{
+			List<Shell> basis = new List<Shell>();
+			double[] s1 = { 0.109818, 0.405771, 2.22766 }, c1 = { 0.444635, 0.535328, 0.154329 };
+			double[] s2 = { 0.0751386, 0.231031, 0.994203 }, c2s = { 0.700115, 0.399513, -0.0999672 }, c2p = { 0.391957, 0.607684, 0.155916 };
+			for (int i = 0; i < atoms.Count; i++)
+			{
+				int z = atoms[i].Z;
+				double z1 = z == 1 ? 1.24 : z - 0.30, z2 = (z - 1.7 - 0.35 * (Math.Min(z, 10) - 3)) / 2.0;
+				basis.Add(MakeShell(i, 'S', z1, s1, c1, 1));
+				if (z > 2)
+				{
+					basis.Add(MakeShell(i, 'S', z2, s2, c2s, 2));
+					basis.Add(MakeShell(i, 'P', z2, s2, c2p, 2));
+				}
+			}
+			return basis;
+		}
+
+		static Shell MakeShell(int atom, char type, double zeta, double[] scale, double[] coef, int n)
+		{
+			Shell sh = new Shell { Atom = atom, Type = type, Zeta = zeta, Energy = -zeta * zeta / (2.0 * n * n) };
+			for (int k = 0; k < 3; k++)
+			{
+				sh.Exp[k] = zeta * zeta * scale[k];
+				sh.Coef[k] = coef[k];
+			}
+			return sh;
+		}
+
+		/// <summary> The orbitals: each basis function on its own, lowest energy first. </summary>
+		static List<KeyValuePair<double, int>> Orbitals(List<Shell> basis)
+		{
+			List<KeyValuePair<double, int>> mos = new List<KeyValuePair<double, int>>();
+			int f = 0;
+			foreach (Shell sh in basis)
+				for (int k = 0; k < (sh.Type == 'P' ? 3 : 1); k++)
+					mos.Add(new KeyValuePair<double, int>(sh.Energy, f++));
+			mos.Sort((a, b) => a.Key.CompareTo(b.Key));
+			return mos;
+		}
+
+		static void Eigenvalues(List<Shell> basis)
+		{
+			List<KeyValuePair<double, int>> mos = Orbitals(basis);
+			Line("          EIGENVALUES");
+			Line("");
+			for (int first = 0; first < mos.Count; first += 5)
+			{
+				StringBuilder index = new StringBuilder("               "), sym = new StringBuilder("               "), ev = new StringBuilder("               ");
+				for (int m = first; m < Math.Min(first + 5, mos.Count); m++)
+				{
+					index.Append(F(m + 1, 11, 0));
+					sym.Append("          A");
+					ev.Append(F(mos[m].Key, 11, 4));
+				}
+				Line(index.ToString());
+				Line(sym.ToString());
+				Line(ev.ToString());
+			}
+			Line("");
+			Line("");
+		}
+
+		/// <summary> The -PLTORB- part of the punch file: atoms, basis shells and the $VEC orbitals. </summary>
+		static string PltOrb(List<Shell> basis, int nbf)
+		{
+			StringBuilder p = new StringBuilder(" --- START OF -PLTORB- INPUT FILE ---\n NATOMS " + atoms.Count + " NBASIS " + nbf + " NMOS " + nbf + "\n ATOM X Y Z (ANGS)\n");
+			foreach (Atom a in atoms)
+				p.Append(" " + a.Label + F(a.R[0], 15, 8) + F(a.R[1], 15, 8) + F(a.R[2], 15, 8) + "\n");
+			p.Append(" PLOTMOS\n");
+			for (int i = 0; i < atoms.Count; i++)
+			{
+				List<Shell> mine = basis.FindAll(sh => sh.Atom == i);
+				p.Append(" " + atoms[i].Label + " " + mine.Count + "\n");
+				foreach (Shell sh in mine)
+					p.Append(" " + sh.Type + " 3 1\n" + F(sh.Exp[0], 16, 8) + F(sh.Exp[1], 16, 8) + F(sh.Exp[2], 16, 8) + "\n" +
+						F(sh.Coef[0], 16, 8) + F(sh.Coef[1], 16, 8) + F(sh.Coef[2], 16, 8) + "\n");
+			}
+			p.Append(" $VEC\n");
+			List<KeyValuePair<double, int>> mos = Orbitals(basis);
+			for (int m = 0; m < mos.Count; m++)
+				for (int line = 0; line * 5 < nbf; line++)
+				{
+					p.Append(((m + 1) % 100).ToString().PadLeft(2) + (line + 1).ToString().PadLeft(3));
+					for (int f = line * 5; f < Math.Min(line * 5 + 5, nbf); f++)
+						p.Append((f == mos[m].Value ? 1.0 : 0.0).ToString("0.00000000E+00", C).PadLeft(15));
+					p.Append("\n");
+				}
+			p.Append(" $END\n");
+			return p.ToString();
 		}
 
 		/// <summary> The punch file: the geometry, and the Hessian for a later RUNTYP=RAMAN run. </summary>

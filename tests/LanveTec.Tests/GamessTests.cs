@@ -96,10 +96,16 @@ namespace LanveTec.Tests
 		}
 
 		/// <summary> Runs a command the way DoCommand does, the dialog answered with its defaults. </summary>
-		static List<string> RunCommand(Driver d, string cmd, string structure, out bool ran)
+		static List<string> RunCommand(Driver d, string cmd, string structure, out bool ran, string check = null)
 		{
 			Host host = new Host();
-			Answer<Gamess>(g => ((Button)Field(g, "btnRun")).PerformClick());
+			Answer<Gamess>(g =>
+			{
+				CheckedListBox list = (CheckedListBox)Field(g, "chklstProperties");
+				if (check != null)
+					list.SetItemChecked(list.Items.IndexOf(check), true);
+				((Button)Field(g, "btnRun")).PerformClick();
+			});
 			IDriver id = d;
 			ran = id.OnComputePrepare(cmd, new Agent(structure), new Messager(null, host)) && id.OnCompute();
 			CEXML results;
@@ -196,6 +202,31 @@ namespace LanveTec.Tests
 				Assert.True((double)value != 0 && value.ToString().StartsWith(expected), name + " = " + value);
 			else
 				Assert.Contains(expected, (string)value);
+		}
+
+		[Fact]
+		public void MolecularSurfacesGiveTheOrbitalsThatCubeGenEvaluates()
+		{
+			Driver d = Installed();
+			bool ran;
+			List<string> sent = RunCommand(d, TDriver.kComputeProperties, kWater, out ran, "Molecular Surfaces");
+			Assert.True(ran, string.Join("\n", sent));
+			System.Text.RegularExpressions.Match fchk = System.Text.RegularExpressions.Regex.Match(sent[sent.Count - 1],
+				"<gamess_fchk kind=\"orbitalsuface\" filename=\"([^\"]+)\"");
+			Assert.True(fchk.Success, sent[sent.Count - 1]);
+			Assert.Contains("Alpha MO coefficients", File.ReadAllText(fchk.Groups[1].Value));
+
+			IProperty cube = d.Properties().Which("CUBEGEN-GAMESS");
+			cube.Parameters.Which("checkpoint").Value = fchk.Groups[1].Value;
+			cube.Parameters.Which("kind").Value = "MO=5";
+			cube.Parameters.Which("flag").Value = "4";
+			cube.Parameters.Which("Bounds").Value = "-2,-2,-2~2,2,2";
+			string made = (string)cube.ComputeValue(new Agent(kWater));
+			Assert.StartsWith("SUCCEED:", made);
+			string[] lines = File.ReadAllLines(made.Substring(8));
+			Assert.Equal("4 1.889725989 0 0", lines[3]);
+			Assert.Equal(10 + 64, lines.Length);
+			Assert.Contains(lines, l => l.Length > 0 && !l.Contains(" ") && Math.Abs(double.Parse(l)) > 1e-3);
 		}
 
 		[Fact]
