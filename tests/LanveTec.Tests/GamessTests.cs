@@ -17,7 +17,7 @@ namespace LanveTec.Tests
 	/// Jobs behind the licence check start after it: the driver's install lookup that follows the
 	/// check is called directly.
 	/// </summary>
-	public class GamessTests
+	public class GamessTests : IClassFixture<GamessTests.StandIn>
 	{
 		const string kWater = "<cexml title=\"water\">" +
 			"<atom id=\"1\" symbol=\"O\" x=\"0\" y=\"0\" z=\"0.1173\"/>" +
@@ -25,48 +25,58 @@ namespace LanveTec.Tests
 			"<atom id=\"3\" symbol=\"H\" x=\"0\" y=\"-0.7572\" z=\"-0.4692\"/>" +
 			"<bond atom1=\"1\" atom2=\"2\" order=\"single\"/><bond atom1=\"1\" atom2=\"3\" order=\"single\"/></cexml>";
 
-		static string install;
-
-		/// <summary> The stand-in GAMESS folder and its Uninstall entries (once per run). </summary>
-		static void Install()
+		/// <summary> The stand-in GAMESS folder and its Uninstall entries, removed after the tests. </summary>
+		public class StandIn : IDisposable
 		{
-			if (install != null)
-				return;
-			if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
-				Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "gamess-test-registry"));
-			string dir = Path.Combine(Path.GetTempPath(), "gamess-test-" + Guid.NewGuid().ToString("N").Substring(0, 8));
-			foreach (string sub in new string[] { "auxdata", "tmp", "scr" })
-				Directory.CreateDirectory(Path.Combine(dir, sub));
-			string bin = Path.GetDirectoryName(new Uri(typeof(GamessTests).Assembly.CodeBase).LocalPath);
-			File.Copy(Path.Combine(bin, "gamess.exe"), Path.Combine(dir, "gamess.2022.2.exe"));
-			File.Copy(Path.Combine(bin, "cmd.exe"), Path.Combine(dir, "cmd.exe"));
-			File.WriteAllText(Path.Combine(dir, "parameters.gms"), "GAMESSDIR=" + dir + "\nAUXDATADIR=" + dir + "\\auxdata\nSCRATCHDIR=" +
-				dir + "\\tmp\nRESTARTDIR=" + Path.Combine(dir, "scr") + "\n");
-			Register("gamess", "GAMESS 64-bit 2022 R2", dir, "2022.2", 2022, 2);
-			Register("msmpi", "Microsoft MPI", dir, "10.1.12498.18", 10, 1);
-			// The driver starts "cmd.exe" by name: the stand-in is found on the PATH, once executable.
-			System.Diagnostics.Process.Start("chmod", "+x \"" + dir + "/cmd.exe\" \"" + dir + "/gamess.2022.2.exe\"").WaitForExit();
-			Environment.SetEnvironmentVariable("PATH", dir + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
-			install = dir;
+			const string kUninstall = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\";
+			readonly string dir = Path.Combine(Path.GetTempPath(), "gamess-test");
+
+			public StandIn()
+			{
+				if (Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH") == null)
+					Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "gamess-test-registry"));
+				foreach (string sub in new string[] { "auxdata", "tmp", "scr" })
+					Directory.CreateDirectory(Path.Combine(dir, sub));
+				string bin = Path.GetDirectoryName(new Uri(typeof(GamessTests).Assembly.CodeBase).LocalPath);
+				File.Copy(Path.Combine(bin, "gamess.exe"), Path.Combine(dir, "gamess.2022.2.exe"), true);
+				File.Copy(Path.Combine(bin, "cmd.exe"), Path.Combine(dir, "cmd.exe"), true);
+				File.WriteAllText(Path.Combine(dir, "parameters.gms"), "GAMESSDIR=" + dir + "\nAUXDATADIR=" + dir + "\\auxdata\nSCRATCHDIR=" +
+					dir + "\\tmp\nRESTARTDIR=" + Path.Combine(dir, "scr") + "\n");
+				Register("gamess", "GAMESS 64-bit 2022 R2", "2022.2", 2022, 2);
+				Register("msmpi", "Microsoft MPI", "10.1.12498.18", 10, 1);
+				// The driver starts "cmd.exe" by name: the stand-in is found on the PATH, once executable.
+				System.Diagnostics.Process.Start("chmod", "+x \"" + dir + "/cmd.exe\" \"" + dir + "/gamess.2022.2.exe\"").WaitForExit();
+				Environment.SetEnvironmentVariable("PATH", dir + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+			}
+
+			void Register(string name, string display, string version, int major, int minor)
+			{
+				using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).CreateSubKey(kUninstall + name))
+				{
+					key.SetValue("DisplayName", display);
+					key.SetValue("InstallLocation", dir);
+					key.SetValue("DisplayVersion", version);
+					key.SetValue("VersionMajor", major, RegistryValueKind.DWord);
+					key.SetValue("VersionMinor", minor, RegistryValueKind.DWord);
+				}
+			}
+
+			public void Dispose()
+			{
+				RegistryKey hklm = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+				hklm.DeleteSubKeyTree(kUninstall + "gamess", false);
+				hklm.DeleteSubKeyTree(kUninstall + "msmpi", false);
+				Directory.Delete(dir, true);
+			}
 		}
 
-		static void Register(string name, string display, string dir, string version, int major, int minor)
+		public GamessTests(StandIn gamess)
 		{
-			using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64)
-				.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall\\" + name))
-			{
-				key.SetValue("DisplayName", display);
-				key.SetValue("InstallLocation", dir);
-				key.SetValue("DisplayVersion", version);
-				key.SetValue("VersionMajor", major, RegistryValueKind.DWord);
-				key.SetValue("VersionMinor", minor, RegistryValueKind.DWord);
-			}
 		}
 
 		/// <summary> A driver past the licence check: it has looked GAMESS and MPI up. </summary>
 		static Driver Installed()
 		{
-			Install();
 			Driver d = new Driver();
 			typeof(Driver).GetMethod("FindGamessAndMPI", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(d, null);
 			return d;
@@ -95,7 +105,7 @@ namespace LanveTec.Tests
 			return o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 		}
 
-		/// <summary> Runs a command the way DoCommand does, the dialog answered with its defaults. </summary>
+		/// <summary> Runs a command the way DoCommand does, its dialog answered with its defaults. </summary>
 		static List<string> RunCommand(Driver d, string cmd, string structure, out bool ran, string check = null)
 		{
 			Host host = new Host();
@@ -253,15 +263,20 @@ namespace LanveTec.Tests
 		}
 
 		[Fact]
-		public void AnAbnormallyTerminatedRunIsReportedAsAnError()
+		public void AnInputFileThatGamessEndsAbnormallyIsReportedAsAnError()
 		{
 			Driver d = Installed();
-			bool ran;
-			List<string> sent = RunCommand(d, TDriver.kComputeProperties, "<cexml title=\"empty\"></cexml>", out ran);
+			string deck = Path.Combine(Path.GetTempPath(), "noatoms.inp");
+			File.WriteAllText(deck, "! a deck without atoms\n $CONTRL RUNTYP=ENERGY $END\n $DATA\nnoatoms\nC1\n $END\n");
+			Host host = new Host();
+			Answer<Form>(f => { ((TextBox)Field(f, "sePreviewname")).Text = deck; f.DialogResult = DialogResult.OK; });
+			IDriver id = d;
 
-			Assert.False(ran);
+			Assert.True(id.OnComputePrepare(TDriver.kRunInputFile, new Agent(kWater), new Messager(null, host)));
+			Assert.False(id.OnCompute());
 			Assert.Contains("GAMESS TERMINATED -ABNORMALLY-", File.ReadAllText(d.OutputFile()));
-			Assert.Contains(sent, m => m.Contains("<error level=\"error\">GAMESS Interface: the job did not succeed"));
+			Assert.Contains(host.Messages, m => m.Contains("<error level=\"error\">GAMESS Interface: the job did not succeed"));
+			File.Delete(deck);
 		}
 
 		class Agent : IAppAgent
