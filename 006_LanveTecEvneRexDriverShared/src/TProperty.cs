@@ -178,6 +178,7 @@ namespace LanveTec.EvneRex.DriverShared {
                 case PropertyClass.kInteger:
                 case PropertyClass.kReal:
                 case PropertyClass.kVector:
+                case PropertyClass.Thermodynamic:
                     return ConvertToValue(appAgent);
                 default:
                     break;
@@ -805,8 +806,9 @@ namespace LanveTec.EvneRex.DriverShared {
         /// cube file.
         /// </summary>
         protected class CubeGenerator {
-            public enum BasisType { kCartesianGaussian, kRadialSlater
-                , slater = kRadialSlater // 008
+            public enum BasisType { kCartesianGaussian, kRadialSlater,
+                slater = kRadialSlater, // 008
+                GAMESS = kCartesianGaussian, // 009
             };
             BasisType BasisFuntionType;
             XYZ GridOrigin;

@@ -34,7 +34,8 @@ namespace LanveTec.EvneRex.COEA
         Molecular = kReal, // 004
         NMR = Spectrum, // 004
         Polar = Electronic, // 004
-        Thermodynamic = kReal, // 004
+        /// <summary>Thermodynamic scalars (energies, heat capacities, entropy): numeric.</summary>
+        Thermodynamic = 12, // 004, 009
         Collection = Reserved, // 004
         kInputKeyword = Reserved, // 004
         kOutputKeyword = Reserved, // 004
@@ -47,6 +48,15 @@ namespace LanveTec.EvneRex.COEA
         ePhysical = Electronic, // 008
         eThermodynamic = Themodynamic, // 008
         eSpectral = Spectrum, // 008
+        kMinimize = Minimization, // 009
+        kAtomic = Atomic, // 009
+        kDipole = kReal, // 009 (also the class of its energies)
+        Spectra = Spectrum, // 009
+        Vibrational = Spectrum, // 009
+        Thermo = Thermodynamic, // 009
+        Numeric = kReal, // 009
+        Polarizibility = Report, // 009 (a text report)
+        mcCUBEPCGenerator = Reserved, // 009 (reached by name only)
     }; 
     /// <summary>Property number type.</summary>
     public enum PropertyNumeric

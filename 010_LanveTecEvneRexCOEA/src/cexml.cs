@@ -43,6 +43,8 @@ namespace LanveTec.EvneRex.COEA
 			Fatal = Crash, // 004
 			kMajor = Error, // 008
 			kMinor = Warning, // 008
+			kError = Error, // 009
+			kWarning = Warning, // 009
 		};
 
 		// constructors
