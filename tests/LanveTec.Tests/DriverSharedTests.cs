@@ -126,15 +126,6 @@ namespace LanveTec.Tests
 			}
 		}
 
-		class Agent : IAppAgent
-		{
-			string structure;
-			public Agent(string s) { structure = s; }
-			public string AppName() { return "test"; }
-			public CEXML GetStructure() { return new CEXML(structure); }
-			public bool IsBlankModel() { return false; }
-		}
-
 		/// <summary> A driver whose "engine" writes the energy and echoes the input it was given. </summary>
 		class FakeDriver : TDriver
 		{

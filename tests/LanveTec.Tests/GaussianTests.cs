@@ -186,15 +186,6 @@ namespace LanveTec.Tests
 			}
 		}
 
-		class Agent : IAppAgent
-		{
-			string structure;
-			public Agent(string s) { structure = s; }
-			public string AppName() { return "test"; }
-			public CEXML GetStructure() { return new CEXML(structure); }
-			public bool IsBlankModel() { return false; }
-		}
-
 		class Proxy : IAppProxy
 		{
 			public string Received = "";
