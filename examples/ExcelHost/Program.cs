@@ -22,7 +22,8 @@ namespace LanveTec.Examples
 	/// </summary>
 	static class Program
 	{
-		const string Usage = "ExcelHost [step ...], each step one of\n" +
+		const string Usage = "ExcelHost [--answer] [step ...]; --answer answers each window the add-in opens with its default button\n" +
+			"(without it they wait for the user, and the host's window stays open until closed); each step one of\n" +
 			"  list                      the ribbon's commands, their labels and whether they are enabled\n" +
 			"  select <cell>             selects a cell of the active sheet\n" +
 			"  load <file> [cell]        loads a structure file into the cell (default: the active cell)\n" +
@@ -37,22 +38,28 @@ namespace LanveTec.Examples
 		[STAThread]
 		static int Main(string[] args)
 		{
-			if (args.Length == 0 || args[0].StartsWith("-"))
+			bool answering = args.Length > 0 && args[0] == "--answer";
+			if (answering)
+				args = args.Skip(1).ToArray();
+			if (args.Length > 0 && args[0].StartsWith("-"))
 			{
 				Console.WriteLine(Usage);
 				return 2;
 			}
-			// Excel's main window owns the add-in's windows; a window the add-in opens is printed and
-			// answered with its default button (Enter).
-			Form window = new Form();
-			Timer answer = new Timer { Interval = 500 };
-			answer.Tick += (sender, e) => CloseDialogs(window);
-			answer.Start();
+			// Excel's main window owns the add-in's windows. With --answer a window the add-in opens is
+			// printed and answered with its default button (Enter); else it waits for the user.
+			Form window = new Form { Text = "Excel", Size = new System.Drawing.Size(640, 480) };
+			if (answering)
+			{
+				Timer answer = new Timer { Interval = 500 };
+				answer.Tick += (sender, e) => CloseDialogs(window);
+				answer.Start();
+			}
 
 			ApplicationClass app = new ApplicationClass { Hwnd = (int)window.Handle };
 			app.Workbooks.Add();
 			// The macro file ChemDrawExcel22.xla: its add-ins are listed and its Execute reaches the add-in,
-			// but for 5001-5003, Excel's own Delete (of a selected picture), Copy and Cut (as text).
+			// but for 5001-5003, Excel's own Delete (of a selected picture), Copy and Cut.
 			foreach (string title in new[] { "ChemDraw for Excel 22", "ChemDrawExcel 22 Functions" })
 				((AddInsClass)app.AddIns).Items.Add(new AddInClass { Title = title });
 			app.Macros["Execute"] = a =>
@@ -61,8 +68,10 @@ namespace LanveTec.Examples
 				Range selection = app.Selection as Range;
 				if (id == 5001 && app.Selection is Shape)
 					((Shape)app.Selection).Delete();
-				else if ((id == 5002 || id == 5003) && selection != null)
-					Clipboard.SetText(string.Concat(selection.Rows.Cast<Range>().Select(r => string.Join("\t", r.Cells.Cast<Range>().Select(c => c.Value2)) + "\r\n")));
+				else if (id == 5002 && selection != null)
+					selection.Copy();
+				else if (id == 5003 && selection != null)
+					selection.Cut();
 				else
 					return addIn.Execute(id, a.Length > 1 ? a[1] : null);
 				return true;
@@ -138,7 +147,26 @@ namespace LanveTec.Examples
 			}
 
 			app.Calculate();
-			PrintSheet((Worksheet)app.ActiveSheet);
+			if (!answering)
+			{
+				// The user works on in the add-in's windows and panes; the window shows the active sheet
+				// until the user closes it.
+				TextBox cells = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false, Dock = DockStyle.Fill };
+				window.Controls.Add(cells);
+				Timer refresh = new Timer { Interval = 1000 };
+				refresh.Tick += (sender, e) =>
+				{
+					StringWriter text = new StringWriter();
+					PrintSheet((Worksheet)app.ActiveSheet, text);
+					if (cells.Text != text.ToString().Replace("\n", "\r\n"))
+						cells.Text = text.ToString().Replace("\n", "\r\n");
+				};
+				refresh.Start();
+				window.Text = "Excel - close this window to end";
+				System.Windows.Forms.Application.Run(window);
+				refresh.Stop();
+			}
+			PrintSheet((Worksheet)app.ActiveSheet, Console.Out);
 			Array none = null;
 			addIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref none);
 			return 0;
@@ -198,19 +226,19 @@ namespace LanveTec.Examples
 			}
 		}
 
-		static void PrintSheet(Worksheet sheet)
+		static void PrintSheet(Worksheet sheet, TextWriter output)
 		{
-			Console.WriteLine("sheet {0}:", sheet.Name);
+			output.WriteLine("sheet {0}:", sheet.Name);
 			foreach (Range cell in sheet.UsedRange.Cells)
 			{
 				if (cell.Value2 == null && cell.Comment == null)
 					continue;
 				string comment = cell.Comment == null ? "" : cell.Comment.Text().Replace("\r", "").Replace("\n", "\\n");
-				Console.WriteLine("  {0}: {1}{2}{3}", Address(cell), cell.Value2, (bool)cell.HasFormula ? "   formula " + cell.Formula : "",
+				output.WriteLine("  {0}: {1}{2}{3}", Address(cell), cell.Value2, (bool)cell.HasFormula ? "   formula " + cell.Formula : "",
 					comment.Length == 0 ? "" : string.Format("   comment ({0} chars) {1}", comment.Length, comment.Length > 70 ? comment.Substring(0, 70) + "..." : comment));
 			}
 			foreach (Shape shape in sheet.Shapes)
-				Console.WriteLine("  shape {0} at {1}, {2:0.#} x {3:0.#} pt, {4}, on click {5}", shape.Name, Address(shape.TopLeftCell), shape.Width, shape.Height,
+				output.WriteLine("  shape {0} at {1}, {2:0.#} x {3:0.#} pt, {4}, on click {5}", shape.Name, Address(shape.TopLeftCell), shape.Width, shape.Height,
 					shape.Visible == MsoTriState.msoTrue ? "visible" : "hidden", shape.OnAction);
 		}
 

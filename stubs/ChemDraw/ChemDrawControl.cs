@@ -3,7 +3,8 @@
 // plain WinForms control holding one structure of the shared chemistry model (stubs/Chemistry).
 // Data goes in and out by MIME type (CDX = molfile/RXN text, molfile and RXN V2000/V3000, SMILES,
 // name = the structure's title line, PNG/BMP/GIF pictures drawn from the 2D coordinates) and by
-// clipboard format (CDIF = CDX, MDLCT = the molfile's lines, each after its length byte); clipboard
+// clipboard format (CDIF and ChemDraw Structure Data = CDX, MDLCT = the molfile's lines, each after
+// its length byte, MDLSK = the molfile, the stand-in having no sketch format of its own); clipboard
 // format ids are resolved through user32's RegisterClipboardFormat, as the add-in's own are.
 // Out-of-place editing opens a plain text editor on the molfile. Captions are the control's own
 // text objects; none come from molfile data. Activation is asked of the licence stand-in, which
@@ -231,12 +232,14 @@ namespace LanveTec.EvneRex.Interop.AxChemDrawControl
 				this.ctl = ctl;
 			}
 
-			/// <summary> CDIF and MDLCT data; null for formats the stand-in does not make. </summary>
+			/// <summary> CDIF, structure data, MDLCT and MDLSK data; null for other formats. </summary>
 			public object GetData(object format)
 			{
 				switch (FormatName(format))
 				{
 					case "ChemDraw Interchange Format":
+					case "ChemDraw Structure Data":
+					case "MDLSK":
 						return ctl.CDX;
 					case "MDLCT":
 						var ct = new MemoryStream();

@@ -7,9 +7,10 @@
  *
  * The Excel add-in (005): kernel32 GetCommandLine gives the process's command line; user32
  * clipboard format names get ids from 0xC000 up (the same name, ignoring case, the same id); the
- * clipboard viewer chain is one window kept here. The clipboard itself is Mono's (managed), which
- * this library cannot see: IsClipboardFormatAvailable answers "not available", and no clipboard
- * change message is ever sent.
+ * clipboard viewer chain is one window kept here. The clipboard itself is Mono's (managed):
+ * IsClipboardFormatAvailable asks System.Windows.Forms.Clipboard.ContainsData for the format's
+ * registered name, through Mono's embedding API (exported by the mono executable; outside Mono it
+ * answers "not available"). No clipboard change message is ever sent.
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -128,10 +129,37 @@ int RegisterClipboardFormat(const char *name)
 	return 0xC000 + formatCount++;
 }
 
+/* Mono's embedding API, found in the mono executable when it loads this library. */
+typedef struct _Mono Mono;
+extern Mono *mono_assembly_name_new(const char *name) __attribute__((weak));
+extern Mono *mono_assembly_loaded(Mono *name) __attribute__((weak));
+extern Mono *mono_assembly_get_image(Mono *assembly) __attribute__((weak));
+extern Mono *mono_class_from_name(Mono *image, const char *name_space, const char *name) __attribute__((weak));
+extern Mono *mono_class_get_method_from_name(Mono *klass, const char *name, int param_count) __attribute__((weak));
+extern Mono *mono_domain_get(void) __attribute__((weak));
+extern Mono *mono_string_new(Mono *domain, const char *text) __attribute__((weak));
+extern Mono *mono_runtime_invoke(Mono *method, void *obj, void **params, Mono **exc) __attribute__((weak));
+extern void *mono_object_unbox(Mono *obj) __attribute__((weak));
+
+/* Whether the managed clipboard holds data of the registered format (Clipboard.ContainsData(name)). */
 int IsClipboardFormatAvailable(unsigned int format)
 {
-	(void)format;
-	return 0;
+	static Mono *containsData;
+	Mono *result, *exc = 0;
+	void *args[1];
+	if (format < 0xC000 || format >= 0xC000u + formatCount || mono_runtime_invoke == 0)
+		return 0;
+	if (containsData == 0)
+	{
+		Mono *forms = mono_assembly_loaded(mono_assembly_name_new("System.Windows.Forms"));
+		Mono *clipboard = forms == 0 ? 0 : mono_class_from_name(mono_assembly_get_image(forms), "System.Windows.Forms", "Clipboard");
+		containsData = clipboard == 0 ? 0 : mono_class_get_method_from_name(clipboard, "ContainsData", 1);
+		if (containsData == 0)
+			return 0;
+	}
+	args[0] = mono_string_new(mono_domain_get(), formatNames[format - 0xC000]);
+	result = mono_runtime_invoke(containsData, 0, args, &exc);
+	return exc == 0 && result != 0 && *(unsigned char *)mono_object_unbox(result);
 }
 
 static intptr_t clipboardViewer;

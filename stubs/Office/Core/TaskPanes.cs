@@ -1,11 +1,14 @@
 // STAND-IN for Office's custom task panes, ribbon UI and COM add-in objects, not the real ones.
 // The task pane factory creates a pane's content from its ProgId the way COM would, by finding the
-// loaded class that carries that [ProgId]; panes only keep their state (no window is shown).
+// loaded class that carries that [ProgId]; a visible pane shows its content in a window of its own
+// titled with the pane's title, as Excel shows a docked pane, and hiding it hides that window.
 // The ribbon UI counts and reports Invalidate calls so a host knows to query the states again.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Windows.Forms;
 
 namespace Microsoft.Office.Core
 {
@@ -64,12 +67,45 @@ namespace Microsoft.Office.Core
 		public MsoCTPDockPosition DockPosition { get; set; }
 		public int Height { get; set; }
 		public int Width { get; set; }
-		public bool Visible { get; set; }
+		/// <summary> The window that shows the pane while it is visible. </summary>
+		public Form Window { get; private set; }
+
+		public bool Visible
+		{
+			get { return Window != null && Window.Visible; }
+			set
+			{
+				if (value && Window == null && ContentControl is Control)
+				{
+					Window = new Form { Text = Title, ClientSize = new Size(Width > 0 ? Width : 300, Height > 0 ? Height : 600), ShowInTaskbar = false };
+					Control content = (Control)ContentControl;
+					content.Dock = DockStyle.Fill;
+					Window.Controls.Add(content);
+					// Closing the window hides the pane, as the pane's close button does in Excel.
+					Window.FormClosing += (sender, e) =>
+					{
+						if (e.CloseReason == CloseReason.UserClosing)
+						{
+							e.Cancel = true;
+							Window.Hide();
+						}
+					};
+				}
+				if (Window != null)
+					Window.Visible = value;
+			}
+		}
 
 		public void Delete()
 		{
 			Visible = false;
 			_factory.Panes.Remove(this);
+			if (Window != null)
+			{
+				Window.Controls.Clear();
+				Window.Dispose();
+				Window = null;
+			}
 		}
 	}
 

@@ -21,6 +21,11 @@ namespace Microsoft.Office.Interop.Excel
 		private readonly WindowClass _window = new WindowClass();
 		internal WorkbookClass ActiveBook;
 
+		static ApplicationClass()
+		{
+			ComObjects.Register();
+		}
+
 		public ApplicationClass()
 		{
 			_workbooks = new WorkbooksClass(this);
@@ -51,7 +56,13 @@ namespace Microsoft.Office.Interop.Excel
 		public RangeIndexer Range { get { return new RangeIndexerClass(get_Range); } }
 
 		public XlMousePointer Cursor { get; set; } = XlMousePointer.xlDefault;
-		public XlCutCopyMode CutCopyMode { get; set; }
+		/// <summary> Set by Copy or Cut until the cells are pasted (after a cut) or CutCopyMode is reset. </summary>
+		public XlCutCopyMode CutCopyMode
+		{
+			get { return Copied == null ? 0 : Copied.Cut ? XlCutCopyMode.xlCut : XlCutCopyMode.xlCopy; }
+			set { Copied = value == 0 ? null : Copied; }
+		}
+		internal CopiedCells Copied;
 		public bool DisplayAlerts { get; set; } = true;
 		public XlCommentDisplayMode DisplayCommentIndicator { get; set; } = XlCommentDisplayMode.xlCommentIndicatorOnly;
 		public bool EditDirectlyInCell { get; set; } = true;

@@ -13,7 +13,7 @@ namespace Microsoft.Office.Interop.Excel
 {
 	public enum XlBuiltInDialog { xlDialogSort = 39, xlDialogFunctionWizard = 450 }
 	public enum XlCommentDisplayMode { xlCommentIndicatorOnly = -1 }
-	public enum XlCutCopyMode { xlCut = 2 }
+	public enum XlCutCopyMode { xlCopy = 1, xlCut = 2 }
 	public enum XlDeleteShiftDirection { xlShiftToLeft = -4159 }
 	public enum XlHAlign { xlHAlignLeft = -4131 }
 	public enum XlLinkType { xlLinkTypeExcelLinks = 1 }
@@ -187,6 +187,8 @@ namespace Microsoft.Office.Interop.Excel
 		void ClearComments();
 		object ClearContents();
 		object ClearFormats();
+		object Copy([Optional] object Destination);
+		object Cut([Optional] object Destination);
 		object Delete([Optional] object Shift);
 		void Dirty();
 		Range Find(object What, [Optional] object After, [Optional] object LookIn, [Optional] object LookAt, [Optional] object SearchOrder, XlSearchDirection SearchDirection = XlSearchDirection.xlNext, object MatchCase = null, object MatchByte = null, object SearchFormat = null);

@@ -39,6 +39,15 @@ namespace Microsoft.Office.Interop.Excel
 		public Rect Bound(Rect o) { return new Rect(Math.Min(R1, o.R1), Math.Min(C1, o.C1), Math.Max(R2, o.R2), Math.Max(C2, o.C2)); }
 	}
 
+	/// <summary> The cells Copy or Cut took, and the text they put on the clipboard. </summary>
+	internal class CopiedCells
+	{
+		public WorksheetClass Sheet;
+		public Rect Rect;
+		public string Text;
+		public bool Cut;
+	}
+
 	/// <summary> What one cell holds. </summary>
 	internal class CellStore
 	{
@@ -57,6 +66,21 @@ namespace Microsoft.Office.Interop.Excel
 			NumberFormat = WrapText = HorizontalAlignment = VerticalAlignment = null;
 			AutoFormat = null;
 			CharacterFormats.Clear();
+		}
+
+		/// <summary> Takes what the other cell holds, but its place. </summary>
+		public void CopyFrom(CellStore other)
+		{
+			Value = other.Value;
+			Formula = other.Formula;
+			Comment = other.Comment;
+			NumberFormat = other.NumberFormat;
+			WrapText = other.WrapText;
+			HorizontalAlignment = other.HorizontalAlignment;
+			VerticalAlignment = other.VerticalAlignment;
+			AutoFormat = other.AutoFormat;
+			CharacterFormats.Clear();
+			CharacterFormats.AddRange(other.CharacterFormats);
 		}
 	}
 
@@ -344,6 +368,39 @@ namespace Microsoft.Office.Interop.Excel
 			foreach (CellStore store in Stores(false))
 				store.ClearFormats();
 			Sheet.Compact();
+			return true;
+		}
+
+		/// <summary>
+		/// Excel's own copy: the cells (values, formulas, comments, formats) and the pictures anchored on them are kept
+		/// for Paste, and their text goes on the clipboard, a row a line and tab-separated; with a Destination they
+		/// are pasted there at once.
+		/// </summary>
+		public object Copy([Optional] object Destination)
+		{
+			return CopyOrCut(Destination, false);
+		}
+
+		/// <summary> As Copy, but pasting moves the cells and pictures. </summary>
+		public object Cut([Optional] object Destination)
+		{
+			return CopyOrCut(Destination, true);
+		}
+
+		private object CopyOrCut(object Destination, bool cut)
+		{
+			Rect rect = First;
+			string text = string.Concat(Enumerable.Range(rect.R1, rect.Rows).Select(r => string.Join("\t", Enumerable.Range(rect.C1, rect.Cols).Select(c =>
+			{
+				CellStore cell = Sheet.Cell(r, c, false);
+				return cell == null ? "" : Convert.ToString(cell.Value, CultureInfo.CurrentCulture);
+			})) + "\r\n"));
+			ApplicationClass app = Sheet.Workbook.App;
+			app.Copied = new CopiedCells { Sheet = Sheet, Rect = rect, Text = text, Cut = cut };
+			if (IsMissing(Destination))
+				System.Windows.Forms.Clipboard.SetText(text);
+			else
+				((RangeClass)Destination).Sheet.PasteCopied(app.Copied, (RangeClass)Destination);
 			return true;
 		}
 

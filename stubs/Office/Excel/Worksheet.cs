@@ -1,8 +1,9 @@
 // STAND-IN for an Excel worksheet, not the real one: the cells that hold something (keyed by row
 // and column), row heights and column widths, merged areas, pictures, custom properties and names,
 // plus the sheet's own selection. Deleting cells and sorting move cells, comments, formats and the
-// pictures anchored on them as Excel does; pasting takes text (tab-separated) or a picture from
-// the clipboard.
+// pictures anchored on them as Excel does; pasting takes the cells and pictures that Excel's own
+// Copy or Cut took while the clipboard still holds their text, else text (tab-separated) or a
+// picture from the clipboard.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -131,6 +132,12 @@ namespace Microsoft.Office.Interop.Excel
 		{
 			RangeClass at = RangeClass.IsMissing(Destination) ? (Selection as RangeClass ?? ActiveCell) : (RangeClass)Destination;
 			IDataObject data = Clipboard.GetDataObject();
+			CopiedCells copied = Workbook.App.Copied;
+			if (copied != null && data != null && copied.Text.Equals(data.GetData(DataFormats.UnicodeText) ?? data.GetData(DataFormats.Text)))
+			{
+				PasteCopied(copied, at);
+				return;
+			}
 			Image image = data != null && data.GetDataPresent(DataFormats.Bitmap) ? (Image)data.GetData(DataFormats.Bitmap) : Clipboard.GetImage();
 			if (image != null)
 			{
@@ -156,6 +163,34 @@ namespace Microsoft.Office.Interop.Excel
 			}
 			Compact();
 			new RangeClass(this, at.Row, at.Column, at.Row + lines.Length - 1, at.Column + width - 1).Select();
+		}
+
+		/// <summary>
+		/// Pastes the cells Copy or Cut took, and the pictures anchored on them, with their top-left at the cell, and
+		/// selects them; after a cut the source cells and pictures go and the cut ends.
+		/// </summary>
+		internal void PasteCopied(CopiedCells copied, RangeClass at)
+		{
+			Rect from = copied.Rect;
+			int dr = at.Row - from.R1, dc = at.Column - from.C1;
+			List<CellStore> cells = copied.Sheet.CellsIn(from).Select(c => { CellStore copy = new CellStore { Row = c.Row, Col = c.Col }; copy.CopyFrom(c); return copy; }).ToList();
+			List<ShapeClass> shapes = copied.Sheet.ShapeList.Where(s => from.Contains(s.Row, s.Column)).ToList();
+			if (copied.Cut)
+			{
+				foreach (CellStore cell in copied.Sheet.CellsIn(from))
+					cell.CopyFrom(new CellStore());
+				copied.Sheet.ShapeList.RemoveAll(shapes.Contains);
+				copied.Sheet.Compact();
+				Workbook.App.Copied = null;
+			}
+			foreach (CellStore cell in Enumerable.Range(from.R1, from.Rows).SelectMany(r => Enumerable.Range(from.C1, from.Cols).Select(c => Cell(r + dr, c + dc, true))))
+				cell.CopyFrom(new CellStore());
+			foreach (CellStore cell in cells)
+				Cell(cell.Row + dr, cell.Col + dc, true).CopyFrom(cell);
+			foreach (ShapeClass shape in shapes)
+				new ShapeClass(this, shape.Row + dr, shape.Column + dc, shape.Image, shape.Width, shape.Height) { OnAction = shape.OnAction, Placement = shape.Placement, Visible = shape.Visible };
+			Compact();
+			new RangeClass(this, from.R1 + dr, from.C1 + dc, from.R2 + dr, from.C2 + dc).Select();
 		}
 
 		/// <summary> The cell at a point (in points from the sheet's top-left). </summary>
