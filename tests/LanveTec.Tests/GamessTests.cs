@@ -82,14 +82,14 @@ namespace LanveTec.Tests
 			return d;
 		}
 
-		/// <summary> Answers the next modal dialog of type T once it shows. </summary>
-		static void Answer<T>(Action<T> answer) where T : Form
+		/// <summary> Answers the next modal dialog of type T (named typeName, if given) once it shows. </summary>
+		static void Answer<T>(Action<T> answer, string typeName = null) where T : Form
 		{
 			Timer t = new Timer { Interval = 50 };
 			t.Tick += delegate
 			{
 				foreach (Form f in Application.OpenForms)
-					if (f is T && f.Visible)
+					if (f is T && f.Visible && (typeName == null || f.GetType().Name == typeName))
 					{
 						t.Stop();
 						t.Dispose();
@@ -269,7 +269,7 @@ namespace LanveTec.Tests
 			string deck = Path.Combine(Path.GetTempPath(), "noatoms.inp");
 			File.WriteAllText(deck, "! a deck without atoms\n $CONTRL RUNTYP=ENERGY $END\n $DATA\nnoatoms\nC1\n $END\n");
 			Host host = new Host();
-			Answer<Form>(f => { ((TextBox)Field(f, "sePreviewname")).Text = deck; f.DialogResult = DialogResult.OK; });
+			Answer<Form>(f => { ((TextBox)Field(f, "sePreviewname")).Text = deck; f.DialogResult = DialogResult.OK; }, "RunFile");
 			IDriver id = d;
 
 			Assert.True(id.OnComputePrepare(TDriver.kRunInputFile, new Agent(kWater), new Messager(null, host)));
