@@ -278,15 +278,21 @@ namespace Stubs.Chemistry
 		/// <summary> The atom of this molecule each query atom maps to (-1 for hydrogens), or null. </summary>
 		public int[] Match(Molecule query, bool full)
 		{
-			var q = Enumerable.Range(0, query.Atoms.Count).Where(i => query.Atoms[i].Symbol != "H").ToList();
-			int[] map = Enumerable.Repeat(-1, query.Atoms.Count).ToArray();
-			return q.Count > 0 && Map(query, q, 0, map, new HashSet<int>(), full) ? map : null;
+			return Match(query, full, null);
 		}
 
-		bool Map(Molecule query, List<int> q, int k, int[] map, HashSet<int> used, bool full)
+		/// <summary> As Match, but only a map that accept (when given) takes; accept sees each complete map in turn. </summary>
+		public int[] Match(Molecule query, bool full, Func<int[], bool> accept)
+		{
+			var q = Enumerable.Range(0, query.Atoms.Count).Where(i => query.Atoms[i].Symbol != "H").ToList();
+			int[] map = Enumerable.Repeat(-1, query.Atoms.Count).ToArray();
+			return q.Count > 0 && Map(query, q, 0, map, new HashSet<int>(), full, accept) ? map : null;
+		}
+
+		bool Map(Molecule query, List<int> q, int k, int[] map, HashSet<int> used, bool full, Func<int[], bool> accept)
 		{
 			if (k == q.Count)
-				return true;
+				return accept == null || accept(map);
 			int qa = q[k];
 			for (int t = 0; t < Atoms.Count; t++)
 			{
@@ -310,7 +316,7 @@ namespace Stubs.Chemistry
 					continue;
 				map[qa] = t;
 				used.Add(t);
-				if (Map(query, q, k + 1, map, used, full))
+				if (Map(query, q, k + 1, map, used, full, accept))
 					return true;
 				map[qa] = -1;
 				used.Remove(t);
