@@ -20,6 +20,18 @@ public class ReactionData : ChemicalData {
     return ret;
   }
 
+  /// <summary>
+  /// The products of the reaction as one structure.
+  /// </summary>
+  public ChemicalData Products {
+    get {
+      IntPtr cPtr = ChemScriptPINVOKE.ReactionData_Products_get(swigCPtr);
+      ChemicalData ret = (cPtr == IntPtr.Zero) ? null : new ChemicalData(cPtr, false);
+      if (ChemScriptPINVOKE.SWIGPendingException.Pending) throw ChemScriptPINVOKE.SWIGPendingException.Retrieve();
+      return ret;
+    }
+  }
+
   public ChemicalDataVector Components {
     get {
       ChemicalDataVector ret = new ChemicalDataVector(ChemScriptPINVOKE.ReactionData_Components_get(swigCPtr), false);
@@ -117,6 +129,18 @@ public class CombiChem : ChemScriptBase {
   /// </summary>
   public IntVector GenericComponents() {
     IntVector ret = new IntVector(ChemScriptPINVOKE.CombiChem_GenericComponents(swigCPtr), true);
+    if (ChemScriptPINVOKE.SWIGPendingException.Pending) throw ChemScriptPINVOKE.SWIGPendingException.Retrieve();
+    return ret;
+  }
+
+  /// <summary>
+  /// The reaction for one reactant of each generic component (in the order of GenericComponents):
+  /// each generic component replaced by its reactant, and each product built with the reactants'
+  /// substituents in place of its R-groups. Null when a reactant does not fit its generic component.
+  /// </summary>
+  public ReactionData Enumerate(params ChemicalData[] reactants) {
+    IntPtr cPtr = ChemScriptPINVOKE.CombiChem_Enumerate(swigCPtr, Array.ConvertAll(reactants, r => CppWrapper.getCPtr(r).Handle));
+    ReactionData ret = (cPtr == IntPtr.Zero) ? null : new ReactionData(cPtr, false);
     if (ChemScriptPINVOKE.SWIGPendingException.Pending) throw ChemScriptPINVOKE.SWIGPendingException.Retrieve();
     return ret;
   }

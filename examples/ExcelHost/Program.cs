@@ -25,6 +25,7 @@ namespace LanveTec.Examples
 		const string Usage = "ExcelHost [--answer] [step ...]; --answer answers each window the add-in opens with its default button\n" +
 			"(without it they wait for the user, and the host's window stays open until closed); each step one of\n" +
 			"  list                      the ribbon's commands, their labels and whether they are enabled\n" +
+			"  sheet <name>              activates the sheet (a click on its tab)\n" +
 			"  select <cell>             selects a cell of the active sheet\n" +
 			"  load <file> [cell]        loads a structure file into the cell (default: the active cell)\n" +
 			"  ribbon <Command>          a click on the ribbon control RB13_<Command>\n" +
@@ -112,6 +113,9 @@ namespace LanveTec.Examples
 								Callback(control, "getLabel", ribbonControl, (string)control.Attribute("label")));
 						}
 						break;
+					case "sheet":
+						((Worksheet)app.Worksheets[args[++i]]).Activate();
+						break;
 					case "select":
 						sheet.get_Range(args[++i]).Select();
 						break;
@@ -179,7 +183,7 @@ namespace LanveTec.Examples
 
 		static bool IsStep(string arg)
 		{
-			return new[] { "list", "select", "load", "ribbon", "execute", "formula" }.Contains(arg);
+			return new[] { "list", "sheet", "select", "load", "ribbon", "execute", "formula" }.Contains(arg);
 		}
 
 		static bool IsCell(string arg)
@@ -234,8 +238,10 @@ namespace LanveTec.Examples
 				if (cell.Value2 == null && cell.Comment == null)
 					continue;
 				string comment = cell.Comment == null ? "" : cell.Comment.Text().Replace("\r", "").Replace("\n", "\\n");
-				output.WriteLine("  {0}: {1}{2}{3}", Address(cell), cell.Value2, (bool)cell.HasFormula ? "   formula " + cell.Formula : "",
-					comment.Length == 0 ? "" : string.Format("   comment ({0} chars) {1}", comment.Length, comment.Length > 70 ? comment.Substring(0, 70) + "..." : comment));
+				int fill = Convert.ToInt32(cell.Interior.ColorIndex);
+				output.WriteLine("  {0}: {1}{2}{3}{4}", Address(cell), cell.Value2, (bool)cell.HasFormula ? "   formula " + cell.Formula : "",
+					comment.Length == 0 ? "" : string.Format("   comment ({0} chars) {1}", comment.Length, comment.Length > 70 ? comment.Substring(0, 70) + "..." : comment),
+					fill == (int)XlColorIndex.xlColorIndexNone ? "" : "   fill " + fill);
 			}
 			foreach (Shape shape in sheet.Shapes)
 				output.WriteLine("  shape {0} at {1}, {2:0.#} x {3:0.#} pt, {4}, on click {5}", shape.Name, Address(shape.TopLeftCell), shape.Width, shape.Height,
@@ -251,7 +257,8 @@ namespace LanveTec.Examples
 		{
 			foreach (Form dialog in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f != window && f.Visible).ToArray())
 			{
-				bool enter = dialog.AcceptButton != null && answered.Add(dialog);
+				// A file dialog (any common dialog) is closed: it gets no file.
+				bool enter = dialog.AcceptButton != null && dialog.GetType().DeclaringType != typeof(CommonDialog) && answered.Add(dialog);
 				FieldInfo field = dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);
 				string text = field != null ? (string)field.GetValue(dialog) : string.Join(" | ", dialog.Controls.Cast<Control>().Select(c => c.Text).Where(t => t.Length > 0));
 				text = Regex.Replace(text, @"\s+", " ");

@@ -3,7 +3,8 @@
 // the small shared chemistry model (stubs/Chemistry). A native object is a managed object behind a
 // GCHandle; errors become SWIG's pending exception, as the proxies expect. Structures load from
 // molfile or RXN text, or from "CDX" (base64 of that text); a reaction's generic components are
-// its reactants that carry an R-group. The canonical code is the model's plain (non-canonical)
+// its reactants that carry an R-group, and enumerating it builds its products from the reactants'
+// substituents. The canonical code is the model's plain (non-canonical)
 // SMILES, normalising changes nothing, and the Tanimoto score compares sets of atoms and bonds.
 using System;
 using System.Collections.Generic;
@@ -242,6 +243,46 @@ class ChemScriptPINVOKE {
   }
 
   public static IntPtr CombiChem_GenericReaction(HandleRef p) { return Call(() => Of<Combi>(p).Reaction.Ptr); }
+
+  /// <summary>
+  /// The generic reaction with its generic components replaced by the reactants and its products
+  /// built from their substituents (Stubs.Chemistry: RGroups, Substitution); null when a reactant
+  /// does not fit its generic component.
+  /// </summary>
+  public static IntPtr CombiChem_Enumerate(HandleRef p, IntPtr[] reactants) {
+    return Call(() => {
+      Structure generic = Of<Combi>(p).Reaction.S;
+      var made = new Structure { IsReaction = true };
+      var groups = new Dictionary<int, Substituent>();
+      int k = 0;
+      foreach (Molecule component in generic.Reactants) {
+        if (!component.Atoms.Any(a => a.IsRGroup)) {
+          made.Reactants.Add(component);
+          continue;
+        }
+        Molecule reactant = Of<Data>(new HandleRef(null, reactants[k++])).S.Merged;
+        SortedDictionary<int, Substituent> found = RGroups.Decompose(reactant, component);
+        if (found == null) return IntPtr.Zero;
+        foreach (var group in found) groups[group.Key] = group.Value;
+        made.Reactants.Add(reactant);
+      }
+      foreach (Molecule product in generic.Products) {
+        Molecule built = Substitution.Build(product, groups);
+        if (built == null) return IntPtr.Zero;
+        made.Products.Add(built);
+      }
+      return new Data { S = made }.Ptr;
+    });
+  }
+
+  /// <summary> The products of a reaction as one structure of several components. </summary>
+  public static IntPtr ReactionData_Products_get(HandleRef p) {
+    return Call(() => {
+      var products = new Structure();
+      products.Reactants.AddRange(Of<Data>(p).S.Products);
+      return new Data { S = products }.Ptr;
+    });
+  }
 }
 
 }

@@ -194,7 +194,7 @@ namespace Stubs.Chemistry
 			foreach (Bond b in m.Bonds)
 				sb.AppendFormat(inv, "{0,3}{1,3}{2,3}{3,3}\n", b.A1 + 1, b.A2 + 1, b.Order, b.Stereo);
 			AppendProperty(sb, m, "CHG", a => a.Charge != 0, a => a.Charge);
-			AppendProperty(sb, m, "RGP", a => a.IsRGroup, a => Math.Max(a.RGroup, 1));
+			AppendProperty(sb, m, "RGP", a => a.IsRGroup, RGroups.Number);
 			return sb.Append("M  END\n").ToString();
 		}
 
@@ -220,7 +220,7 @@ namespace Stubs.Chemistry
 				sb.AppendFormat(inv, "M  V30 {0} {1} {2:0.0000} {3:0.0000} {4:0.0000} 0", i + 1, a.IsRGroup ? "R#" : a.Symbol, a.X, a.Y, a.Z);
 				if (a.Charge != 0) sb.AppendFormat(inv, " CHG={0}", a.Charge);
 				if (a.MassDiff != 0) sb.AppendFormat(inv, " MASS={0}", (int)Math.Round(Element.Get(a.Symbol)?.Weight ?? 0) + a.MassDiff);
-				if (a.IsRGroup) sb.AppendFormat(inv, " RGROUPS=(1 {0})", Math.Max(a.RGroup, 1));
+				if (a.IsRGroup) sb.AppendFormat(inv, " RGROUPS=(1 {0})", RGroups.Number(a));
 				sb.Append('\n');
 			}
 			sb.Append("M  V30 END ATOM\nM  V30 BEGIN BOND\n");

@@ -27,6 +27,7 @@ namespace LanveTec.Tests
 		{
 			ExcelAddIn addIn = new ExcelAddIn();
 			// Without the combinatorial tools the host gets the ribbon less its combi group.
+			ClassFactory.CombiInstalled = false;
 			XDocument shown = XDocument.Parse(((IRibbonExtensibility)addIn).GetCustomUI("Microsoft.Excel.Workbook"));
 			Assert.DoesNotContain(shown.Descendants(), e => (string)e.Attribute("id") == "RB13_Ctl_RibbonCombi");
 			Assert.Contains(shown.Descendants(), e => (string)e.Attribute("id") == "RB13_NewWorksheet");

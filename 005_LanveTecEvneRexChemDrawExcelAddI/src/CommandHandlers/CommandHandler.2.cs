@@ -279,6 +279,22 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
             }
         }
 
+        void CombiPreferences()
+        {
+            using (frmCombiOptions dialog = new frmCombiOptions(new AddInOption()))
+            {
+                // As with Preferences, the settings are saved on OK and reloaded on cancel.
+                if (DialogResult.OK == dialog.ShowDialog(ClassFactory.Win32hWnd))
+                {
+                    Properties.Settings.Default.Save();
+                }
+                else
+                {
+                    Properties.Settings.Default.Reload();
+                }
+            }
+        }
+
         void NameMolecule()
         {
             if (!SelectionIsRange()) return;
@@ -527,6 +543,295 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 
             FormatCombiWorksheet(addedWorksheet, EvneRexSheetType.Reaction);
             (addedWorksheet.Cells[2, 1] as Range).Select();
+        }
+
+        /// <summary>
+        /// Makes the next experiment: an experiment reactant sheet of the rows marked Use on each
+        /// master reactant sheet, and a product sheet holding each product the generic reaction
+        /// gives for one reactant of each sheet, with the IDs of the reactants it came from.
+        /// </summary>
+        void CombiNewExperiment()
+        {
+            WorkbookData workbookData = ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name];
+            // The Experiments pane and the command line start this command whatever its ribbon
+            // state, so the conditions of that state are checked here.
+            if (workbookData._CSEnumerator == null || workbookData._MasterReactantSheets.Count == 0
+                || workbookData._MasterReactantSheets.Count != workbookData._CSEnumerator.GenericComponents().Count)
+            {
+                MessageBox.Show(Resources.Msg_InvalidReactantSheets, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            List<List<int>> useRows = new List<List<int>>();
+            foreach (Worksheet master in workbookData._MasterReactantSheets)
+            {
+                if (GetColumnIndex(master, Resources.UseColumnText, 4, 1) != 1)
+                {
+                    MessageBox.Show(Resources.Msg_UseColumnNotFound, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    return;
+                }
+                int lastRow = master.UsedRange.Row + master.UsedRange.Rows.Count - 1;
+                useRows.Add(Enumerable.Range(5, Math.Max(0, lastRow - 4)).Where(row =>
+                    string.Equals(Convert.ToString((master.Cells[row, 1] as Range).Value2), Resources.CombiUseReactant, StringComparison.CurrentCultureIgnoreCase)
+                    && Globals.GetCellData(master.Cells[row, 2] as Range).Data != null).ToList());
+                if (useRows[useRows.Count - 1].Count == 0)
+                {
+                    MessageBox.Show(Resources.Msg_NoReactants, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    return;
+                }
+            }
+
+            ClassFactory.ThisApplication.ScreenUpdating = false;
+            int experiment = workbookData._Experiments.Keys.DefaultIfEmpty(0).Max() + 1;
+            WorkbookData.ExperimentData experimentData = new WorkbookData.ExperimentData();
+            string idHeader = Properties.Settings.Default.ReactantIDColumnHeader;
+            // For each master reactant sheet, its reactants (on the experiment sheet) and their IDs.
+            List<List<KeyValuePair<ChemicalData, string>>> reactants = new List<List<KeyValuePair<ChemicalData, string>>>();
+            for (int i = 0; i < useRows.Count; i++)
+            {
+                Worksheet master = workbookData._MasterReactantSheets[i];
+                Worksheet sheet = AddWorksheet(EvneRexSheetType.ExptReactant);
+                sheet.Name = string.Format("{0}{1}", string.Format(Resources.ExpReactantSheetName, experiment), i + 1);
+                sheet.SetExperimentIndex(experiment);
+                sheet.SetReactantIndex(i + 1);
+                int columns = master.UsedRange.Column + master.UsedRange.Columns.Count - 1;
+                CopyCombiRow(master, 4, sheet, 4, columns);
+                for (int k = 0; k < useRows[i].Count; k++)
+                {
+                    CopyCombiRow(master, useRows[i][k], sheet, 5 + k, columns);
+                }
+                FormatCombiWorksheet(sheet, EvneRexSheetType.ExptReactant);
+                experimentData._ExperimentSheets.Add(sheet);
+                int idColumn = idHeader.Length == 0 ? 0 : GetColumnIndex(sheet, idHeader, 4, 1);
+                reactants.Add(Enumerable.Range(5, useRows[i].Count).Select(row => new KeyValuePair<ChemicalData, string>(
+                    ChemicalData.LoadData(Convert.ToBase64String(Globals.GetCellData(sheet.Cells[row, 2] as Range).Data)),
+                    idColumn > 0 ? Convert.ToString((sheet.Cells[row, idColumn] as Range).Value2) : row.ToString())).ToList());
+            }
+
+            // Every choice of one reactant per sheet, counted like the digits of a number.
+            int total = reactants.Aggregate(1, (count, list) => count * list.Count);
+            OperationEventArgs e = new OperationEventArgs(total, ProgressDisplayIcon.Experiment, Resources.Msg_Enumerating);
+            OperationInit(this, e);
+            int[] choice = new int[reactants.Count];
+            HashSet<string> productCodes = new HashSet<string>();
+            bool discarded = false;
+            List<KeyValuePair<ReactionData, string[]>> products = new List<KeyValuePair<ReactionData, string[]>>();
+            for (int done = 1; done <= total; done++)
+            {
+                ReactionData reaction = workbookData._CSEnumerator.Enumerate(choice.Select((c, i) => reactants[i][c].Key).ToArray());
+                if (reaction != null)
+                {
+                    if (Properties.Settings.Default.DiscardDuplicateProducts && !productCodes.Add(reaction.Products.CanonicalCode()))
+                        discarded = true;
+                    else
+                        products.Add(new KeyValuePair<ReactionData, string[]>(reaction, choice.Select((c, i) => reactants[i][c].Value).ToArray()));
+                }
+                for (int i = choice.Length - 1; i >= 0 && ++choice[i] == reactants[i].Count; i--)
+                {
+                    choice[i] = 0;
+                }
+                e.ProcessedCount = done;
+                OperationProgress(this, e);
+                if (e.Cancel)
+                    break;
+            }
+            OperationComplete(this, e);
+
+            Worksheet productSheet = AddWorksheet(EvneRexSheetType.ExptProd);
+            productSheet.Name = string.Format(Resources.ExpProductSheetName, experiment);
+            productSheet.SetExperimentIndex(experiment);
+            (productSheet.Cells[4, 1] as Range).Value2 = Resources.StructurePrefix;
+            for (int i = 0; i < reactants.Count; i++)
+            {
+                (productSheet.Cells[4, i + 2] as Range).Value2 = string.Format("{0}{1} {2}", Resources.ReactantWorksheetName, i + 1, idHeader.Length == 0 ? Resources.SelectIDDefaultItemText : idHeader);
+            }
+            for (int n = 0; n < products.Count; n++)
+            {
+                Range cell = productSheet.Cells[5 + n, 1] as Range;
+                ChemicalData product = Properties.Settings.Default.ShowFullReaction ? products[n].Key : products[n].Key.Products;
+                byte[] data = Convert.FromBase64String(product.CDXBase64);
+                byte[] formatFlags;
+                string formula = GetFormulaFromClipboardMol(data, out formatFlags);
+                AddPicture(productSheet, data, cell, formula);
+                cell.Value2 = formula;
+                FormatFormulaWithFlags(cell, formatFlags);
+                for (int i = 0; i < reactants.Count; i++)
+                {
+                    (productSheet.Cells[5 + n, i + 2] as Range).Value2 = products[n].Value[i];
+                }
+            }
+            FormatCombiWorksheet(productSheet, EvneRexSheetType.ExptProd);
+            experimentData._ProductSheet = productSheet;
+            workbookData._Experiments[experiment] = experimentData;
+            ClassFactory.ThisApplication.ScreenUpdating = true;
+            if (ExcelAddIn.TaskPaneController.CombiChem != null)
+            {
+                ExcelAddIn.TaskPaneController.CombiChem.UpdateExperimentList();
+            }
+
+            if (discarded)
+            {
+                MessageBox.Show(Resources.Msg_ProductsDiscarded, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            if (products.Count == 0)
+            {
+                MessageBox.Show(Resources.Msg_CombiNoProducts, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            else if (DialogResult.Yes == MessageBox.Show(Resources.Msg_CombiCreateProductLib, Resources.MsgBoxTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question))
+            {
+                using (SaveFileDialog dialog = new SaveFileDialog { Title = Resources.ProductLibSaveDialogTitle, Filter = Resources.ProductLibSaveDialogFilter, FileName = Resources.ProductLibSaveDialogDefaultFileName })
+                {
+                    if (DialogResult.OK == dialog.ShowDialog())
+                    {
+                        // One SD record a product, with the IDs of its reactants as data items.
+                        using (StreamWriter library = new StreamWriter(dialog.FileName))
+                        {
+                            foreach (KeyValuePair<ReactionData, string[]> product in products)
+                            {
+                                library.Write(product.Key.Products.WriteData("chemical/x-mdl-molfile"));
+                                for (int i = 0; i < reactants.Count; i++)
+                                {
+                                    library.Write(">  <{0}{1}>\n{2}\n\n", Resources.ReactantWorksheetName, i + 1, product.Value[i]);
+                                }
+                                library.Write("$$$$\n");
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Copies a row of a combinatorial sheet to another sheet: values, and structures with
+        /// their pictures.
+        /// </summary>
+        private void CopyCombiRow(Worksheet from, int fromRow, Worksheet to, int toRow, int columns)
+        {
+            for (int column = 1; column <= columns; column++)
+            {
+                Range source = from.Cells[fromRow, column] as Range;
+                Range target = to.Cells[toRow, column] as Range;
+                CellData cellData = Globals.GetCellData(source);
+                if (cellData.Data != null)
+                {
+                    AddPicture(to, cellData.Data, target, cellData.Text);
+                }
+                target.Value2 = source.Value2;
+            }
+        }
+
+        /// <summary>
+        /// The active experiment sheet's experiment, or null.
+        /// </summary>
+        private WorkbookData.ExperimentData ActiveExperiment()
+        {
+            WorkbookData.ExperimentData experiment;
+            ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name]._Experiments.TryGetValue(_ActiveSheet.GetCdxlProperty().ExperimentIndex, out experiment);
+            return experiment;
+        }
+
+        void CombiExperimentHideCurrent()
+        {
+            WorkbookData.ExperimentData experiment = ActiveExperiment();
+            if (experiment != null)
+            {
+                experiment.ValidateState();
+                experiment.Visibility(XlSheetVisibility.xlSheetHidden);
+            }
+        }
+
+        void CombiExperimentHideAll()
+        {
+            WorkbookData workbookData = ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name];
+            foreach (WorkbookData.ExperimentData experiment in workbookData._Experiments.Values)
+            {
+                experiment.ValidateState();
+            }
+            workbookData.ExperimentsVisibility(XlSheetVisibility.xlSheetHidden);
+        }
+
+        void CombiExperimentShowAll()
+        {
+            WorkbookData workbookData = ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name];
+            foreach (WorkbookData.ExperimentData experiment in workbookData._Experiments.Values)
+            {
+                experiment.ValidateState();
+            }
+            workbookData.ExperimentsVisibility(XlSheetVisibility.xlSheetVisible);
+        }
+
+        /// <summary>
+        /// Highlights the rows of the active experiment's other sheets that are related to the
+        /// selected rows: a product's reactants, or a reactant's products, by the reactant IDs
+        /// the product sheet holds.
+        /// </summary>
+        void CombiHighlightRelated()
+        {
+            WorkbookData.ExperimentData experiment = ActiveExperiment();
+            if (experiment == null || experiment._ProductSheet == null || !SelectionIsRange())
+                return;
+            CdxlSheetProperty property = _ActiveSheet.GetCdxlProperty();
+            List<int> selectedRows = _Selection.Rows.Cast<Range>().Select(row => row.Row).Where(row => row > 4).Distinct().ToList();
+            foreach (Worksheet sheet in experiment._ExperimentSheets)
+            {
+                int reactantIndex = sheet.GetCdxlProperty().ReactantIndex;
+                // The product sheet's column of this reactant sheet's IDs.
+                int productColumn = reactantIndex + 1;
+                Func<int, string> productID = row => Convert.ToString((experiment._ProductSheet.Cells[row, productColumn] as Range).Value2);
+                if (property.SheetType == EvneRexSheetType.ExptProd)
+                {
+                    HashSet<string> ids = new HashSet<string>(selectedRows.Select(productID));
+                    HighlightRows(sheet, row => ids.Contains(CombiReactantID(sheet, row)));
+                }
+                else if (property.ReactantIndex == reactantIndex)
+                {
+                    HashSet<string> ids = new HashSet<string>(selectedRows.Select(row => CombiReactantID(sheet, row)));
+                    HighlightRows(experiment._ProductSheet, row => ids.Contains(productID(row)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// A reactant's ID on an experiment reactant sheet: its value in the ID column chosen
+        /// with Select ID Column, or its row number.
+        /// </summary>
+        private string CombiReactantID(Worksheet sheet, int row)
+        {
+            string idHeader = Properties.Settings.Default.ReactantIDColumnHeader;
+            int idColumn = idHeader.Length == 0 ? 0 : GetColumnIndex(sheet, idHeader, 4, 1);
+            return idColumn > 0 ? Convert.ToString((sheet.Cells[row, idColumn] as Range).Value2) : row.ToString();
+        }
+
+        /// <summary>
+        /// The fill of highlighted rows (yellow).
+        /// </summary>
+        private const int CombiHighlightColor = 6;
+
+        /// <summary>
+        /// Fills the used cells of the table rows (from row 5) for which related is true.
+        /// </summary>
+        private static void HighlightRows(Worksheet sheet, Func<int, bool> related)
+        {
+            int lastRow = sheet.UsedRange.Row + sheet.UsedRange.Rows.Count - 1;
+            int lastColumn = sheet.UsedRange.Column + sheet.UsedRange.Columns.Count - 1;
+            foreach (int row in Enumerable.Range(5, Math.Max(0, lastRow - 4)).Where(related))
+            {
+                sheet.Range[sheet.Cells[row, 1] as Range, sheet.Cells[row, lastColumn] as Range].Interior.ColorIndex = CombiHighlightColor;
+            }
+        }
+
+        /// <summary>
+        /// Takes the highlighting away from every experiment sheet.
+        /// </summary>
+        void CombiUnHighlightAll()
+        {
+            foreach (WorkbookData.ExperimentData experiment in ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name]._Experiments.Values)
+            {
+                experiment.ValidateState();
+                foreach (Worksheet sheet in experiment._ExperimentSheets.Concat(new[] { experiment._ProductSheet }).Where(sheet => sheet != null))
+                {
+                    sheet.UsedRange.Interior.ColorIndex = XlColorIndex.xlColorIndexNone;
+                }
+            }
         }
 
         /// <summary>

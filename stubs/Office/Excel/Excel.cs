@@ -12,6 +12,7 @@ using Microsoft.Office.Core;
 namespace Microsoft.Office.Interop.Excel
 {
 	public enum XlBuiltInDialog { xlDialogSort = 39, xlDialogFunctionWizard = 450 }
+	public enum XlColorIndex { xlColorIndexNone = -4142 }
 	public enum XlCommentDisplayMode { xlCommentIndicatorOnly = -1 }
 	public enum XlCutCopyMode { xlCopy = 1, xlCut = 2 }
 	public enum XlDeleteShiftDirection { xlShiftToLeft = -4159 }
@@ -163,6 +164,7 @@ namespace Microsoft.Office.Interop.Excel
 		object HasFormula { get; }
 		object Height { get; }
 		object HorizontalAlignment { get; set; }
+		Interior Interior { get; }
 		object Left { get; }
 		object Top { get; }
 		Range MergeArea { get; }
@@ -216,6 +218,11 @@ namespace Microsoft.Office.Interop.Excel
 	public interface Characters
 	{
 		Font Font { get; }
+	}
+
+	public interface Interior
+	{
+		object ColorIndex { get; set; }
 	}
 
 	public interface Font

@@ -55,7 +55,7 @@ namespace Microsoft.Office.Interop.Excel
 		public object Value;
 		public string Formula;
 		public string Comment;
-		public object NumberFormat, WrapText, HorizontalAlignment, VerticalAlignment;
+		public object NumberFormat, WrapText, HorizontalAlignment, VerticalAlignment, InteriorColor;
 		public XlRangeAutoFormat? AutoFormat;
 		public readonly List<KeyValuePair<string, object>> CharacterFormats = new List<KeyValuePair<string, object>>();
 
@@ -63,7 +63,7 @@ namespace Microsoft.Office.Interop.Excel
 
 		public void ClearFormats()
 		{
-			NumberFormat = WrapText = HorizontalAlignment = VerticalAlignment = null;
+			NumberFormat = WrapText = HorizontalAlignment = VerticalAlignment = InteriorColor = null;
 			AutoFormat = null;
 			CharacterFormats.Clear();
 		}
@@ -78,6 +78,7 @@ namespace Microsoft.Office.Interop.Excel
 			WrapText = other.WrapText;
 			HorizontalAlignment = other.HorizontalAlignment;
 			VerticalAlignment = other.VerticalAlignment;
+			InteriorColor = other.InteriorColor;
 			AutoFormat = other.AutoFormat;
 			CharacterFormats.Clear();
 			CharacterFormats.AddRange(other.CharacterFormats);
@@ -294,13 +295,13 @@ namespace Microsoft.Office.Interop.Excel
 			return Convert.ToString(store.Value, CultureInfo.CurrentCulture);
 		}
 
-		private object Format(Func<CellStore, object> read)
+		internal object Format(Func<CellStore, object> read)
 		{
 			CellStore store = Store(false);
 			return store == null ? null : read(store);
 		}
 
-		private void SetFormat(Action<CellStore> write)
+		internal void SetFormat(Action<CellStore> write)
 		{
 			foreach (CellStore store in Stores(true))
 				write(store);
@@ -317,6 +318,9 @@ namespace Microsoft.Office.Interop.Excel
 			get { return Format(s => s.WrapText) ?? false; }
 			set { SetFormat(s => s.WrapText = value); }
 		}
+
+		/// <summary> The cells' fill: its ColorIndex is the first cell's, and setting it sets every cell's. </summary>
+		public Interior Interior { get { return new InteriorClass(this); } }
 
 		public object HorizontalAlignment
 		{
@@ -701,6 +705,27 @@ namespace Microsoft.Office.Interop.Excel
 		}
 
 		public Font Font { get { return new FontClass(_cell, _span); } }
+	}
+
+	/// <summary> The fill of a range's cells: its ColorIndex is the first cell's, and setting it sets every cell's. </summary>
+	public class InteriorClass : Interior
+	{
+		private readonly RangeClass _range;
+
+		internal InteriorClass(RangeClass range)
+		{
+			_range = range;
+		}
+
+		public object ColorIndex
+		{
+			get { return _range.Format(s => s.InteriorColor) ?? (int)XlColorIndex.xlColorIndexNone; }
+			set
+			{
+				_range.SetFormat(s => s.InteriorColor = Convert.ToInt32(value) == (int)XlColorIndex.xlColorIndexNone ? null : value);
+				_range.Sheet.Compact();
+			}
+		}
 	}
 
 	/// <summary> The font of a run of characters in a cell; each property set is kept as "start:length:property". </summary>

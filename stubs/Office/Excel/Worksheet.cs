@@ -233,7 +233,7 @@ namespace Microsoft.Office.Interop.Excel
 		internal void Compact()
 		{
 			foreach (var empty in _cells.Where(c => !c.Value.HasContent && c.Value.Comment == null && c.Value.NumberFormat == null && c.Value.WrapText == null
-				&& c.Value.HorizontalAlignment == null && c.Value.VerticalAlignment == null && c.Value.AutoFormat == null && c.Value.CharacterFormats.Count == 0).ToList())
+				&& c.Value.HorizontalAlignment == null && c.Value.VerticalAlignment == null && c.Value.InteriorColor == null && c.Value.AutoFormat == null && c.Value.CharacterFormats.Count == 0).ToList())
 				_cells.Remove(empty.Key);
 		}
 
