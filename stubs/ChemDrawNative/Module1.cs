@@ -7,6 +7,7 @@
 // carries the formula (and charge) layers only, and the key is a hash of that text in the
 // InChIKey's shape, not the standard algorithm. Enhanced-stereo (ESC) modes are accepted, but the
 // model has no stereo for them to change.
+// A reaction's atom map (MapReactionAtoms) is worked out by the model's mapper (AtomMap).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -237,6 +238,19 @@ internal static unsafe class Module1
 		byte[] hash = SHA256.Create().ComputeHash(Encoding.ASCII.GetBytes(inchi));
 		string letters = new string(hash.Select(b => (char)('A' + b % 26)).ToArray());
 		return letters.Substring(0, 14) + "-" + letters.Substring(14, 8) + "SA-N";
+	}
+
+	/// <summary> Numbers a reaction's atoms: each product atom the number of the reactant atom it came from. </summary>
+	public static void MapReactionAtoms(ClipboardMolecule* cm)
+	{
+		if (IsReaction(cm))
+			AtomMap.Map(Of(cm));
+	}
+
+	public static void ClearReactionMap(ClipboardMolecule* cm)
+	{
+		if (IsReaction(cm))
+			AtomMap.Clear(Of(cm));
 	}
 
 	/// <summary> The structure's "CDX" bytes: its molfile (or RXN) text. </summary>

@@ -1,6 +1,7 @@
 // STAND-IN support: text formats of the small chemistry model shared by the stand-ins for the
 // maker's components: MDL molfile (V2000 read/write, V3000 read/write), RXN (V2000 read, V2000 and
 // V3000 write), SD files (records with data items) and the atoms and bonds of a CEXML document.
+// Atoms keep their atom-atom map number (the V2000 atom line's mapping field, V3000's aamap).
 // A reader stops right after the structure it reads (after "M  END"), so a structure can be read
 // from a buffer whose length is not known.
 using System;
@@ -96,6 +97,7 @@ namespace Stubs.Chemistry
 					Symbol = l.Length > 31 ? l.Substring(31, Math.Min(3, l.Length - 31)).Trim() : "C",
 					MassDiff = Int(l, 34, 2),
 					Charge = code >= 1 && code <= 7 && code != 4 ? 4 - code : 0,
+					MapNumber = Int(l, 60, 3),
 				});
 			}
 			for (int i = 0; i < nb; i++)
@@ -156,6 +158,7 @@ namespace Stubs.Chemistry
 				if (section == "ATOM" && t.Length >= 5)
 				{
 					var a = new Atom { Symbol = t[1], X = double.Parse(t[2], inv), Y = double.Parse(t[3], inv), Z = double.Parse(t[4], inv) };
+					if (t.Length > 5) a.MapNumber = int.Parse(t[5], inv);
 					foreach (string kv in t.Skip(6))
 					{
 						if (kv.StartsWith("CHG=")) a.Charge = int.Parse(kv.Substring(4), inv);
@@ -188,8 +191,8 @@ namespace Stubs.Chemistry
 			foreach (Atom a in m.Atoms)
 			{
 				int code = a.Charge >= -3 && a.Charge <= 3 && a.Charge != 0 ? 4 - a.Charge : 0;
-				sb.AppendFormat(inv, "{0,10:0.0000}{1,10:0.0000}{2,10:0.0000} {3,-3}{4,2}{5,3}  0  0  0  0  0  0  0  0  0  0\n",
-					a.X, a.Y, a.Z, a.IsRGroup ? "R#" : a.Symbol, a.MassDiff, code);
+				sb.AppendFormat(inv, "{0,10:0.0000}{1,10:0.0000}{2,10:0.0000} {3,-3}{4,2}{5,3}  0  0  0  0  0  0  0{6,3}  0  0\n",
+					a.X, a.Y, a.Z, a.IsRGroup ? "R#" : a.Symbol, a.MassDiff, code, a.MapNumber);
 			}
 			foreach (Bond b in m.Bonds)
 				sb.AppendFormat(inv, "{0,3}{1,3}{2,3}{3,3}\n", b.A1 + 1, b.A2 + 1, b.Order, b.Stereo);
@@ -217,7 +220,7 @@ namespace Stubs.Chemistry
 			for (int i = 0; i < m.Atoms.Count; i++)
 			{
 				Atom a = m.Atoms[i];
-				sb.AppendFormat(inv, "M  V30 {0} {1} {2:0.0000} {3:0.0000} {4:0.0000} 0", i + 1, a.IsRGroup ? "R#" : a.Symbol, a.X, a.Y, a.Z);
+				sb.AppendFormat(inv, "M  V30 {0} {1} {2:0.0000} {3:0.0000} {4:0.0000} {5}", i + 1, a.IsRGroup ? "R#" : a.Symbol, a.X, a.Y, a.Z, a.MapNumber);
 				if (a.Charge != 0) sb.AppendFormat(inv, " CHG={0}", a.Charge);
 				if (a.MassDiff != 0) sb.AppendFormat(inv, " MASS={0}", (int)Math.Round(Element.Get(a.Symbol)?.Weight ?? 0) + a.MassDiff);
 				if (a.IsRGroup) sb.AppendFormat(inv, " RGROUPS=(1 {0})", Math.Max(a.RGroup, 1));

@@ -18,6 +18,7 @@ namespace Stubs.Chemistry
 		public string Symbol = "C";
 		public double X, Y, Z;
 		public int Charge, MassDiff, RGroup;
+		public int MapNumber;   // reaction atom-atom map number, 0 for none
 
 		/// <summary> An R-group: "R", "R#", "R1".., or an atom named by an RGP property. </summary>
 		public bool IsRGroup

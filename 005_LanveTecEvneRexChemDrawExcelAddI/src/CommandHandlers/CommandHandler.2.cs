@@ -718,6 +718,68 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
             }
             return addedSheetName;
         }
+
+        /// <summary>
+        /// Gives each reaction in the selection atom-map numbers from its reactants to its products and
+        /// writes its cell back (data and picture) as MoleculeStyle does; cells holding no reaction
+        /// are left and reported.
+        /// </summary>
+        void CombiMapReactionAtoms()
+        {
+            ChangeReactionMaps(clipboardMol => clipboardMol.MapReactionAtoms(), true);
+        }
+
+        /// <summary>
+        /// Opens the active cell's reaction in the ChemDraw control, where the user sees and changes its
+        /// atom map, and writes it back when the edit ends, as AddMolecule does.
+        /// </summary>
+        void CombiReactionAtomMap()
+        {
+            CellData cellData = Globals.GetCellData(_ActiveCell);
+            bool isReaction = false;
+            if (cellData.Data != null)
+            {
+                using (LibChemDrawWrapper.ClipboardMol clipboardMol = new LibChemDrawWrapper.ClipboardMol(cellData.Data))
+                    isReaction = clipboardMol.IsReaction();
+            }
+            if (!isReaction)
+            {
+                MessageBox.Show(Resources.Msg_NotAReaction, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            AddMolecule();
+        }
+
+        /// <summary>
+        /// Removes the atom-map numbers of each reaction in the selection and writes its cell back.
+        /// </summary>
+        void CombiClearReactionMap()
+        {
+            ChangeReactionMaps(clipboardMol => clipboardMol.ClearReactionMap(), false);
+        }
+
+        /// <summary>
+        /// Writes each reaction cell of the selection back with the structure data the change gives,
+        /// text kept; with report, says once that some cell held no reaction.
+        /// </summary>
+        private void ChangeReactionMaps(Func<LibChemDrawWrapper.ClipboardMol, byte[]> change, bool report)
+        {
+            if (!SelectionIsRange()) return;
+
+            bool notAReaction = false;
+            _Selection.LimitToUsedRange().ForEachCSCell((cell, cellData) =>
+            {
+                using (LibChemDrawWrapper.ClipboardMol clipboardMol = new LibChemDrawWrapper.ClipboardMol(cellData.Data))
+                {
+                    if (clipboardMol.IsReaction())
+                        AddPicture(_ActiveSheet, change(clipboardMol), cell, cellData.Text);
+                    else
+                        notAReaction = true;
+                }
+            });
+            if (notAReaction && report)
+                MessageBox.Show(Resources.Msg_NotAReaction, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+        }
         
         /// <summary>
         /// Formats the Reaction & Reactant Sheets.

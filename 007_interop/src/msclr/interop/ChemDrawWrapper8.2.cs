@@ -189,6 +189,24 @@ namespace LanveTec.EvneRex.ChemDrawExcel.LibChemDrawWrapper
         }
 
         /// <summary>
+        /// Gives a reaction's atoms map numbers from reactants to products and returns its CDX data.
+        /// </summary>
+        public unsafe byte[] MapReactionAtoms()
+        {
+            Module1.MapReactionAtoms(m_Molecule);
+            return Module1.CDX(m_Molecule);
+        }
+
+        /// <summary>
+        /// Removes a reaction's atom map numbers and returns its CDX data.
+        /// </summary>
+        public unsafe byte[] ClearReactionMap()
+        {
+            Module1.ClearReactionMap(m_Molecule);
+            return Module1.CDX(m_Molecule);
+        }
+
+        /// <summary>
         /// Reads a structure file into this molecule and returns its CDX data, or null with the
         /// reason in message. Once FillExtensionMimeMap has run, extensions it does not list are
         /// refused.
