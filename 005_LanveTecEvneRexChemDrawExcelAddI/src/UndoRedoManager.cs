@@ -183,6 +183,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
             _ignoredCommands.Add(Commands.HidePicture, true);
             _ignoredCommands.Add(Commands.ResetPicture, true);
             _ignoredCommands.Add(Commands.ResizePicture, true);
+            // Part of a sort, which records its own undo state after it.
+            _ignoredCommands.Add(Commands.ResizeOnSort, true);
             _ignoredCommands.Add(Commands.Help, true);
             _ignoredCommands.Add(Commands.ExportTable, true);
             _ignoredCommands.Add(Commands.AboutChemDrawExcel, true);

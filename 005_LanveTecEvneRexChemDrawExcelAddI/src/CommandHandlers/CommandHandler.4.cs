@@ -215,6 +215,75 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
             }
         }
 
+        /// <summary>
+        /// Brings the fields of a ChemFinder document into the selected table: rows are matched on
+        /// the chosen keys, the chosen fields overwrite their columns, and chosen fields the table
+        /// lacks become new columns. ChemFinder is closed afterwards when this started it.
+        /// </summary>
+        private void SyncTable()
+        {
+            Table = TableOfActiveSelection();
+            if (Table == null)
+            {
+                MessageBox.Show(Resources.Msg_SyncSelectTable, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            string[] excelColumnNames = Enumerable.Range(1, Table.Columns.Count)
+                .Select(column => Convert.ToString(((Microsoft.Office.Interop.Excel.Range)Table.Cells[1, column]).Value2)).Where(name => name.Length > 0).ToArray();
+            if (excelColumnNames.Length == 0)
+            {
+                MessageBox.Show(Resources.Msg_NoExcelColumnsToSync, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            string fileName;
+            using (OpenFileDialog dialog = new OpenFileDialog { Filter = Resources.SyncOpenDlgFilter, Title = Resources.SyncOpenDlgTitle })
+            {
+                if (dialog.ShowDialog(ClassFactory.Win32hWnd) != DialogResult.OK)
+                    return;
+                fileName = dialog.FileName;
+            }
+            LanveTec.EvneRex.Interop.ChemFinder.Application cfApp;
+            bool startedHere = GetChemFinderApp(out cfApp);
+            if (cfApp == null)
+            {
+                MessageBox.Show(Resources.Msg_CannotStartCF, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            Document cfDoc = null;
+            try
+            {
+                cfDoc = cfApp.Documents.Open(fileName, Type.Missing);
+                int cfFieldCount = FindNumberOfCFFields(cfDoc);
+                if (cfFieldCount == 0)
+                {
+                    MessageBox.Show(Resources.Msg_NoCFColumnsToSync, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    return;
+                }
+                string[] cfFieldNames = FindNamesOfCFFields(cfDoc, cfFieldCount);
+                if (!GetFieldsForSync(excelColumnNames.Length, excelColumnNames, cfFieldCount, cfFieldNames))
+                    return;
+                string[] updateFields = GetFieldsToUpdate(cfFieldCount, cfFieldNames);
+                if (updateFields == null)
+                    return;
+                AddExcelColumnsForNewFields(updateFields);
+                DetermineWhichColumnsToUpdate(updateFields);
+                // Execute turns screen updating and the status bar back on.
+                ClassFactory.ThisApplication.ScreenUpdating = false;
+                UpdateExcelData(cfDoc);
+            }
+            finally
+            {
+                if (cfDoc != null)
+                    cfDoc.Close(false);
+                if (startedHere)
+                {
+                    cfApp.Documents.Close();
+                    cfApp.Quit();
+                    KillChemFinderApp();
+                }
+            }
+        }
+
         public Microsoft.Office.Interop.Excel.Range TableOfActiveSelection()
         {
             if (!SelectionIsRange())

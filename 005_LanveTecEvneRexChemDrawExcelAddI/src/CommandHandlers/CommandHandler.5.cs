@@ -195,9 +195,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 			// Moves with its cell during the command; Execute sets move-and-size afterwards.
 			shape.Placement = Excel.XlPlacement.xlMove;
 			_AddedShapes.Add(shape);
-			optAlignPictures align = (optAlignPictures)Settings.Default.AlignPicture;
-			FitCellToPicture(cell, shape, align == optAlignPictures.CanReduceColumnWidth || align == optAlignPictures.Both,
-				align == optAlignPictures.CanReduceColumnHeight || align == optAlignPictures.Both);
+			FitCellToPicture(cell, shape);
 			Globals.SetCellData(cell, text, shape.Name, data);
 			if (((Excel.Pictures)worksheet.Pictures(Type.Missing)).Count > ClassFactory.GDIQuota)
 			{
@@ -216,6 +214,32 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 				cell.ColumnWidth = width;
 			if (cell.RowHeight < shape.Height || reduceHeight)
 				cell.RowHeight = shape.Height;
+		}
+
+		/// <summary>
+		/// Fits the cell to the picture, shrinking it where the AlignPicture setting allows.
+		/// </summary>
+		private static void FitCellToPicture(Excel.Range cell, Excel.Shape shape)
+		{
+			optAlignPictures align = (optAlignPictures)Settings.Default.AlignPicture;
+			FitCellToPicture(cell, shape, align == optAlignPictures.CanReduceColumnWidth || align == optAlignPictures.Both,
+				align == optAlignPictures.CanReduceColumnHeight || align == optAlignPictures.Both);
+		}
+
+		/// <summary>
+		/// The picture of the structure cell, or null (traced) when the cell names none or it is gone.
+		/// </summary>
+		private static Excel.Shape PictureOf(Excel.Worksheet worksheet, CellData cellData, string caller)
+		{
+			try
+			{
+				return cellData.ObjectName == null ? null : worksheet.Shapes.Item(cellData.ObjectName);
+			}
+			catch (Exception)
+			{
+				Trace.WriteLine(caller + "::Error while trying to access Shape: " + cellData.ObjectName);
+				return null;
+			}
 		}
 
 		/// <summary>
@@ -247,20 +271,86 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 			Excel.Worksheet worksheet = _Selection.Worksheet;
 			_Selection.LimitToUsedRange().ForEachCSCell((cell, cellData) =>
 			{
-				Excel.Shape shape = null;
-				try
-				{
-					shape = cellData.ObjectName == null ? null : worksheet.Shapes.Item(cellData.ObjectName);
-				}
-				catch (Exception)
-				{
-					Trace.WriteLine("ShowPicture::Error while trying to access Shape: " + cellData.ObjectName);
-				}
+				Excel.Shape shape = PictureOf(worksheet, cellData, "ShowPicture");
 				if (shape == null)
 					AddPicture(worksheet, cellData.Data, cell, cellData.Text);
 				else
 					shape.Visible = MsoTriState.msoTrue;
 			});
+		}
+
+		/// <summary>
+		/// Hides the pictures of the structures in the selection; the cells keep the pictures' names.
+		/// </summary>
+		internal void HidePicture()
+		{
+			if (!SelectionIsRange())
+				return;
+			Excel.Worksheet worksheet = _Selection.Worksheet;
+			_Selection.LimitToUsedRange().ForEachCSCell((cell, cellData) =>
+			{
+				Excel.Shape shape = PictureOf(worksheet, cellData, "HidePicture");
+				if (shape != null)
+					shape.Visible = MsoTriState.msoFalse;
+			});
+		}
+
+		/// <summary>
+		/// Puts the shown pictures of the structures in the selection back to their original size
+		/// and fits their cells to them.
+		/// </summary>
+		private void ResetPicture()
+		{
+			if (SelectionIsRange())
+				FitCellsToPictures(_Selection, true);
+		}
+
+		/// <summary>
+		/// Run after every sort: the structure cells of the sorted region (the selection, or its
+		/// region when one cell is selected) are fitted to the pictures that moved into them.
+		/// </summary>
+		private void ResizeOnSort()
+		{
+			if (SelectionIsRange())
+				FitCellsToPictures(_Selection.Cells.Count == 1 ? _Selection.CurrentRegion : _Selection, false);
+		}
+
+		/// <summary>
+		/// Fits the structure cells of the range to their shown pictures, each put back to its
+		/// original size first when resetSize.
+		/// </summary>
+		private void FitCellsToPictures(Excel.Range range, bool resetSize)
+		{
+			Excel.Worksheet worksheet = range.Worksheet;
+			range.LimitToUsedRange().ForEachCSCell((cell, cellData) =>
+			{
+				Excel.Shape shape = PictureOf(worksheet, cellData, "FitCellsToPictures");
+				if (shape == null || shape.Visible != MsoTriState.msoTrue)
+					return;
+				if (resetSize)
+					shape.ResetSize();
+				FitCellToPicture(cell, shape);
+			});
+		}
+
+		/// <summary>
+		/// Starts resizing the shown pictures of the selection: their sizes are recorded and the
+		/// Resize Structures dialog opens beside Excel's window without waiting, while the user
+		/// resizes them. Its OK fits the cells; its Cancel, or another selection, ends the resize.
+		/// </summary>
+		private void ResizePicture()
+		{
+			if (!SelectionIsRange())
+				return;
+			CloseResizeDialog();
+			_Selection.ForEach(SavePictureSize, true);
+			if (_resizeMap.Count == 0)
+				return;
+			Excel.Application application = ClassFactory.ThisApplication;
+			ResizeDialog = new frmResize();
+			ResizeDialog.Location = new Point((int)((application.Left + application.Width) / _PixelsPerPoint) - ResizeDialog.Width - 12,
+				(int)(application.Top / _PixelsPerPoint) + 12);
+			ResizeDialog.Show(ClassFactory.Win32hWnd);
 		}
 
 		/// <summary>
@@ -494,6 +584,70 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 				return true;
 			}, false);
 			worksheet.SetCdxlProperty(new CdxlSheetProperty { Version = Globals.CdxlVersion, SheetType = sheetType });
+		}
+
+		private void ConvertWorksheet()
+		{
+			ConvertOrUpgrade(true);
+		}
+
+		private void UpgradeWorkbook()
+		{
+			ConvertOrUpgrade(false);
+		}
+
+		/// <summary>
+		/// Makes plain sheets structure sheets (convert), or brings structure sheets of older
+		/// versions to this one: the SDK call converts the sheet it names without dialogs; else the
+		/// sheets the user picks are processed with progress, which Cancel stops.
+		/// </summary>
+		private void ConvertOrUpgrade(bool convert)
+		{
+			if (_ExternalCall)
+			{
+				NoCommandUI = true;
+				try
+				{
+					ConvertUpgradeInternal(true, (Excel.Worksheet)ClassFactory.ThisApplication.Worksheets[_ExternalCallArgs[0]]);
+				}
+				finally
+				{
+					NoCommandUI = false;
+				}
+			}
+			else
+			{
+				// frmConvert lists these sheets.
+				if (!ClassFactory.ThisApplication.Worksheets.Cast<Excel.Worksheet>().Select(sheet => sheet.GetCdxlProperty())
+					.Any(property => property.Version != Globals.CdxlVersion && (property.SheetType == EvneRexSheetType.NonCS) == convert))
+				{
+					MessageBox.Show(Resources.Msg_NoSheetsToConvert, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+					return;
+				}
+				List<Excel.Worksheet> sheets;
+				using (frmConvert dialog = new frmConvert(convert))
+				{
+					if (dialog.ShowDialog(ClassFactory.Win32hWnd) != DialogResult.OK)
+						return;
+					sheets = dialog.SelectedSheets;
+				}
+				OperationEventArgs e = new OperationEventArgs(sheets.Count, convert ? ProgressDisplayIcon.ConvertWorksheet : ProgressDisplayIcon.UpgradeWorkbook,
+					Resources.Msg_ProcessingCells) { SubTotalCount = sheets.Count };
+				OperationInit(this, e);
+				int processed = 0;
+				while (processed < sheets.Count && !e.Cancel)
+				{
+					ConvertUpgradeInternal(convert, sheets[processed]);
+					e.ProcessedCount = e.SubProcessedCount = ++processed;
+					OperationProgress(this, e);
+				}
+				if (processed < sheets.Count)
+					MessageBox.Show(Resources.Msg_ConvertUpgradeSheetsNotProcessed, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+				if (!convert)
+					FillCombiData(ClassFactory.ThisApplication.ActiveWorkbook);
+			}
+			if (_ActiveSheet.IsCdxlSheet())
+				Globals.LastWorksheetWasCdxl = Globals.SetKeyHandlers(_ActiveSheet);
 		}
 
 		/// <summary>
