@@ -185,6 +185,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
             _ignoredCommands.Add(Commands.ResizePicture, true);
             _ignoredCommands.Add(Commands.Help, true);
             _ignoredCommands.Add(Commands.ExportTable, true);
+            _ignoredCommands.Add(Commands.CopyAsWordTable, true);
             _ignoredCommands.Add(Commands.AboutChemDrawExcel, true);
             _ignoredCommands.Add(Commands.MoleculeProperties, true);
             _ignoredCommands.Add(Commands.Preferences, true);

@@ -29,7 +29,8 @@ namespace LanveTec.Examples
 			"  load <file> [cell]        loads a structure file into the cell (default: the active cell)\n" +
 			"  ribbon <Command>          a click on the ribbon control RB13_<Command>\n" +
 			"  execute <id> [arg ...]    the macro file's call Execute(id, args); numbers and true/false as such\n" +
-			"  formula <cell> <formula>  a worksheet formula, e.g. =CHEM_FORMULA(A1)";
+			"  formula <cell> <formula>  a worksheet formula, e.g. =CHEM_FORMULA(A1); text without '=' is the cell's value\n" +
+			"  clipboard                 the clipboard's formats and text";
 
 		static ExcelAddIn addIn;
 		static UDFunctions functions;
@@ -139,6 +140,10 @@ namespace LanveTec.Examples
 						target.Formula = args[++i];
 						addIn.Execute(2003, new object[] { app.ActiveWorkbook.Name, sheet.Name, Address(target) });
 						break;
+					case "clipboard":
+						IDataObject data = Clipboard.GetDataObject();
+						Console.WriteLine("clipboard: {0}\n  {1}", string.Join(", ", data.GetFormats()), Clipboard.GetText().TrimEnd().Replace("\r", "").Replace("\n", "\n  "));
+						break;
 					default:
 						Console.WriteLine(Usage);
 						return 2;
@@ -179,7 +184,7 @@ namespace LanveTec.Examples
 
 		static bool IsStep(string arg)
 		{
-			return new[] { "list", "select", "load", "ribbon", "execute", "formula" }.Contains(arg);
+			return new[] { "list", "select", "load", "ribbon", "execute", "formula", "clipboard" }.Contains(arg);
 		}
 
 		static bool IsCell(string arg)

@@ -2,7 +2,9 @@
 // and ChemDraw of its interop assemblies). It is not that control: without ActiveX (Mono) it is a
 // plain WinForms control holding one structure of the shared chemistry model (stubs/Chemistry).
 // Data goes in and out by MIME type (CDX = molfile/RXN text, molfile and RXN V2000/V3000, SMILES,
-// name = the structure's title line, PNG/BMP/GIF pictures drawn from the 2D coordinates) and by
+// name = the structure's title line, PNG/BMP/GIF pictures drawn from the 2D coordinates; SMILES,
+// InChI and names also go in, a name looked up in ChemDraw's name list NameToStructure.dat in the
+// ChemDraw Items folder the registry names, for which stubs/ChemDraw/Items stands in) and by
 // clipboard format (CDIF and ChemDraw Structure Data = CDX, MDLCT = the molfile's lines, each after
 // its length byte, MDLSK = the molfile, the stand-in having no sketch format of its own); clipboard
 // format ids are resolved through user32's RegisterClipboardFormat, as the add-in's own are.
@@ -19,6 +21,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using LanveTec.EvneRex.Licensing;
 using Stubs.Chemistry;
 
@@ -123,19 +126,45 @@ namespace LanveTec.EvneRex.Interop.AxChemDrawControl
 			}
 		}
 
-		/// <summary> Replaces the structure with data of the MIME type given (CDX, molfile or RXN). </summary>
+		/// <summary> Replaces the structure with data of the MIME type given (CDX, molfile, RXN, SMILES, InChI or name). </summary>
 		public void set_Data(object mimeType, object value)
 		{
 			string mime = ((string)mimeType).ToLowerInvariant();
-			if (!mime.StartsWith("chemical/x-cdx") && !mime.StartsWith("chemical/x-mdl-"))
+			if (!mime.StartsWith("chemical/x-cdx") && !mime.StartsWith("chemical/x-mdl-") && !TextTypes.Contains(mime))
 				throw new NotSupportedException("The control reads no data of type " + mime + ".");
 			string text = value as string ?? Encoding.ASCII.GetString((byte[])value);
-			Structure s = MolText.Parse(text);
+			Structure s = TextTypes.Contains(mime) ? new Structure(FromText(mime, text.Trim())) : MolText.Parse(text);
 			if (s == null)
 				throw new ArgumentException("The data holds no structure.");
 			structure = s;
 			captions.Clear();
 			Invalidate();
+		}
+
+		static readonly string[] TextTypes = { "chemical/x-daylight-smiles", "chemical/x-inchi", "chemical/x-name" };
+
+		/// <summary>
+		/// A structure from a SMILES, an InChI or a name. Names are looked up in NameToStructure.dat
+		/// ("name&lt;TAB&gt;SMILES" lines) of the ChemDraw Items folder that the registry names.
+		/// </summary>
+		static Molecule FromText(string mime, string text)
+		{
+			if (mime == "chemical/x-daylight-smiles")
+				return LineNotation.ReadSmiles(text);
+			if (mime == "chemical/x-inchi")
+				return LineNotation.ReadInChI(text);
+			string folder = null;
+			foreach (RegistryKey hive in new[] { Registry.LocalMachine, Registry.CurrentUser })
+				using (RegistryKey key = hive.OpenSubKey(@"SOFTWARE\GalleVanInformatics\ChemDraw\22.0\General"))
+					folder = folder ?? key?.GetValue("ChemDraw Items Default Path") as string;
+			string file = folder == null ? null : Path.Combine(folder, "NameToStructure.dat");
+			string[] entry = file == null || !File.Exists(file) ? null : File.ReadLines(file).Where(l => !l.StartsWith("#")).Select(l => l.Split('\t'))
+				.FirstOrDefault(f => f.Length == 2 && string.Equals(f[0].Trim(), text, StringComparison.OrdinalIgnoreCase));
+			if (entry == null)
+				throw new ArgumentException("No structure is known by the name " + text + ".");
+			Molecule m = LineNotation.ReadSmiles(entry[1].Trim());
+			m.Name = text;
+			return m;
 		}
 
 		byte[] CDX { get { return Encoding.ASCII.GetBytes(MolText.Write(structure, false)); } }

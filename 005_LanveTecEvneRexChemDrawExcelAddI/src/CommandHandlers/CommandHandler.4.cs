@@ -317,6 +317,72 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
         private enum CopyAsOption { InChi, InChiKey, SMILES }
 
         private enum ConvertFrom { Name, SMILES, InChi }
+
+        private void SMILESToMolecule()
+        {
+            ConvertToMolecule(ConvertFrom.SMILES);
+        }
+
+        private void NameToMolecule()
+        {
+            ConvertToMolecule(ConvertFrom.Name);
+        }
+
+        private void InChiToMolecule()
+        {
+            ConvertToMolecule(ConvertFrom.InChi);
+        }
+
+        /// <summary>
+        /// Each cell of the selection (for the SDK call, the cell and sheet it names) that holds text
+        /// and no structure becomes a structure cell, its text converted through the ChemDraw control.
+        /// A text that does not convert is left as it is and reported as a problem structure.
+        /// </summary>
+        private void ConvertToMolecule(ConvertFrom from)
+        {
+            Microsoft.Office.Interop.Excel.Range range;
+            if (_ExternalCall)
+            {
+                // External calls pass [0] the cell address and [1] the sheet name.
+                _ActiveSheet = ClassFactory.ThisApplication.Worksheets[_ExternalCallArgs[1]] as Microsoft.Office.Interop.Excel.Worksheet;
+                range = _ActiveSheet.get_Range(_ExternalCallArgs[0], Type.Missing);
+            }
+            else if (SelectionIsRange())
+            {
+                range = _Selection.LimitToUsedRange();
+            }
+            else
+            {
+                return;
+            }
+            Microsoft.Office.Interop.Excel.Worksheet worksheet = range.Worksheet;
+            string mimeType = from == ConvertFrom.Name ? "chemical/x-name" : from == ConvertFrom.SMILES ? "chemical/x-daylight-smiles" : "chemical/x-inchi";
+            UndoRedoClasses.UndoRedoState undoState = new UndoRedoClasses.UndoRedoState(_CommandName.ToString(),
+                from == ConvertFrom.Name ? Resources.UndoStr_NameConvert : from == ConvertFrom.SMILES ? Resources.UndoStr_SMILESConvert : Resources.UndoStr_InChiConvert);
+            undoState.UndoState.SaveRangeState(range);
+            range.ForEach((cell, index) =>
+            {
+                string text = cell.Value2 as string;
+                if (string.IsNullOrEmpty(text) || Globals.GetCellData(cell).IsCDXLComment)
+                    return true;
+                byte[] cdx = Globals.ConvertUsingCDAX(mimeType, System.Text.Encoding.ASCII.GetBytes(text.Trim()), "chemical/x-cdx").Data as byte[];
+                if (null == cdx)
+                {
+                    Trace.WriteLine("ConvertToMolecule> Not converted: " + text);
+                    _problemStructureExists = true;
+                    return true;
+                }
+                byte[] formatFlags;
+                string formula = GetFormulaFromClipboardMol(cdx, out formatFlags);
+                AddPicture(worksheet, cdx, cell, formula);
+                cell.Value2 = formula;
+                FormatFormulaWithFlags(cell, formatFlags);
+                return true;
+            }, true);
+            undoState.RedoState.SaveRangeState(range);
+            _undoRedoManager.CurrentState = undoState;
+        }
+
         /// <summary>
         /// These are per-character format values for formula text, stored one byte each.
         /// </summary>

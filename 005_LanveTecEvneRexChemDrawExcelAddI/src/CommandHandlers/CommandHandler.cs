@@ -615,6 +615,114 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
             }
         }
 
+        /// <summary>
+        /// Word's largest table.
+        /// </summary>
+        private const int WordMaxTableRows = 32767, WordMaxTableColumns = 63;
+        private const string ChemDrawDocumentProgId = "ChemDraw.Document.6.0";
+
+        // Copy As Word Table
+        /// <summary>
+        /// Copies the table around the selection (its field-name row, then the selected rows that are
+        /// not hidden) to the clipboard as a Word table: text cells as text, formulas formatted, and
+        /// structures as embedded ChemDraw objects or bitmaps, as the CopyToMSWordAs setting says.
+        /// </summary>
+        private void CopyAsWordTable()
+        {
+            if (false == SelectionIsRange())
+            {
+                return;
+            }
+            Microsoft.Office.Interop.Excel.Range table = GetTable();
+            if (null == table)
+            {
+                MessageBox.Show(LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Resources.Msg_SelectionNotInTable, LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            // As in ExportTable, rows and columns are capped at the used range.
+            Microsoft.Office.Interop.Excel.Range usedRange = _ActiveSheet.UsedRange;
+            int rowCount = Math.Min(table.Rows.Count, usedRange.Row + usedRange.Rows.Count - table.Row);
+            int columnCount = Math.Min(table.Columns.Count, usedRange.Column + usedRange.Columns.Count - table.Column);
+            bool wholeTable = MethodExtensions.GetCountLarge(_Selection.Cells) == 1;
+            List<int> rows = new List<int> { 1 };
+            for (int row = 2; row <= rowCount; row++)
+            {
+                Microsoft.Office.Interop.Excel.Range rowRange = _ActiveSheet.get_Range(table.Cells[row, 1], table.Cells[row, columnCount]);
+                if ((double)rowRange.Height != 0.0 && (wholeTable || null != ClassFactory.ThisApplication.Intersect(rowRange, _Selection.EntireRow)))
+                {
+                    rows.Add(row);
+                }
+            }
+            if (rows.Count > WordMaxTableRows || columnCount > WordMaxTableColumns)
+            {
+                MessageBox.Show(LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Resources.Msg_WordTableLimitExceeded, LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            OperationEventArgs progress = new OperationEventArgs(rows.Count, LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs.ProgressDisplayIcon.Export2Word, LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Resources.Msg_Export2Word);
+            OperationInit(this, progress);
+            bool asBitmap = (optCopyToMSWordAs)LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Settings.Default.CopyToMSWordAs == optCopyToMSWordAs.Bitmap;
+            string formulaHeader = LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Resources.TableHeaderText.Split(',')[1];
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + (asBitmap ? ".bmp" : ".cdx"));
+            Microsoft.Office.Interop.Word.Application wordApp = new Microsoft.Office.Interop.Word.Application();
+            Microsoft.Office.Interop.Word.Document document = null;
+            try
+            {
+                document = wordApp.Documents.Add();
+                Microsoft.Office.Interop.Word.Table wTable = document.Tables.Add(document.Range(), rows.Count, columnCount);
+                for (int i = 0; i < rows.Count; i++)
+                {
+                    // The row's structure gives the format flags of its formula cells.
+                    byte[] structure = null;
+                    for (int column = 1; column <= columnCount; column++)
+                    {
+                        Microsoft.Office.Interop.Excel.Range cell = (Microsoft.Office.Interop.Excel.Range)table.Cells[rows[i], column];
+                        Microsoft.Office.Interop.Word.Range wCell = wTable.Cell(i + 1, column).Range;
+                        CellData cellData = Globals.GetCellData(cell);
+                        if (cellData.IsCDXLComment && null != cellData.Data)
+                        {
+                            structure = cellData.Data;
+                            byte[] picture = asBitmap ? Globals.ConvertUsingCDAX("chemical/x-cdx", structure, "image/bmp").Data as byte[] : structure;
+                            if (null == picture)
+                            {
+                                _problemStructureExists = true;
+                                continue;
+                            }
+                            File.WriteAllBytes(file, picture);
+                            if (asBitmap)
+                                wCell.InlineShapes.AddPicture(file);
+                            else
+                                wCell.InlineShapes.AddOLEObject(ChemDrawDocumentProgId, file);
+                        }
+                        else
+                        {
+                            wCell.Text = cell.Text as string;
+                            byte[] formatFlags;
+                            if (null != structure && formulaHeader == ((Microsoft.Office.Interop.Excel.Range)table.Cells[1, column]).Text as string
+                                && cell.Text as string == GetFormulaFromClipboardMol(structure, out formatFlags))
+                                FormatWordCellFormula(wCell, formatFlags);
+                        }
+                    }
+                    progress.ProcessedCount = i + 1;
+                    OperationProgress(this, progress);
+                    if (progress.Cancel)
+                    {
+                        return;
+                    }
+                }
+                wTable.Range.Copy();
+            }
+            finally
+            {
+                File.Delete(file);
+                if (null != document)
+                {
+                    document.Close(false);
+                }
+                wordApp.Quit(false);
+                Marshal.ReleaseComObject(wordApp);
+            }
+        }
+
         // Export Table
         private void ExportTable()
         {
