@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using LanveTec.EvneRex.ChemDrawExcelAddIn;
+using LanveTec.EvneRex.ChemDrawExcelAddIn.Controls;
 using LanveTec.EvneRex.ChemDrawExcelAddIn.OfficeCOM;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
@@ -29,7 +30,9 @@ namespace LanveTec.Examples
 			"  load <file> [cell]        loads a structure file into the cell (default: the active cell)\n" +
 			"  ribbon <Command>          a click on the ribbon control RB13_<Command>\n" +
 			"  execute <id> [arg ...]    the macro file's call Execute(id, args); numbers and true/false as such\n" +
-			"  formula <cell> <formula>  a worksheet formula, e.g. =CHEM_FORMULA(A1)";
+			"  formula <cell> <formula>  a worksheet formula, e.g. =CHEM_FORMULA(A1)\n" +
+			"  pane <control> [value]    a user's action on a control of an open task pane, by name: a button clicked, a tab page,\n" +
+			"                            option or check box chosen, a number or list item set, the structure drawn (a structure file)";
 
 		static ExcelAddIn addIn;
 		static UDFunctions functions;
@@ -139,6 +142,25 @@ namespace LanveTec.Examples
 						target.Formula = args[++i];
 						addIn.Execute(2003, new object[] { app.ActiveWorkbook.Name, sheet.Name, Address(target) });
 						break;
+					case "pane":
+						Control paneControl = System.Windows.Forms.Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.Find(args[++i], true)).FirstOrDefault();
+						string value = i + 1 < args.Length && !IsStep(args[i + 1]) ? args[++i] : null;
+						Console.WriteLine("pane {0}{1}{2}", args[i - (value == null ? 0 : 1)], value == null ? "" : " " + value, paneControl == null ? ": no such control in an open pane" : paneControl.Enabled ? "" : " (disabled)");
+						// As on the ribbon, a button shown disabled (the licence stand-in leaves Search so) gets its click all the same.
+						if (paneControl is Button)
+							typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(paneControl, new object[] { EventArgs.Empty });
+						else if (paneControl is RadioButton || paneControl is CheckBox)
+							paneControl.GetType().GetProperty("Checked").SetValue(paneControl, value != "false");
+						else if (paneControl is TabPage)
+							((TabControl)paneControl.Parent).SelectedTab = (TabPage)paneControl;
+						else if (paneControl is NumericUpDown)
+							((NumericUpDown)paneControl).Value = decimal.Parse(value);
+						else if (paneControl is ComboBox)
+							((ComboBox)paneControl).SelectedItem = value;
+						else if (paneControl != null)
+							// the ChemDraw control: the structure drawn is the file's
+							paneControl.GetType().GetMethod("set_Data").Invoke(paneControl, new object[] { "chemical/x-mdl-molfile", File.ReadAllText(value) });
+						break;
 					default:
 						Console.WriteLine(Usage);
 						return 2;
@@ -179,7 +201,7 @@ namespace LanveTec.Examples
 
 		static bool IsStep(string arg)
 		{
-			return new[] { "list", "select", "load", "ribbon", "execute", "formula" }.Contains(arg);
+			return new[] { "list", "select", "load", "ribbon", "execute", "formula", "pane" }.Contains(arg);
 		}
 
 		static bool IsCell(string arg)
@@ -237,6 +259,9 @@ namespace LanveTec.Examples
 				output.WriteLine("  {0}: {1}{2}{3}", Address(cell), cell.Value2, (bool)cell.HasFormula ? "   formula " + cell.Formula : "",
 					comment.Length == 0 ? "" : string.Format("   comment ({0} chars) {1}", comment.Length, comment.Length > 70 ? comment.Substring(0, 70) + "..." : comment));
 			}
+			string hidden = string.Join(", ", Enumerable.Range(sheet.UsedRange.Row, sheet.UsedRange.Rows.Count).Where(r => (double)sheet.get_Range(r + ":" + r).Height == 0));
+			if (hidden.Length > 0)
+				output.WriteLine("  hidden rows: {0}", hidden);
 			foreach (Shape shape in sheet.Shapes)
 				output.WriteLine("  shape {0} at {1}, {2:0.#} x {3:0.#} pt, {4}, on click {5}", shape.Name, Address(shape.TopLeftCell), shape.Width, shape.Height,
 					shape.Visible == MsoTriState.msoTrue ? "visible" : "hidden", shape.OnAction);
@@ -249,7 +274,8 @@ namespace LanveTec.Examples
 		/// </summary>
 		static void CloseDialogs(Form window)
 		{
-			foreach (Form dialog in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f != window && f.Visible).ToArray())
+			// Task panes are no dialogs: they stay open.
+			foreach (Form dialog in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f != window && f.Visible && !f.Controls.OfType<TaskPaneControl>().Any()).ToArray())
 			{
 				bool enter = dialog.AcceptButton != null && answered.Add(dialog);
 				FieldInfo field = dialog.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic);

@@ -6,7 +6,9 @@
 // activation come from the licence stand-in, which always answers "not activated". InChI here
 // carries the formula (and charge) layers only, and the key is a hash of that text in the
 // InChIKey's shape, not the standard algorithm. Enhanced-stereo (ESC) modes are accepted, but the
-// model has no stereo for them to change.
+// model has no stereo for them to change. The R-group clipper decomposes each structure it is given
+// with the model's RGroups (its answer is the query, its table the structures that fit, a
+// substituent the group with its attachment point as an R atom).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -396,20 +398,94 @@ internal static unsafe class Module1
 	{
 	}
 
-	/// <summary> The answer, table and substituents of an R-group clipper; none exists without one. </summary>
+	/// <summary> What an R-group clipper holds: the query, its table and the substituents of each structure analysed, by id. </summary>
+	class RgaState
+	{
+		public Structure Query;
+		public ccRGroupTable* Table;
+		public readonly Dictionary<uint, SortedDictionary<int, Substituent>> Found = new Dictionary<uint, SortedDictionary<int, Substituent>>();
+		/// <summary> The molecules handed out (answer, substituents), freed with the clipper. </summary>
+		public readonly List<IntPtr> Handed = new List<IntPtr>();
+	}
+
+	public static ccClipper_Rga* NewClipperRga(ccClipper_Rga* memory)
+	{
+		memory->handle = Keep(new RgaState { Table = bux((ccRGroupTable*)@new((ulong)sizeof(ccRGroupTable))) });
+		return memory;
+	}
+
+	public static void DestroyClipperRga(ccClipper_Rga* rga)
+	{
+		RgaState state = Get<RgaState>(rga->handle);
+		foreach (IntPtr p in state.Handed)
+		{
+			IntPtr structure = ((ccMoleculeOrReaction*)p)->structure;
+			Free(ref structure);
+			delete((void*)p, (ulong)sizeof(ccMoleculeOrReaction));
+		}
+		buv(state.Table);
+		delete(state.Table, (ulong)sizeof(ccRGroupTable));
+		Free(ref rga->handle);
+	}
+
+	/// <summary>
+	/// Analyses target against the query, whose R atoms mark where substituents attach: when it fits (with the FullStruct
+	/// option, with no fragment beside it), its substituents are kept under uniqueId and it joins the table. Returns the
+	/// query's highest R-group number when target fits, 0 when it does not, -1 when the query has no R-group.
+	/// </summary>
+	public static int AnalyzeRGroups(ccClipper_Rga* rga, ccMoleculeOrReaction* query, ccMoleculeOrReaction* target, uint uniqueId, ccSearchOptions* options)
+	{
+		RgaState state = Get<RgaState>(rga->handle);
+		state.Query = Get<Structure>(query->structure);
+		List<int> numbers = RGroups.Numbers(state.Query.Merged);
+		if (numbers.Count == 0)
+			return -1;
+		Structure s = Get<Structure>(target->structure);
+		Molecule m = s?.Merged;
+		SortedDictionary<int, Substituent> found = m == null ? null : RGroups.Decompose(m, state.Query.Merged);
+		if (found == null || ((options->flags & 8) != 0 && found.Values.Sum(f => f.Fragment.Atoms.Count(a => a.Symbol != "H")) + state.Query.Merged.Atoms.Count(a => !a.IsRGroup && a.Symbol != "H") != m.Atoms.Count(a => a.Symbol != "H")))
+			return 0;
+		state.Found[uniqueId] = found;
+		Get<List<Structure>>(state.Table->rows).Add(s);
+		return numbers.Last();
+	}
+
+	static ccMoleculeOrReaction* Hand(RgaState state, Structure s)
+	{
+		var mol = (ccMoleculeOrReaction*)@new((ulong)sizeof(ccMoleculeOrReaction));
+		mol->structure = Keep(s);
+		state.Handed.Add((IntPtr)mol);
+		return mol;
+	}
+
+	/// <summary> The clipper's answer: the query. </summary>
 	public static void* btj(ccClipper_Rga* rga)
 	{
-		return null;
+		RgaState state = Get<RgaState>(rga->handle);
+		return Hand(state, state.Query);
 	}
 
+	/// <summary> The clipper's table (it stays the clipper's; buu takes its rows over): the structures that fit. </summary>
 	public static ccRGroupTable* bti(ccClipper_Rga* rga)
 	{
-		return null;
+		return Get<RgaState>(rga->handle).Table;
 	}
 
+	/// <summary> The substituent rnum of the structure analysed under uniqueId, its attachment point an R atom; empty when there is none. </summary>
 	public static void* bth(ccClipper_Rga* rga, int rnum, uint uniqueId, uint bondOrder, void* a, void* b)
 	{
-		return null;
+		RgaState state = Get<RgaState>(rga->handle);
+		SortedDictionary<int, Substituent> found;
+		Substituent sub;
+		if (!state.Found.TryGetValue(uniqueId, out found) || !found.TryGetValue(rnum, out sub))
+			return Hand(state, null);
+		Molecule m = MolText.Parse(MolText.WriteMolfile(sub.Fragment, false)).Merged, query = state.Query.Merged;
+		Atom at = m.Atoms[sub.Attachment], r = query.Atoms[sub.RAtom], core = query.Atoms[sub.CoreAtom];
+		// where the core atom sits: from the attachment, back along the query's bond from core to R
+		m.Atoms.Add(new Atom { Symbol = "R", RGroup = rnum, X = at.X - (r.X - core.X), Y = at.Y - (r.Y - core.Y) });
+		m.Bonds.Add(new Bond { A1 = sub.Attachment, A2 = m.Atoms.Count - 1, Order = sub.BondOrder });
+		m.Name = "R" + rnum;
+		return Hand(state, new Structure(m));
 	}
 
 	public static mstRadicalThesaurus* bus(mstRadicalThesaurus* memory)

@@ -4,7 +4,7 @@
 // GCHandle; errors become SWIG's pending exception, as the proxies expect. Structures load from
 // molfile or RXN text, or from "CDX" (base64 of that text); a reaction's generic components are
 // its reactants that carry an R-group. The canonical code is the model's plain (non-canonical)
-// SMILES, normalising changes nothing, and the Tanimoto score compares sets of atoms and bonds.
+// SMILES, normalising changes nothing, and the Tanimoto score is the model's (over its path fingerprint).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -123,16 +123,6 @@ class ChemScriptPINVOKE {
     return true;
   }
 
-  static HashSet<string> Fingerprint(Molecule m) {
-    var set = new HashSet<string>(m.Atoms.Select(a => a.Symbol));
-    foreach (Bond b in m.Bonds) {
-      string[] ends = { m.Atoms[b.A1].Symbol, m.Atoms[b.A2].Symbol };
-      Array.Sort(ends, StringComparer.Ordinal);
-      set.Add(ends[0] + b.Order + ends[1]);
-    }
-    return set;
-  }
-
   public static string CHEMSCRIPT_REF_MUTEX_get() { return "ChemScriptRefMutex"; }
   public static string CHEMSCRIPT_OBJHELPER_MUTEX_get() { return "ChemScriptObjHelperMutex"; }
 
@@ -170,11 +160,7 @@ class ChemScriptPINVOKE {
   public static IntPtr ChemicalData_CreateSearchQuery__SWIG_1(HandleRef p) { return Call(() => new Data { S = Of<Data>(p).S }.Ptr); }
 
   public static double ChemicalData_Tanimoto(HandleRef p, HandleRef target) {
-    return Call(() => {
-      HashSet<string> a = Fingerprint(Of<Data>(p).S.Merged), b = Fingerprint(Of<Data>(target).S.Merged);
-      int union = a.Union(b).Count();
-      return union == 0 ? 0.0 : (double)a.Intersect(b).Count() / union;
-    });
+    return Call(() => Of<Data>(p).S.Merged.Tanimoto(Of<Data>(target).S.Merged));
   }
 
   public static void ChemicalData_SetDataItem(HandleRef p, string name, string value) { Call(() => Of<Data>(p).Items[name] = value); }

@@ -1,8 +1,9 @@
 // STAND-IN for the maker's MolServer component as its interop types present it
 // (LanveTec.EvneRex.Interop.MolServer). It is not MolServer: a database is an SD file read into
 // the shared chemistry model (stubs/Chemistry); a search keeps the records that hold the query
-// structure (the whole of it with FullStructure), ignoring the other flags; a hit list is written
-// back as SD text. A molecule's data is CDX (molfile or RXN text); Write saves it by extension
+// structure (the whole of it with FullStructure, and nothing else unless ExtraFragsOK), or with
+// Similarity those whose Tanimoto score (the model's) is at least SimThreshold percent, ignoring the
+// other flags; a hit list gives each hit's record number (1-based) and is written back as SD text. A molecule's data is CDX (molfile or RXN text); Write saves it by extension
 // (.smi as SMILES, .sdf/.sd as an SD record, anything else as the molfile or RXN text). The open
 // dialog is a plain file dialog whose connect string is the file's path.
 using System;
@@ -66,6 +67,8 @@ namespace LanveTec.EvneRex.Interop.MolServer
 		bool FullStructure { get; set; }
 		bool ImplHMatchesSimple { get; set; }
 		Molecule MolQuery { get; set; }
+		bool Similarity { get; set; }
+		int SimThreshold { get; set; }
 	}
 
 	public class searchInfoClass : searchInfo
@@ -78,11 +81,15 @@ namespace LanveTec.EvneRex.Interop.MolServer
 		public bool FullStructure { get; set; }
 		public bool ImplHMatchesSimple { get; set; }
 		public Molecule MolQuery { get; set; }
+		public bool Similarity { get; set; }
+		public int SimThreshold { get; set; }
 	}
 
 	public interface Hitlist
 	{
 		int Count { get; }
+		/// <summary> The record number (1-based) of the hit at the 1-based index. </summary>
+		int Item(int index);
 	}
 
 	public interface Search
@@ -126,8 +133,14 @@ namespace LanveTec.EvneRex.Interop.MolServer
 	class HitlistClass : Hitlist
 	{
 		internal List<Stubs.Chemistry.Molecule> Records = new List<Stubs.Chemistry.Molecule>();
+		internal List<Stubs.Chemistry.Molecule> Database;
 
 		public int Count { get { return Records.Count; } }
+
+		public int Item(int index)
+		{
+			return Database.IndexOf(Records[index - 1]) + 1;
+		}
 	}
 
 	/// <summary> Runs when started; WaitForCompletion has nothing left to wait for. </summary>
@@ -148,7 +161,9 @@ namespace LanveTec.EvneRex.Interop.MolServer
 		public void Start()
 		{
 			Structure query = (info.MolQuery as MoleculeClass)?.Structure;
-			hits.Records = query == null ? new List<Stubs.Chemistry.Molecule>() : records.Where(m => m.Contains(query.Merged, info.FullStructure)).ToList();
+			hits.Database = records;
+			hits.Records = query == null ? new List<Stubs.Chemistry.Molecule>() : records.Where(m => info.Similarity ? m.Tanimoto(query.Merged) * 100 >= info.SimThreshold
+				: m.Contains(query.Merged, info.FullStructure) && (!info.FullStructure || info.ExtraFragsOK || m.IsSameAs(query.Merged))).ToList();
 		}
 
 		public void WaitForCompletion(int timeout)

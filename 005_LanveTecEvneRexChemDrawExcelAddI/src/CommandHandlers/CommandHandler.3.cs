@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
+using LanveTec.EvneRex.ChemDrawExcel.LibChemDrawWrapper;
+using LanveTec.EvneRex.ChemDrawExcel.LibChemDrawWrapper.RGroupAnalysis;
+using LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs;
+using LanveTec.EvneRex.ChemDrawExcelAddIn.FileWriters;
 using LanveTec.EvneRex.ChemDrawExcelAddIn.Properties;
 using Excel = Microsoft.Office.Interop.Excel;
 using ChemFinder = LanveTec.EvneRex.Interop.ChemFinder;
@@ -38,6 +43,99 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
         {
             ExcelAddIn.TaskPaneController.ShowPane(UIHandlers.TaskPane.Panes.Search);
             ExcelAddIn.TaskPaneController.Search.EnableRGroupAnalysisButton(true);
+        }
+
+        /// <summary>
+        /// Searches the structures of the table around the selection for the Search pane's query:
+        /// MolServer searches them by substructure, full structure or similarity. The hits are
+        /// marked in a Match column (or a Similarity column with their score) beside the
+        /// structures, followed with R-group analysis by R1..Rn columns of substituent pictures;
+        /// the table is sorted by that column and filtered to the hits (or to the others), in place
+        /// or on a new Search sheet. Clear Searches takes the columns and the filter away again.
+        /// </summary>
+        private void StartSearch()
+        {
+            SearchData searchData = ExcelAddIn.TaskPaneController.Search.GetSearchData();
+            Excel.Range table = GetTable();
+            if (table == null)
+                return;
+            bool[] hits = SearchTable(table, searchData);
+            if (hits == null)
+                return;
+            if (!hits.Contains(true))
+            {
+                MessageBox.Show(ClassFactory.Win32hWnd, Resources.Msg_NoMatchingRecords, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            // The substituents of each hit that fits the R-group query, by R number.
+            Dictionary<int, byte[][]> substituents = new Dictionary<int, byte[][]>();
+            int rGroupCount = searchData.RGroupAnalysis ? AnalyzeRGroups(table, searchData, hits, substituents) : 0;
+            if (rGroupCount < 0 || (searchData.RGroupAnalysis && rGroupCount == 0))
+            {
+                MessageBox.Show(ClassFactory.Win32hWnd, rGroupCount < 0 ? Resources.Msg_RGroupInvalid : Resources.Msg_NoRGroupMatches, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+
+            ClassFactory.ThisApplication.ScreenUpdating = false;
+            try
+            {
+                if (Settings.Default.SearchResultDisplay == (int)optSearchResultDisplay.NewWorksheet)
+                    table = CopyToSearchSheet(table);
+                Excel.Worksheet sheet = table.Worksheet;
+                int column = table.Column + 1, rowCount = table.Rows.Count;
+                ((Excel.Range)sheet.get_Range(sheet.Cells[1, column], sheet.Cells[1, column + rGroupCount])).EntireColumn.Insert(Excel.XlInsertShiftDirection.xlShiftToRight, Type.Missing);
+                ((Excel.Range)sheet.Cells[table.Row, column]).Value2 = searchData.searchInfo.Similarity ? Resources.SimilarityColumnName : Resources.MatchingColumnName;
+                for (int r = 1; r <= rGroupCount; r++)
+                    ((Excel.Range)sheet.Cells[table.Row, column + r]).Value2 = "R" + r;
+                ChemScript22.ChemicalData query = ChemScript22.ChemicalData.LoadData(Convert.ToBase64String((byte[])searchData.moleculeData));
+                for (int row = 2; row <= rowCount; row++)
+                {
+                    if (!hits[row - 2])
+                        continue;
+                    Excel.Range cell = (Excel.Range)sheet.Cells[table.Row + row - 1, column];
+                    // A similarity hit shows its score in percent, any other hit TRUE.
+                    cell.Value2 = searchData.searchInfo.Similarity
+                        ? (object)Math.Round(100 * ChemScript22.ChemicalData.LoadData(Convert.ToBase64String(((Excel.Range)table.Cells[row, 1]).GetCellData().Data)).Tanimoto(query), 1)
+                        : true;
+                    byte[][] groups;
+                    if (!substituents.TryGetValue(row - 2, out groups))
+                        continue;
+                    for (int r = 1; r <= rGroupCount; r++)
+                    {
+                        if (groups[r - 1] == null)
+                            continue;
+                        cell = (Excel.Range)sheet.Cells[table.Row + row - 1, column + r];
+                        byte[] formatFlags;
+                        string formula = GetFormulaFromClipboardMol(groups[r - 1], out formatFlags);
+                        cell.Value2 = formula;
+                        FormatFormulaWithFlags(cell, formatFlags);
+                        AddPicture(sheet, groups[r - 1], cell, formula);
+                    }
+                }
+
+                Excel.Range result = sheet.get_Range(table.Cells[1, 1], sheet.Cells[table.Row + rowCount - 1, table.Column + table.Columns.Count + rGroupCount]);
+                if (searchData.sortType != SortType.NoSort)
+                {
+                    Excel.XlSortOrder order = searchData.sortType == SortType.Ascending ? Excel.XlSortOrder.xlAscending : Excel.XlSortOrder.xlDescending;
+                    // By the search column, then by the structures' text.
+                    result.Sort(result.Cells[1, 2], order, result.Cells[1, 1], Type.Missing, order, Type.Missing,
+                        Excel.XlSortOrder.xlAscending, Excel.XlYesNoGuess.xlYes, Type.Missing, Type.Missing, Excel.XlSortOrientation.xlSortColumns,
+                        Excel.XlSortMethod.xlPinYin, Excel.XlSortDataOption.xlSortNormal, Excel.XlSortDataOption.xlSortNormal, Excel.XlSortDataOption.xlSortNormal);
+                }
+                // Hits have a value in the search column, the other rows none.
+                result.AutoFilter(2, searchData.IncludeHits ? "<>" : "=");
+                // The header stays in view; CHE sheets have their panes frozen already.
+                if (!ClassFactory.ThisApplication.ActiveWindow.FreezePanes)
+                {
+                    ClassFactory.ThisApplication.ActiveWindow.SplitRow = table.Row;
+                    ClassFactory.ThisApplication.ActiveWindow.FreezePanes = true;
+                }
+                _SearchPerformed = true;
+            }
+            finally
+            {
+                ClassFactory.ThisApplication.ScreenUpdating = true;
+            }
         }
 
         /// <summary>
@@ -253,6 +351,129 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
         private void DeleteColumn(Excel.Range cell)
         {
             cell.EntireColumn.Delete(Excel.XlDeleteShiftDirection.xlShiftToLeft);
+        }
+
+        /// <summary>
+        /// Which rows below the table's header hold a structure that MolServer finds for the
+        /// query: the structures are written to a temporary SD file, one record a row, and searched
+        /// with the search info. Null when the user cancels.
+        /// </summary>
+        private bool[] SearchTable(Excel.Range table, SearchData searchData)
+        {
+            string tempSdFileName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".sdf");
+            TableWriter writer = TableWriter.GetTableWriter(tempSdFileName);
+            MolServer.Document doc = new MolServer.Document();
+            MolServer.Molecule molecule = new MolServer.Molecule();
+            OperationEventArgs e = new OperationEventArgs(table.Rows.Count - 1, ProgressDisplayIcon.None, Resources.Msg_Searching);
+            OperationInit(this, e);
+            try
+            {
+                writer.Init(tempSdFileName);
+                for (int row = 2; row <= table.Rows.Count; row++)
+                {
+                    CellData cellData = ((Excel.Range)table.Cells[row, 1]).GetCellData();
+                    writer.StartRecord();
+                    writer.WriteMolecule(cellData.Data ?? new byte[0], cellData.Text, string.Empty);
+                    writer.EndRecord();
+                    e.ProcessedCount = row - 1;
+                    OperationProgress(this, e);
+                    if (e.Cancel)
+                        return null;
+                }
+                writer.Release();
+
+                doc.Open(tempSdFileName, 0, string.Empty);
+                molecule.DataObject.SetData(searchData.moleculeData, ClipboardHelper.ClipboardManager.Formats.CDIFFormatIdentifier);
+                searchData.searchInfo.MolQuery = molecule;
+                MolServer.Search search = doc.Search(searchData.searchInfo);
+                search.Start();
+                search.WaitForCompletion(-1);
+                bool[] hits = new bool[table.Rows.Count - 1];
+                for (int i = 1; i <= search.Hitlist.Count; i++)
+                    hits[search.Hitlist.Item(i) - 1] = true;
+                return hits;
+            }
+            finally
+            {
+                OperationComplete(this, e);
+                writer.Release();
+                Marshal.ReleaseComObject(doc);
+                Marshal.ReleaseComObject(molecule);
+                System.IO.File.Delete(tempSdFileName);
+            }
+        }
+
+        /// <summary>
+        /// Analyses each hit against the R-group query and keeps the substituents of those that fit
+        /// it (by hit index; null for an R-group a hit lacks). Returns the query's highest R-group
+        /// number, 0 when no hit fits, -1 when the query has no R-group.
+        /// </summary>
+        private int AnalyzeRGroups(Excel.Range table, SearchData searchData, bool[] hits, Dictionary<int, byte[][]> substituents)
+        {
+            ClipperRga clipper = new ClipperRga();
+            SearchOptions options = new SearchOptions();
+            options.FullStruct(searchData.searchInfo.FullStructure);
+            ClipboardMol query = new ClipboardMol((byte[])searchData.moleculeData);
+            int rGroupCount = 0;
+            try
+            {
+                for (int i = 0; i < hits.Length; i++)
+                {
+                    if (!hits[i])
+                        continue;
+                    ClipboardMol target = new ClipboardMol(((Excel.Range)table.Cells[i + 2, 1]).GetCellData().Data);
+                    int count = clipper.Analyze(query, target, (uint)i, options);
+                    target.Release();
+                    if (count <= 0)
+                    {
+                        if (count < 0)
+                            return -1;
+                        continue;
+                    }
+                    rGroupCount = count;
+                    byte[][] groups = new byte[count][];
+                    for (int r = 1; r <= count; r++)
+                    {
+                        ClipboardMol substituent = clipper.GetSubstituent(r, (uint)i, null, null);
+                        if (substituent.IsValid())
+                        {
+                            string cdxFileName = substituent.WriteToDisk();
+                            groups[r - 1] = Globals.GetCDXFromFile(cdxFileName);
+                            System.IO.File.Delete(cdxFileName);
+                        }
+                        substituent.Release();
+                    }
+                    substituents[i] = groups;
+                }
+            }
+            finally
+            {
+                query.Release();
+                clipper.Dispose();
+            }
+            return rGroupCount;
+        }
+
+        /// <summary>
+        /// Copies the table (cells and pictures, column widths and row heights) to the same place on
+        /// a new Search sheet, which becomes the active sheet, and returns the copy.
+        /// </summary>
+        private Excel.Range CopyToSearchSheet(Excel.Range table)
+        {
+            Excel.Worksheet searchSheet = AddWorksheet(EvneRexSheetType.Search);
+            string sheetName = Resources.SearchSheetName;
+            for (int i = 2; ClassFactory.ThisApplication.Worksheets.Cast<Excel.Worksheet>().Any(w => w.Name == sheetName); i++)
+                sheetName = Resources.SearchSheetName + i;
+            searchSheet.Name = sheetName;
+            Excel.Range copy = searchSheet.get_Range(searchSheet.Cells[table.Row, table.Column], searchSheet.Cells[table.Row + table.Rows.Count - 1, table.Column + table.Columns.Count - 1]);
+            table.Copy(copy);
+            for (int c = 1; c <= table.Columns.Count; c++)
+                ((Excel.Range)copy.Cells[1, c]).ColumnWidth = ((Excel.Range)table.Cells[1, c]).ColumnWidth;
+            for (int r = 1; r <= table.Rows.Count; r++)
+                ((Excel.Range)copy.Cells[r, 1]).RowHeight = ((Excel.Range)table.Cells[r, 1]).RowHeight;
+            searchSheet.Activate();
+            _ActiveSheet = searchSheet;
+            return copy;
         }
 
         /// <summary>

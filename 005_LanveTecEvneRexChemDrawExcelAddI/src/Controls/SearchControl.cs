@@ -54,6 +54,26 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Controls
 			cdaxQuery.ViewOnly = true;
 		}
 
+		/// <summary>
+		/// The query structure (CDX) and the options the pane shows, as the search reads them: the
+		/// Similarity page asks for a similarity search at its percentage, the Normal page for a
+		/// full structure or substructure search.
+		/// </summary>
+		internal SearchData GetSearchData()
+		{
+			SearchData searchData = new SearchData
+			{
+				IncludeHits = rdoIncludeHits.Checked,
+				sortType = (SortType)cboSort.SelectedIndex,
+				moleculeData = cdaxQuery.get_Data("chemical/x-cdx"),
+				RGroupAnalysis = chkRGroupAnalysis.Checked
+			};
+			searchData.searchInfo.FullStructure = rdoFullStructure.Checked;
+			searchData.searchInfo.Similarity = tcSearch.SelectedTab == tpSimilarity;
+			searchData.searchInfo.SimThreshold = (int)nudSimilarity.Value;
+			return searchData;
+		}
+
 		public override void LocalizeSpecial(Control ctl)
 		{
 			if (ctl == tsQuery)

@@ -15,6 +15,7 @@ namespace Microsoft.Office.Interop.Excel
 	public enum XlCommentDisplayMode { xlCommentIndicatorOnly = -1 }
 	public enum XlCutCopyMode { xlCopy = 1, xlCut = 2 }
 	public enum XlDeleteShiftDirection { xlShiftToLeft = -4159 }
+	public enum XlInsertShiftDirection { xlShiftDown = -4121, xlShiftToRight = -4161 }
 	public enum XlHAlign { xlHAlignLeft = -4131 }
 	public enum XlLinkType { xlLinkTypeExcelLinks = 1 }
 	public enum XlLookAt { xlWhole = 1 }
@@ -182,6 +183,7 @@ namespace Microsoft.Office.Interop.Excel
 		object WrapText { get; set; }
 		object AddComment([Optional] object Text);
 		object AutoFormat(XlRangeAutoFormat Format, [Optional] object Number, [Optional] object Font, [Optional] object Alignment, [Optional] object Border, [Optional] object Pattern, [Optional] object Width);
+		object AutoFilter([Optional] object Field, [Optional] object Criteria1);
 		object AutoFit();
 		object Clear();
 		void ClearComments();
@@ -191,6 +193,7 @@ namespace Microsoft.Office.Interop.Excel
 		object Cut([Optional] object Destination);
 		object Delete([Optional] object Shift);
 		void Dirty();
+		object Insert([Optional] object Shift, [Optional] object CopyOrigin);
 		Range Find(object What, [Optional] object After, [Optional] object LookIn, [Optional] object LookAt, [Optional] object SearchOrder, XlSearchDirection SearchDirection = XlSearchDirection.xlNext, object MatchCase = null, object MatchByte = null, object SearchFormat = null);
 		void Merge([Optional] object Across);
 		object Select();

@@ -565,6 +565,41 @@ namespace Microsoft.Office.Interop.Excel
 			return true;
 		}
 
+		/// <summary> Inserts blank cells in place of the first area's, moving its cells and those right of it right, or those below down. </summary>
+		public object Insert([Optional] object Shift, [Optional] object CopyOrigin)
+		{
+			bool right = First.FullColumns || (!IsMissing(Shift) && Convert.ToInt32(Shift) == (int)XlInsertShiftDirection.xlShiftToRight);
+			Sheet.InsertCells(First, right);
+			return true;
+		}
+
+		/// <summary>
+		/// Filters the rows of the first area below its header row by the criterion on its Field-th column ("=x", "<>x",
+		/// "<", "<=", ">", ">=", or x alone for "=x"; "=" alone keeps blanks, "<>" alone keeps non-blanks): the other rows
+		/// are hidden (height 0) until the filter is turned off with AutoFilterMode; one field's criterion at a time.
+		/// </summary>
+		public object AutoFilter([Optional] object Field, [Optional] object Criteria1)
+		{
+			Rect a = First;
+			Sheet.FilteredRows.Clear();
+			Sheet.AutoFilterMode = true;
+			string criterion = IsMissing(Criteria1) ? "<>" : Convert.ToString(Criteria1, CultureInfo.CurrentCulture);
+			string op = new[] { "<>", ">=", "<=", "=", ">", "<" }.FirstOrDefault(criterion.StartsWith) ?? "";
+			string value = criterion.Substring(op.Length);
+			for (int r = a.R1 + 1; r <= a.R2; r++)
+			{
+				CellStore cell = Sheet.Cell(r, a.C1 + (IsMissing(Field) ? 1 : WorksheetClass.ToIndex(Field)) - 1, false);
+				string text = TextOf(cell);
+				double x, y;
+				int order = double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out x) && double.TryParse(value, NumberStyles.Float, CultureInfo.CurrentCulture, out y)
+					? x.CompareTo(y) : string.Compare(text, value, StringComparison.CurrentCultureIgnoreCase);
+				bool keep = op == "<>" ? order != 0 : op == ">=" ? order >= 0 : op == "<=" ? order <= 0 : op == ">" ? order > 0 : op == "<" ? order < 0 : order == 0;
+				if (!keep)
+					Sheet.FilteredRows.Add(r);
+			}
+			return true;
+		}
+
 		/// <summary> Removes the first area's cells and moves the cells right of it left, or those below it up. </summary>
 		public object Delete([Optional] object Shift)
 		{

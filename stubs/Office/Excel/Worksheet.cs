@@ -1,7 +1,8 @@
 // STAND-IN for an Excel worksheet, not the real one: the cells that hold something (keyed by row
 // and column), row heights and column widths, merged areas, pictures, custom properties and names,
-// plus the sheet's own selection. Deleting cells and sorting move cells, comments, formats and the
-// pictures anchored on them as Excel does; pasting takes the cells and pictures that Excel's own
+// plus the sheet's own selection. Inserting and deleting cells and sorting move cells, comments,
+// formats and the pictures anchored on them as Excel does; rows an AutoFilter hides have height 0
+// until AutoFilterMode is turned off; pasting takes the cells and pictures that Excel's own
 // Copy or Cut took while the clipboard still holds their text, else text (tab-separated) or a
 // picture from the clipboard.
 using System;
@@ -25,6 +26,7 @@ namespace Microsoft.Office.Interop.Excel
 		internal readonly Dictionary<int, double> RowHeights = new Dictionary<int, double>();
 		internal readonly Dictionary<int, double> ColumnWidths = new Dictionary<int, double>();
 		internal readonly List<Rect> Merged = new List<Rect>();
+		internal readonly HashSet<int> FilteredRows = new HashSet<int>();
 		internal readonly List<ShapeClass> ShapeList = new List<ShapeClass>();
 		private readonly CustomPropertiesClass _properties = new CustomPropertiesClass();
 		private readonly NamesClass _names = new NamesClass();
@@ -42,7 +44,20 @@ namespace Microsoft.Office.Interop.Excel
 		}
 
 		public Application Application { get { return Workbook.App; } }
-		public bool AutoFilterMode { get; set; }
+		private bool _autoFilterMode;
+
+		/// <summary> Whether an AutoFilter is on; turning it off shows the rows it hid. </summary>
+		public bool AutoFilterMode
+		{
+			get { return _autoFilterMode; }
+			set
+			{
+				_autoFilterMode = value;
+				if (!value)
+					FilteredRows.Clear();
+			}
+		}
+
 		public Range Cells { get { return new RangeClass(this, 1, 1, MaxRows, MaxColumns); } }
 		public Range Rows { get { return new RangeClass(this, new[] { new Rect(1, 1, MaxRows, MaxColumns) }, RangeClass.Kind.Rows); } }
 		public Range Columns { get { return new RangeClass(this, new[] { new Rect(1, 1, MaxRows, MaxColumns) }, RangeClass.Kind.Columns); } }
@@ -205,7 +220,7 @@ namespace Microsoft.Office.Interop.Excel
 		internal double Height(int row)
 		{
 			double height;
-			return RowHeights.TryGetValue(row, out height) ? height : StandardHeight;
+			return FilteredRows.Contains(row) ? 0 : RowHeights.TryGetValue(row, out height) ? height : StandardHeight;
 		}
 
 		internal double Width(int column)
@@ -382,6 +397,23 @@ namespace Microsoft.Office.Interop.Excel
 					sizes.Remove(size.Key);
 					if (size.Key >= first + count)
 						sizes[size.Key - count] = size.Value;
+				}
+			}
+		}
+
+		/// <summary> Inserts blank cells in place of rect's, moving the cells from there right (right) or down; whole columns or rows shift their sizes. </summary>
+		internal void InsertCells(Rect rect, bool right)
+		{
+			Move((r, c) => (right ? r >= rect.R1 && r <= rect.R2 && c >= rect.C1 : c >= rect.C1 && c <= rect.C2 && r >= rect.R1)
+				? (right ? Tuple.Create(r, c + rect.Cols) : Tuple.Create(r + rect.Rows, c)) : Tuple.Create(r, c));
+			Dictionary<int, double> sizes = right ? ColumnWidths : RowHeights;
+			if (right ? rect.FullColumns : rect.FullRows)
+			{
+				int first = right ? rect.C1 : rect.R1, count = right ? rect.Cols : rect.Rows;
+				foreach (var size in sizes.Where(s => s.Key >= first).OrderByDescending(s => s.Key).ToList())
+				{
+					sizes.Remove(size.Key);
+					sizes[size.Key + count] = size.Value;
 				}
 			}
 		}

@@ -382,11 +382,15 @@ namespace LanveTec.EvneRex.ChemDrawExcel.LibChemDrawWrapper.RGroupAnalysis
     public partial class ClipperRga
     {
         /// <summary>
-        /// Nothing in the wrapper creates the native clipper, so there is only the reference to
-        /// drop.
+        /// Frees the native clipper that Analyze created, if any.
         /// </summary>
         public unsafe void Release()
         {
+            if (m_Rga != null)
+            {
+                Module1.DestroyClipperRga(m_Rga);
+                Module1.delete(m_Rga, 16ul);
+            }
             m_Rga = null;
             GC.KeepAlive(this);
         }

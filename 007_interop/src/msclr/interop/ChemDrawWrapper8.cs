@@ -657,10 +657,28 @@ namespace LanveTec.EvneRex.ChemDrawExcel.LibChemDrawWrapper.RGroupAnalysis
             Release();
         }
 
+        /// <summary>
+        /// Analyses target against the R-group query, whose R atoms mark where substituents attach,
+        /// creating the native clipper on first use. A target that fits has its substituents kept
+        /// under uniqueId for GetSubstituent and joins the R-group table. Returns the query's
+        /// highest R-group number when target fits, 0 when it does not, -1 when the query has no
+        /// R-group.
+        /// </summary>
+        public unsafe int Analyze(ClipboardMol query, ClipboardMol target, uint uniqueId, SearchOptions options)
+        {
+            if (m_Rga == null)
+            {
+                m_Rga = Module1.NewClipperRga((ccClipper_Rga*)Module1.@new(16ul));
+            }
+            int result = Module1.AnalyzeRGroups(m_Rga, query.GetWrappedRef(), target.GetWrappedRef(), uniqueId, options.GetWrappedRef());
+            GC.KeepAlive(this);
+            return result;
+        }
+
         public unsafe ClipboardMol GetAnswer()
         {
-            // bth, bti and btj all read from m_Rga, which the constructor sets to null. Each
-            // result is wrapped in a new managed object.
+            // bth, bti and btj all read from m_Rga, which Analyze creates. Each result is wrapped
+            // in a new managed object.
             ClipboardMol answer = new ClipboardMol((ccMoleculeOrReaction*)Module1.btj(m_Rga));
             GC.KeepAlive(this);
             return answer;
