@@ -64,30 +64,10 @@ namespace LanveTec.Tests
 			return app.ActiveWorkbook;
 		}
 
-		/// <summary> Runs the command, each message box it shows noted in said and answered No (else closed). </summary>
-		static void Run(Commands command, List<string> said = null)
+		/// <summary> Runs the command; gives the messages it showed, each answered No where it asks (the library is not made). </summary>
+		static List<string> Run(Commands command)
 		{
-			using (Timer timer = new Timer { Interval = 50 })
-			{
-				timer.Tick += delegate
-				{
-					foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Visible).ToArray())
-					{
-						System.Reflection.FieldInfo text = form.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-						if (text == null)
-							continue;
-						if (said != null)
-							said.Add((string)text.GetValue(form));
-						Button no = form.Controls.OfType<Button>().FirstOrDefault(b => b.DialogResult == DialogResult.No);
-						if (no != null)
-							no.PerformClick();
-						else
-							form.Close();
-					}
-				};
-				timer.Start();
-				ClassFactory.CommandHandler.Execute(command);
-			}
+			return AddInTests.Answering(() => ClassFactory.CommandHandler.Execute(command), null, DialogResult.No);
 		}
 
 		/// <summary> The values of a sheet's table from row 4, a row a line, cells separated by "|". </summary>
@@ -121,11 +101,11 @@ namespace LanveTec.Tests
 		{
 			ExcelAddIn addIn;
 			Workbook book = Prepare(out addIn, true, new[] { Acetic, Acetic }, new[] { Methylamine });
-			List<string> said = new List<string>();
+			List<string> said;
 			Settings.Default.DiscardDuplicateProducts = true;
 			try
 			{
-				Run(Commands.CombiNewExperiment, said);
+				said = Run(Commands.CombiNewExperiment);
 			}
 			finally
 			{
@@ -141,10 +121,7 @@ namespace LanveTec.Tests
 		{
 			ExcelAddIn addIn;
 			Workbook book = Prepare(out addIn, false, new[] { Acetic }, new[] { Methylamine });
-			List<string> said = new List<string>();
-			Run(Commands.CombiNewExperiment, said);
-
-			Assert.Equal(new[] { Resources.Msg_NoReactants }, said);
+			Assert.Equal(new[] { Resources.Msg_NoReactants }, Run(Commands.CombiNewExperiment));
 			Assert.Equal(4, book.Worksheets.Count);
 		}
 
@@ -194,7 +171,7 @@ namespace LanveTec.Tests
 			ExcelAddIn addIn;
 			AddInTests.Connect(out addIn);
 			bool before = Settings.Default.ShowFullReaction;
-			Action<string> change = button => Answer(form =>
+			Action<string, string> change = (control, button) => AddInTests.Answering(() => addIn.RibbonHandler(new RibbonControlClass(control)), form =>
 			{
 				CheckBox check = (CheckBox)form.Controls.Find("showFullReactionCheckBox", true).Single();
 				check.Checked = !check.Checked;
@@ -203,11 +180,9 @@ namespace LanveTec.Tests
 			});
 			try
 			{
-				change("BaseCancelButton");
-				addIn.RibbonHandler(new RibbonControlClass("RB13_CombiPreferences"));
+				change("RB13_CombiPreferences", "BaseCancelButton");
 				Assert.Equal(before, Settings.Default.ShowFullReaction);
-				change("BaseOKButton");
-				addIn.RibbonHandler(new RibbonControlClass("RB13_CombiPreferencesLauncher"));
+				change("RB13_CombiPreferencesLauncher", "BaseOKButton");
 				Settings.Default.Reload();
 				Assert.Equal(!before, Settings.Default.ShowFullReaction);
 			}

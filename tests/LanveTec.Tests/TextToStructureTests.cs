@@ -45,31 +45,10 @@ namespace LanveTec.Tests
 			sheet.get_Range("A1").Value2 = "C1CC";
 
 			// The SDK call SMILES To Molecule: cell and sheet.
-			List<string> shown = Answered(() => addIn.Execute(3009, new object[] { "A1", sheet.Name }));
+			List<string> shown = AddInTests.Answering(() => addIn.Execute(3009, new object[] { "A1", sheet.Name }));
 			Assert.Equal("C1CC", sheet.get_Range("A1").Value2);
 			Assert.Null(sheet.get_Range("A1").Comment);
 			Assert.Equal(new[] { Resources.Msg_ProblemStructure }, shown);
-		}
-
-		/// <summary> Runs the action, closing the modal windows it opens; gives their texts (a message box's message). </summary>
-		static List<string> Answered(System.Action action)
-		{
-			var shown = new List<string>();
-			Form[] before = System.Windows.Forms.Application.OpenForms.Cast<Form>().ToArray();
-			using (var timer = new Timer { Interval = 200 })
-			{
-				timer.Tick += (sender, e) =>
-				{
-					foreach (Form form in System.Windows.Forms.Application.OpenForms.Cast<Form>().Where(f => f.Modal && !before.Contains(f)).ToArray())
-					{
-						shown.Add(form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form) as string ?? form.Text);
-						form.Close();
-					}
-				};
-				timer.Start();
-				action();
-			}
-			return shown;
 		}
 	}
 }
