@@ -29,7 +29,11 @@ namespace LanveTec.Examples
 			"  sheet <name>              activates the sheet (a click on its tab)\n" +
 			"  select <cell>             selects a cell of the active sheet\n" +
 			"  load <file> [cell]        loads a structure file into the cell (default: the active cell)\n" +
-			"  ribbon <Command>          a click on the ribbon control RB13_<Command>\n" +
+			"  ribbon <Command>          a click on the ribbon control RB13_<Command>, or on Excel's own command that the add-in\n" +
+			"                            takes over (Cut, Copy, Paste, SortAscendingExcel...)\n" +
+			"  picture <cell> <percent>  the user resizes the cell's picture to that percentage of its size\n" +
+			"  property <name> <value>   a custom property of the active sheet, as a workbook saved by an older version has it\n" +
+			"  comment <cell> <text>     a comment put on the cell (a structure of the older form is such a comment)\n" +
 			"  execute <id> [arg ...]    the macro file's call Execute(id, args); numbers and true/false as such\n" +
 			"  formula <cell> <formula>  a worksheet formula, e.g. =CHEM_FORMULA(A1); text without '=' is the cell's value\n" +
 			"  clipboard                 the clipboard's formats and text\n" +
@@ -130,11 +134,32 @@ namespace LanveTec.Examples
 						Report("load " + cell, addIn.Execute(3005, new object[] { file, cell, sheet.Name }));
 						break;
 					case "ribbon":
+						if (XDocument.Parse(customUI).Descendants().Any(c => (string)c.Attribute("idMso") == args[i + 1]))
+						{
+							// Excel's own command: the add-in's handler says whether Excel's own action is cancelled.
+							bool cancelDefault = false;
+							addIn.BuiltInCommandHandler(new RibbonControlClass(args[++i]), ref cancelDefault);
+							Console.WriteLine("ribbon {0}{1}", args[i], cancelDefault ? "" : " (left to Excel)");
+							break;
+						}
 						// A control the ribbon shows disabled (the licence stand-in leaves most so) gets its click
 						// all the same: the command's code after that check runs.
 						RibbonControlClass clicked = new RibbonControlClass("RB13_" + args[++i]);
 						Console.WriteLine("ribbon {0}{1}", clicked.Id, addIn.OnGetStateChange(clicked) ? "" : " (disabled in the ribbon)");
 						addIn.RibbonHandler(clicked);
+						break;
+					case "picture":
+						Shape picture = sheet.Shapes.Cast<Shape>().First(p => Address(p.TopLeftCell) == args[i + 1].ToUpperInvariant());
+						float percent = float.Parse(args[i + 2]) / 100;
+						picture.ScaleWidth(percent, MsoTriState.msoFalse);
+						picture.ScaleHeight(percent, MsoTriState.msoFalse);
+						i += 2;
+						break;
+					case "comment":
+						sheet.get_Range(args[++i]).AddComment(args[++i]);
+						break;
+					case "property":
+						sheet.CustomProperties.Add(args[++i], args[++i]);
 						break;
 					case "execute":
 						int id = int.Parse(args[++i]);
@@ -144,7 +169,12 @@ namespace LanveTec.Examples
 						break;
 					case "formula":
 						Range target = sheet.get_Range(args[++i]);
-						target.Formula = args[++i];
+						// As typed into the cell: a number is kept as a number.
+						double number;
+						if (double.TryParse(args[++i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number))
+							target.Value2 = number;
+						else
+							target.Formula = args[i];
 						addIn.Execute(2003, new object[] { app.ActiveWorkbook.Name, sheet.Name, Address(target) });
 						break;
 					case "clipboard":
@@ -210,7 +240,7 @@ namespace LanveTec.Examples
 
 		static bool IsStep(string arg)
 		{
-			return new[] { "list", "sheet", "select", "load", "ribbon", "execute", "formula", "clipboard", "pane" }.Contains(arg);
+			return new[] { "list", "sheet", "select", "picture", "property", "comment", "load", "ribbon", "execute", "formula", "clipboard", "pane" }.Contains(arg);
 		}
 
 		static bool IsCell(string arg)
@@ -274,8 +304,8 @@ namespace LanveTec.Examples
 			if (hidden.Length > 0)
 				output.WriteLine("  hidden rows: {0}", hidden);
 			foreach (Shape shape in sheet.Shapes)
-				output.WriteLine("  shape {0} at {1}, {2:0.#} x {3:0.#} pt, {4}, on click {5}", shape.Name, Address(shape.TopLeftCell), shape.Width, shape.Height,
-					shape.Visible == MsoTriState.msoTrue ? "visible" : "hidden", shape.OnAction);
+				output.WriteLine("  shape {0} at {1}, {2:0.#} x {3:0.#} pt (its row {4:0.#} pt high), {5}, on click {6}", shape.Name, Address(shape.TopLeftCell), shape.Width, shape.Height,
+					Convert.ToDouble(shape.TopLeftCell.Height), shape.Visible == MsoTriState.msoTrue ? "visible" : "hidden", shape.OnAction);
 		}
 
 		/// <summary>
