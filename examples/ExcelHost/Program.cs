@@ -23,7 +23,7 @@ namespace LanveTec.Examples
 	/// </summary>
 	static class Program
 	{
-		const string Usage = "ExcelHost [--answer] [step ...]; --answer answers each window the add-in opens with its default button\n" +
+		const string Usage = "ExcelHost [--answer] [/cdxl:option,...] [step ...]; --answer answers each window the add-in opens with its default button\n" +
 			"(without it they wait for the user, and the host's window stays open until closed); each step one of\n" +
 			"  list                      the ribbon's commands, their labels and whether they are enabled\n" +
 			"  sheet <name>              activates the sheet (a click on its tab)\n" +
@@ -201,6 +201,9 @@ namespace LanveTec.Examples
 							paneControl.GetType().GetMethod("set_Data").Invoke(paneControl, new object[] { "chemical/x-mdl-molfile", File.ReadAllText(value) });
 						break;
 					default:
+						// An option of Excel's command line (/cdxl:...) is the add-in's to read.
+						if (args[i].StartsWith("/"))
+							break;
 						Console.WriteLine(Usage);
 						return 2;
 				}
