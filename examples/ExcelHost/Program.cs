@@ -197,6 +197,7 @@ namespace LanveTec.Examples
 				System.Windows.Forms.Application.Run(window);
 				refresh.Stop();
 			}
+			Console.WriteLine("sheets: {0}", string.Join(", ", app.Worksheets.Cast<Worksheet>().Select(s => s.Name)));
 			PrintSheet((Worksheet)app.ActiveSheet, Console.Out);
 			Array none = null;
 			addIn.OnDisconnection(ext_DisconnectMode.ext_dm_HostShutdown, ref none);

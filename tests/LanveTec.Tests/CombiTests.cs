@@ -21,8 +21,8 @@ namespace LanveTec.Tests
 	/// </summary>
 	public class CombiTests
 	{
-		static readonly Molecule Acetic = Mol("CCOO", 1, 2, 1, 2, 3, 2, 2, 4, 1), Formic = Mol("COO", 1, 2, 2, 1, 3, 1);
-		static readonly Molecule Methylamine = Mol("CN", 1, 2, 1), Ammonia = Mol("N");
+		internal static readonly Molecule Acetic = Mol("CCOO", 1, 2, 1, 2, 3, 2, 2, 4, 1), Formic = Mol("COO", 1, 2, 2, 1, 3, 1);
+		internal static readonly Molecule Methylamine = Mol("CN", 1, 2, 1), Ammonia = Mol("N");
 
 		static Molecule Generic(Molecule m, int rNumber)
 		{
@@ -34,7 +34,7 @@ namespace LanveTec.Tests
 		/// A new Excel with the add-in and the combinatorial tools, a reaction sheet and its master reactant sheets
 		/// holding the reactants given (marked Use when use says so); the library is not made.
 		/// </summary>
-		static Workbook Prepare(out ExcelAddIn addIn, bool use, params Molecule[][] reactants)
+		internal static Workbook Prepare(out ExcelAddIn addIn, bool use, params Molecule[][] reactants)
 		{
 			ApplicationClass app = AddInTests.Connect(out addIn);
 			ClassFactory.CombiInstalled = true;
@@ -65,7 +65,7 @@ namespace LanveTec.Tests
 		}
 
 		/// <summary> Runs the command, each message box it shows noted in said and answered No (else closed). </summary>
-		static void Run(Commands command, List<string> said = null)
+		internal static void Run(Commands command, List<string> said = null)
 		{
 			using (Timer timer = new Timer { Interval = 50 })
 			{
@@ -91,7 +91,7 @@ namespace LanveTec.Tests
 		}
 
 		/// <summary> The values of a sheet's table from row 4, a row a line, cells separated by "|". </summary>
-		static string[] Table(Worksheet sheet)
+		internal static string[] Table(Worksheet sheet)
 		{
 			Range used = sheet.UsedRange;
 			return Enumerable.Range(4, used.Row + used.Rows.Count - 4).Select(row => string.Join("|",

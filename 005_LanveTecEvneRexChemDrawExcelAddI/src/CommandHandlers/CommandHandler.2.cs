@@ -708,15 +708,21 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
         {
             for (int column = 1; column <= columns; column++)
             {
-                Range source = from.Cells[fromRow, column] as Range;
-                Range target = to.Cells[toRow, column] as Range;
-                CellData cellData = Globals.GetCellData(source);
-                if (cellData.Data != null)
-                {
-                    AddPicture(to, cellData.Data, target, cellData.Text);
-                }
-                target.Value2 = source.Value2;
+                CopyCombiCell(from.Cells[fromRow, column] as Range, to.Cells[toRow, column] as Range);
             }
+        }
+
+        /// <summary>
+        /// Copies a cell of a combinatorial sheet: its value, and a structure with its picture.
+        /// </summary>
+        private void CopyCombiCell(Range source, Range target)
+        {
+            CellData cellData = Globals.GetCellData(source);
+            if (cellData.Data != null)
+            {
+                AddPicture(target.Worksheet, cellData.Data, target, cellData.Text);
+            }
+            target.Value2 = source.Value2;
         }
 
         /// <summary>
@@ -832,6 +838,275 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                     sheet.UsedRange.Interior.ColorIndex = XlColorIndex.xlColorIndexNone;
                 }
             }
+        }
+
+        /// <summary>
+        /// Configures the wells of the plates (compound, empty or control) for the active
+        /// experiment sheet's kind, reactant or product; OK keeps the layout for the workbook.
+        /// </summary>
+        void CombiPlatesConfigure()
+        {
+            WorkbookData workbookData = ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name];
+            using (frmPlates dialog = new frmPlates { ConfigureMode = true, ConfigTypeReactant = _ActiveSheet.GetCdxlProperty().SheetType == EvneRexSheetType.ExptReactant })
+            {
+                if (DialogResult.OK == dialog.ShowDialog(ClassFactory.Win32hWnd))
+                {
+                    if (dialog.ConfigTypeReactant)
+                        workbookData._ReactantPlates = dialog.GetConfigPlatesState();
+                    else
+                        workbookData._ProductPlates = dialog.GetConfigPlatesState();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Assigns the compound rows of the active experiment sheet, in their order, to the
+        /// compound wells of as many plates of the configured layout as they need, the wells taken
+        /// as AssignCompoundsFrom says. The well columns (PlatesHeaderText) are added after the
+        /// table when missing; a row is inserted for each control or empty well on the way, so
+        /// that each plate's wells take consecutive rows.
+        /// </summary>
+        void CombiPlatesAssignToWell()
+        {
+            byte[,] plates = ActivePlates();
+            if (!plates.Cast<byte>().Contains((byte)0))
+            {
+                MessageBox.Show(Resources.Msg_WellAssignmentInvalid, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            int column = WellPlateColumn();
+            if (column == 0)
+            {
+                column = _ActiveSheet.UsedRange.Column + _ActiveSheet.UsedRange.Columns.Count;
+                string[] headers = Resources.PlatesHeaderText.Split(',');
+                for (int i = 0; i < headers.Length; i++)
+                {
+                    (_ActiveSheet.Cells[4, column + i] as Range).Value2 = headers[i];
+                }
+            }
+            else
+            {
+                // Assigned again from the start.
+                DeleteWellRows();
+            }
+            int rows = plates.GetLength(0), columns = plates.GetLength(1);
+            bool topToBottom = Properties.Settings.Default.AssignCompoundsFrom == (int)optAssignType.TopToBottom;
+            int compounds = _ActiveSheet.UsedRange.Row + _ActiveSheet.UsedRange.Rows.Count - 5;
+            for (int well = 0, row = 5; compounds > 0; well++, row++)
+            {
+                int index = well % (rows * columns);
+                int wellRow = topToBottom ? index % rows : index / columns, wellColumn = topToBottom ? index / rows : index % columns;
+                if (plates[wellRow, wellColumn] == 0)
+                {
+                    compounds--;
+                }
+                else
+                {
+                    (_ActiveSheet.Cells[row, 1] as Range).EntireRow.Insert(XlInsertShiftDirection.xlShiftDown, Type.Missing);
+                    (_ActiveSheet.Cells[row, 1] as Range).Value2 = plates[wellRow, wellColumn] == 1 ? Resources.CombiEmptyWellText : Resources.CombiControlWellText;
+                }
+                (_ActiveSheet.Cells[row, column] as Range).Value2 = well / (rows * columns) + 1;
+                (_ActiveSheet.Cells[row, column + 1] as Range).Value2 = wellRow + 1;
+                (_ActiveSheet.Cells[row, column + 2] as Range).Value2 = wellColumn + 1;
+            }
+        }
+
+        /// <summary>
+        /// Shows the plates assigned on the active experiment sheet; a click on a well selects its
+        /// row.
+        /// </summary>
+        void CombiPlatesBrowse()
+        {
+            int column = WellPlateColumn();
+            if (column == 0)
+            {
+                MessageBox.Show(Resources.Msg_WellColumnsNotFound, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            Dictionary<int, string> plateRows = AssignedPlates(column);
+            if (plateRows.Count == 0)
+            {
+                MessageBox.Show(Resources.Msg_WellsNotAssigned, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            // The dialog shows each plate in the workbook's layout arrays, so the configured
+            // layouts are put back afterwards.
+            WorkbookData workbookData = ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name];
+            byte[,] productPlates = (byte[,])workbookData._ProductPlates.Clone(), reactantPlates = (byte[,])workbookData._ReactantPlates.Clone();
+            try
+            {
+                using (frmPlates dialog = new frmPlates { ConfigureMode = false, PlateCount = plateRows.Count, PlateInfoMap = plateRows })
+                {
+                    dialog.ShowDialog(ClassFactory.Win32hWnd);
+                }
+            }
+            finally
+            {
+                workbookData._ProductPlates = productPlates;
+                workbookData._ReactantPlates = reactantPlates;
+            }
+        }
+
+        /// <summary>
+        /// Takes the assignment away: the rows of control and empty wells and the well columns.
+        /// </summary>
+        void CombiPlatesRemoveAssignments()
+        {
+            int column = WellPlateColumn();
+            if (column == 0)
+            {
+                MessageBox.Show(Resources.Msg_WellColumnsNotFound, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            DeleteWellRows();
+            _ActiveSheet.Range[_ActiveSheet.Cells[4, column] as Range, _ActiveSheet.Cells[4, column + 2] as Range].EntireColumn.Delete(XlDeleteShiftDirection.xlShiftToLeft);
+        }
+
+        /// <summary>
+        /// Adds a plate sheet for each plate assigned on the active experiment sheet, named after
+        /// it and the plate's number: the grid of wells, labelled as PlateRowLabel and
+        /// PlateColumnLabel say, each well holding its compound's structure, or the text of a
+        /// control or empty well (a compound without structure is unknown).
+        /// </summary>
+        void CombiPlatesCreateWorksheets()
+        {
+            Worksheet sheet = _ActiveSheet;
+            int column = WellPlateColumn();
+            Dictionary<int, string> plateRows = column == 0 ? new Dictionary<int, string>() : AssignedPlates(column);
+            if (plateRows.Count == 0)
+            {
+                MessageBox.Show(Resources.Msg_WellsNotAssigned, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            Func<int, string> name = plate => string.Format("{0} {1}", sheet.Name, plate);
+            if (ClassFactory.ThisApplication.Worksheets.Cast<Worksheet>().Any(worksheet => plateRows.Keys.Select(name).Contains(worksheet.Name)))
+            {
+                MessageBox.Show(Resources.Msg_CombiSheetExist, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                return;
+            }
+            byte[,] plates = ActivePlates();
+            int structureColumn = GetColumnIndex(sheet, Resources.StructurePrefix, 4, 1);
+            foreach (KeyValuePair<int, string> plate in plateRows)
+            {
+                Worksheet plateSheet = AddWorksheet(EvneRexSheetType.Plate);
+                plateSheet.Name = name(plate.Key);
+                for (int i = 1; i <= plates.GetLength(0); i++)
+                {
+                    (plateSheet.Cells[i + 1, 1] as Range).Value2 = PlateLabel(i, Properties.Settings.Default.PlateRowLabel);
+                }
+                for (int i = 1; i <= plates.GetLength(1); i++)
+                {
+                    (plateSheet.Cells[1, i + 1] as Range).Value2 = PlateLabel(i, Properties.Settings.Default.PlateColumnLabel);
+                }
+                string[] span = plate.Value.Split(',');
+                for (int row = int.Parse(span[0]); row <= int.Parse(span[1]); row++)
+                {
+                    Range well = plateSheet.Cells[Convert.ToInt32((sheet.Cells[row, column + 1] as Range).Value2) + 1,
+                        Convert.ToInt32((sheet.Cells[row, column + 2] as Range).Value2) + 1] as Range;
+                    string text = Convert.ToString((sheet.Cells[row, 1] as Range).Value2);
+                    Range structure = sheet.Cells[row, structureColumn] as Range;
+                    if (text == Resources.CombiControlWellText || text == Resources.CombiEmptyWellText)
+                        well.Value2 = text;
+                    else if (Globals.GetCellData(structure).Data == null)
+                        well.Value2 = Resources.CombiUnknownWellText;
+                    else
+                        CopyCombiCell(structure, well);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Deletes the plate sheets once the user confirms.
+        /// </summary>
+        void CombiPlatesDeleteWorksheets()
+        {
+            List<Worksheet> plateSheets = ClassFactory.ThisApplication.Worksheets.Cast<Worksheet>()
+                .Where(worksheet => worksheet.GetCdxlProperty().SheetType == EvneRexSheetType.Plate).ToList();
+            if (plateSheets.Count == 0)
+            {
+                MessageBox.Show(Resources.Msg_NoPlateWorksheets, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
+            if (DialogResult.Yes == MessageBox.Show(Resources.Msg_DeletePlateWorksheets, Resources.MsgBoxTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question))
+            {
+                try
+                {
+                    ClassFactory.ThisApplication.DisplayAlerts = false;
+                    plateSheets.ForEach(worksheet => worksheet.Delete());
+                }
+                finally
+                {
+                    ClassFactory.ThisApplication.DisplayAlerts = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The configured plate layout for the active experiment sheet's kind.
+        /// </summary>
+        private byte[,] ActivePlates()
+        {
+            WorkbookData workbookData = ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name];
+            return _ActiveSheet.GetCdxlProperty().SheetType == EvneRexSheetType.ExptReactant ? workbookData._ReactantPlates : workbookData._ProductPlates;
+        }
+
+        /// <summary>
+        /// The first of the active sheet's well columns (Well Plate, then the well's row and
+        /// column), or 0.
+        /// </summary>
+        private int WellPlateColumn()
+        {
+            return GetColumnIndex(_ActiveSheet, Resources.PlatesHeaderText.Split(',')[0], 4, 1);
+        }
+
+        /// <summary>
+        /// The rows of each plate assigned on the active sheet, as frmPlates takes them: plate
+        /// number to "first row,last row".
+        /// </summary>
+        private Dictionary<int, string> AssignedPlates(int column)
+        {
+            Dictionary<int, string> plateRows = new Dictionary<int, string>();
+            int lastRow = _ActiveSheet.UsedRange.Row + _ActiveSheet.UsedRange.Rows.Count - 1;
+            for (int row = 5; row <= lastRow; row++)
+            {
+                object plate = (_ActiveSheet.Cells[row, column] as Range).Value2;
+                if (plate != null)
+                {
+                    string span;
+                    int number = Convert.ToInt32(plate);
+                    plateRows[number] = (plateRows.TryGetValue(number, out span) ? span.Split(',')[0] : row.ToString()) + "," + row;
+                }
+            }
+            return plateRows;
+        }
+
+        /// <summary>
+        /// Deletes the rows that Assign to Well inserted for control and empty wells.
+        /// </summary>
+        private void DeleteWellRows()
+        {
+            for (int row = _ActiveSheet.UsedRange.Row + _ActiveSheet.UsedRange.Rows.Count - 1; row >= 5; row--)
+            {
+                string text = Convert.ToString((_ActiveSheet.Cells[row, 1] as Range).Value2);
+                if (text == Resources.CombiControlWellText || text == Resources.CombiEmptyWellText)
+                    (_ActiveSheet.Cells[row, 1] as Range).EntireRow.Delete(Type.Missing);
+            }
+        }
+
+        /// <summary>
+        /// A plate's row or column label: its number, or letters (A to Z, then AA) as labelType
+        /// (optLabelType) says.
+        /// </summary>
+        private static object PlateLabel(int index, int labelType)
+        {
+            if (labelType != (int)optLabelType.LabelWithLetters)
+                return index;
+            string letters = string.Empty;
+            for (; index > 0; index = (index - 1) / 26)
+            {
+                letters = (char)('A' + (index - 1) % 26) + letters;
+            }
+            return letters;
         }
 
         /// <summary>
