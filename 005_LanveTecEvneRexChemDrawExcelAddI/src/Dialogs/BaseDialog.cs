@@ -55,7 +55,11 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
 
 		protected override void OnLoad(EventArgs e)
 		{
+			// A title the dialog has already filled in (its format's placeholder replaced) is kept.
+			string title = Text;
 			LocalizationProvider.LocalizeControls(this, Controls);
+			if (!title.Contains("{0}") && Text.Contains("{0}"))
+				Text = title;
 			base.OnLoad(e);
 		}
 	}
