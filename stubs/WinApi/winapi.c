@@ -140,26 +140,37 @@ extern Mono *mono_domain_get(void) __attribute__((weak));
 extern Mono *mono_string_new(Mono *domain, const char *text) __attribute__((weak));
 extern Mono *mono_runtime_invoke(Mono *method, void *obj, void **params, Mono **exc) __attribute__((weak));
 extern void *mono_object_unbox(Mono *obj) __attribute__((weak));
+extern void *mono_threads_enter_gc_unsafe_region(void **stackdata) __attribute__((weak));
+extern void mono_threads_exit_gc_unsafe_region(void *cookie, void **stackdata) __attribute__((weak));
 
-/* Whether the managed clipboard holds data of the registered format (Clipboard.ContainsData(name)). */
+/*
+ * Whether the managed clipboard holds data of the registered format (Clipboard.ContainsData(name)).
+ * The managed objects are handled inside a GC-unsafe region, where the collector sees (and keeps in
+ * place) what this frame points at.
+ */
 int IsClipboardFormatAvailable(unsigned int format)
 {
 	static Mono *containsData;
 	Mono *result, *exc = 0;
-	void *args[1];
-	if (format < 0xC000 || format >= 0xC000u + formatCount || mono_runtime_invoke == 0)
+	void *args[1], *stackdata, *cookie;
+	int available = 0;
+	if (format < 0xC000 || format >= 0xC000u + formatCount || mono_runtime_invoke == 0 || mono_threads_enter_gc_unsafe_region == 0)
 		return 0;
+	cookie = mono_threads_enter_gc_unsafe_region(&stackdata);
 	if (containsData == 0)
 	{
 		Mono *forms = mono_assembly_loaded(mono_assembly_name_new("System.Windows.Forms"));
 		Mono *clipboard = forms == 0 ? 0 : mono_class_from_name(mono_assembly_get_image(forms), "System.Windows.Forms", "Clipboard");
 		containsData = clipboard == 0 ? 0 : mono_class_get_method_from_name(clipboard, "ContainsData", 1);
-		if (containsData == 0)
-			return 0;
 	}
-	args[0] = mono_string_new(mono_domain_get(), formatNames[format - 0xC000]);
-	result = mono_runtime_invoke(containsData, 0, args, &exc);
-	return exc == 0 && result != 0 && *(unsigned char *)mono_object_unbox(result);
+	if (containsData != 0)
+	{
+		args[0] = mono_string_new(mono_domain_get(), formatNames[format - 0xC000]);
+		result = mono_runtime_invoke(containsData, 0, args, &exc);
+		available = exc == 0 && result != 0 && *(unsigned char *)mono_object_unbox(result);
+	}
+	mono_threads_exit_gc_unsafe_region(cookie, &stackdata);
+	return available;
 }
 
 static intptr_t clipboardViewer;
