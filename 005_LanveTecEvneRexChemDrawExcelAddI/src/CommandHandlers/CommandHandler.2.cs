@@ -601,10 +601,10 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 }
                 FormatCombiWorksheet(sheet, EvneRexSheetType.ExptReactant);
                 experimentData._ExperimentSheets.Add(sheet);
-                int idColumn = idHeader.Length == 0 ? 0 : GetColumnIndex(sheet, idHeader, 4, 1);
+                int idColumn = CombiIDColumn(sheet);
                 reactants.Add(Enumerable.Range(5, useRows[i].Count).Select(row => new KeyValuePair<ChemicalData, string>(
                     ChemicalData.LoadData(Convert.ToBase64String(Globals.GetCellData(sheet.Cells[row, 2] as Range).Data)),
-                    idColumn > 0 ? Convert.ToString((sheet.Cells[row, idColumn] as Range).Value2) : row.ToString())).ToList());
+                    CombiReactantID(sheet, idColumn, row))).ToList());
             }
 
             // Every choice of one reactant per sheet, counted like the digits of a number.
@@ -648,12 +648,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
             {
                 Range cell = productSheet.Cells[5 + n, 1] as Range;
                 ChemicalData product = Properties.Settings.Default.ShowFullReaction ? products[n].Key : products[n].Key.Products;
-                byte[] data = Convert.FromBase64String(product.CDXBase64);
-                byte[] formatFlags;
-                string formula = GetFormulaFromClipboardMol(data, out formatFlags);
-                AddPicture(productSheet, data, cell, formula);
-                cell.Value2 = formula;
-                FormatFormulaWithFlags(cell, formatFlags);
+                AddStructure(productSheet, Convert.FromBase64String(product.CDXBase64), cell);
                 for (int i = 0; i < reactants.Count; i++)
                 {
                     (productSheet.Cells[5 + n, i + 2] as Range).Value2 = products[n].Value[i];
@@ -747,22 +742,25 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 
         void CombiExperimentHideAll()
         {
-            WorkbookData workbookData = ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name];
-            foreach (WorkbookData.ExperimentData experiment in workbookData._Experiments.Values)
-            {
-                experiment.ValidateState();
-            }
-            workbookData.ExperimentsVisibility(XlSheetVisibility.xlSheetHidden);
+            AllExperimentsVisibility(XlSheetVisibility.xlSheetHidden);
         }
 
         void CombiExperimentShowAll()
+        {
+            AllExperimentsVisibility(XlSheetVisibility.xlSheetVisible);
+        }
+
+        /// <summary>
+        /// Hides or shows the sheets of every experiment of the active workbook that still has them.
+        /// </summary>
+        private static void AllExperimentsVisibility(XlSheetVisibility visible)
         {
             WorkbookData workbookData = ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name];
             foreach (WorkbookData.ExperimentData experiment in workbookData._Experiments.Values)
             {
                 experiment.ValidateState();
             }
-            workbookData.ExperimentsVisibility(XlSheetVisibility.xlSheetVisible);
+            workbookData.ExperimentsVisibility(visible);
         }
 
         /// <summary>
@@ -783,27 +781,35 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 // The product sheet's column of this reactant sheet's IDs.
                 int productColumn = reactantIndex + 1;
                 Func<int, string> productID = row => Convert.ToString((experiment._ProductSheet.Cells[row, productColumn] as Range).Value2);
+                int idColumn = CombiIDColumn(sheet);
                 if (property.SheetType == EvneRexSheetType.ExptProd)
                 {
                     HashSet<string> ids = new HashSet<string>(selectedRows.Select(productID));
-                    HighlightRows(sheet, row => ids.Contains(CombiReactantID(sheet, row)));
+                    HighlightRows(sheet, row => ids.Contains(CombiReactantID(sheet, idColumn, row)));
                 }
                 else if (property.ReactantIndex == reactantIndex)
                 {
-                    HashSet<string> ids = new HashSet<string>(selectedRows.Select(row => CombiReactantID(sheet, row)));
+                    HashSet<string> ids = new HashSet<string>(selectedRows.Select(row => CombiReactantID(sheet, idColumn, row)));
                     HighlightRows(experiment._ProductSheet, row => ids.Contains(productID(row)));
                 }
             }
         }
 
         /// <summary>
-        /// A reactant's ID on an experiment reactant sheet: its value in the ID column chosen
-        /// with Select ID Column, or its row number.
+        /// The column of an experiment reactant sheet headed as chosen with Select ID Column, or 0.
         /// </summary>
-        private string CombiReactantID(Worksheet sheet, int row)
+        private int CombiIDColumn(Worksheet sheet)
         {
             string idHeader = Properties.Settings.Default.ReactantIDColumnHeader;
-            int idColumn = idHeader.Length == 0 ? 0 : GetColumnIndex(sheet, idHeader, 4, 1);
+            return idHeader.Length == 0 ? 0 : GetColumnIndex(sheet, idHeader, 4, 1);
+        }
+
+        /// <summary>
+        /// A reactant's ID on an experiment reactant sheet: its value in the ID column (see
+        /// CombiIDColumn), or its row number when there is none.
+        /// </summary>
+        private static string CombiReactantID(Worksheet sheet, int idColumn, int row)
+        {
             return idColumn > 0 ? Convert.ToString((sheet.Cells[row, idColumn] as Range).Value2) : row.ToString();
         }
 

@@ -104,12 +104,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                     {
                         if (groups[r - 1] == null)
                             continue;
-                        cell = (Excel.Range)sheet.Cells[table.Row + row - 1, column + r];
-                        byte[] formatFlags;
-                        string formula = GetFormulaFromClipboardMol(groups[r - 1], out formatFlags);
-                        cell.Value2 = formula;
-                        FormatFormulaWithFlags(cell, formatFlags);
-                        AddPicture(sheet, groups[r - 1], cell, formula);
+                        AddStructure(sheet, groups[r - 1], (Excel.Range)sheet.Cells[table.Row + row - 1, column + r]);
                     }
                 }
 

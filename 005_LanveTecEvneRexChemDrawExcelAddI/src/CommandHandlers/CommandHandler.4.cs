@@ -441,11 +441,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                     _problemStructureExists = true;
                     return true;
                 }
-                byte[] formatFlags;
-                string formula = GetFormulaFromClipboardMol(cdx, out formatFlags);
-                AddPicture(worksheet, cdx, cell, formula);
-                cell.Value2 = formula;
-                FormatFormulaWithFlags(cell, formatFlags);
+                AddStructure(worksheet, cdx, cell);
                 return true;
             }, true);
             undoState.RedoState.SaveRangeState(range);

@@ -551,7 +551,14 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 		/// </summary>
 		internal void ConvertBase64Data(Excel.Worksheet worksheet, Excel.Range cell)
 		{
-			byte[] data = Convert.FromBase64String((string)cell.Value2);
+			AddStructure(worksheet, Convert.FromBase64String((string)cell.Value2), cell);
+		}
+
+		/// <summary>
+		/// Makes the cell a structure cell of the CDX data: picture, cell data and formatted formula.
+		/// </summary>
+		internal void AddStructure(Excel.Worksheet worksheet, byte[] data, Excel.Range cell)
+		{
 			byte[] formatFlags;
 			string formula = GetFormulaFromClipboardMol(data, out formatFlags);
 			AddPicture(worksheet, data, cell, formula);
