@@ -37,6 +37,7 @@ namespace LanveTec.Examples
 			"  execute <id> [arg ...]    the macro file's call Execute(id, args); numbers and true/false as such\n" +
 			"  formula <cell> <formula>  a worksheet formula, e.g. =CHEM_FORMULA(A1); text without '=' is the cell's value\n" +
 			"  clipboard                 the clipboard's formats and text\n" +
+			"  cstable <SD file>         ChemScript copies the file's records as a table (clipboard format CS_Excel, and text)\n" +
 			"  pane <control> [value]    a user's action on a control of an open task pane, by name: a button clicked, a tab page,\n" +
 			"                            option or check box chosen, a number or list item set, the structure drawn (a structure file)";
 
@@ -181,6 +182,13 @@ namespace LanveTec.Examples
 						IDataObject data = Clipboard.GetDataObject();
 						Console.WriteLine("clipboard: {0}\n  {1}", string.Join(", ", data.GetFormats()), Clipboard.GetText().TrimEnd().Replace("\r", "").Replace("\n", "\n  "));
 						break;
+					case "cstable":
+						// The table under its own format and, as a copied table is, as text.
+						string table = ChemScriptTable(File.ReadAllText(args[++i]));
+						DataObject copiedTable = new DataObject(DataFormats.Text, table);
+						copiedTable.SetData("CS_Excel", new MemoryStream(System.Text.Encoding.Default.GetBytes(table)));
+						Clipboard.SetDataObject(copiedTable, true);
+						break;
 					case "pane":
 						Control paneControl = System.Windows.Forms.Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.Find(args[++i], true)).FirstOrDefault();
 						string value = i + 1 < args.Length && !IsStep(args[i + 1]) ? args[++i] : null;
@@ -244,12 +252,37 @@ namespace LanveTec.Examples
 
 		static bool IsStep(string arg)
 		{
-			return new[] { "list", "sheet", "select", "picture", "property", "comment", "load", "ribbon", "execute", "formula", "clipboard", "pane" }.Contains(arg);
+			return new[] { "list", "sheet", "select", "picture", "property", "comment", "load", "ribbon", "execute", "formula", "clipboard", "cstable", "pane" }.Contains(arg);
 		}
 
 		static bool IsCell(string arg)
 		{
 			return Regex.IsMatch(arg, @"^\$?[A-Za-z]{1,3}\$?[0-9]+$");
+		}
+
+		/// <summary>
+		/// The table ChemScript puts on the clipboard when it copies SD records: tab-separated text, a header row
+		/// (Structure and the records' data fields), then a row a record whose structure cell is five characters and
+		/// the base64 of the record's molfile.
+		/// </summary>
+		static string ChemScriptTable(string sdFile)
+		{
+			List<string> fields = new List<string>();
+			List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
+			foreach (string record in Regex.Split(sdFile.Replace("\r", ""), @"^\$\$\$\$\n?", RegexOptions.Multiline).Where(r => r.Contains("M  END")))
+			{
+				int end = record.IndexOf("M  END") + "M  END\n".Length;
+				Dictionary<string, string> row = new Dictionary<string, string> { { "Structure", "_X1-#" + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(record.Substring(0, end))) } };
+				foreach (Match field in Regex.Matches(record.Substring(end), @"^>.*<([^>]+)>.*\n((?:.+\n?)*)", RegexOptions.Multiline))
+				{
+					if (!fields.Contains(field.Groups[1].Value))
+						fields.Add(field.Groups[1].Value);
+					row[field.Groups[1].Value] = field.Groups[2].Value.Trim().Replace("\n", " ");
+				}
+				rows.Add(row);
+			}
+			fields.Insert(0, "Structure");
+			return string.Join("\t", fields) + "\r\n" + string.Concat(rows.Select(row => string.Join("\t", fields.Select(f => row.ContainsKey(f) ? row[f] : "")) + "\r\n"));
 		}
 
 		/// <summary> Calls the ribbon callback the control's attribute names, as Excel does by name. </summary>

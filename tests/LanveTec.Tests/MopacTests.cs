@@ -44,7 +44,7 @@ namespace LanveTec.Tests
 				Directory.Delete(work, true);
 		}
 
-		static string Root([CallerFilePath] string source = "")
+		internal static string Root([CallerFilePath] string source = "")
 		{
 			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", ".."));
 		}
