@@ -267,22 +267,11 @@ namespace LanveTec.Examples
 		/// </summary>
 		static string ChemScriptTable(string sdFile)
 		{
-			List<string> fields = new List<string>();
-			List<Dictionary<string, string>> rows = new List<Dictionary<string, string>>();
-			foreach (string record in Regex.Split(sdFile.Replace("\r", ""), @"^\$\$\$\$\n?", RegexOptions.Multiline).Where(r => r.Contains("M  END")))
-			{
-				int end = record.IndexOf("M  END") + "M  END\n".Length;
-				Dictionary<string, string> row = new Dictionary<string, string> { { "Structure", "_X1-#" + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(record.Substring(0, end))) } };
-				foreach (Match field in Regex.Matches(record.Substring(end), @"^>.*<([^>]+)>.*\n((?:.+\n?)*)", RegexOptions.Multiline))
-				{
-					if (!fields.Contains(field.Groups[1].Value))
-						fields.Add(field.Groups[1].Value);
-					row[field.Groups[1].Value] = field.Groups[2].Value.Trim().Replace("\n", " ");
-				}
-				rows.Add(row);
-			}
-			fields.Insert(0, "Structure");
-			return string.Join("\t", fields) + "\r\n" + string.Concat(rows.Select(row => string.Join("\t", fields.Select(f => row.ContainsKey(f) ? row[f] : "")) + "\r\n"));
+			List<Stubs.Chemistry.Molecule> records = Stubs.Chemistry.MolText.ReadSD(new StringReader(sdFile.Replace("\r", ""))).ToList();
+			List<string> fields = records.SelectMany(m => m.Data.Select(d => d.Key)).Distinct().ToList();
+			IEnumerable<string> rows = records.Select(m => "_X1-#" + Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes(Stubs.Chemistry.MolText.WriteMolfile(m, false)))
+				+ string.Concat(fields.Select(f => "\t" + string.Join(" ", m.Data.Where(d => d.Key == f).Select(d => d.Value.Replace("\n", " "))))));
+			return string.Concat(new[] { string.Join("\t", new[] { "Structure" }.Concat(fields)) }.Concat(rows).Select(line => line + "\r\n"));
 		}
 
 		/// <summary> Calls the ribbon callback the control's attribute names, as Excel does by name. </summary>
