@@ -150,8 +150,10 @@ namespace LanveTec
 
             
 
-            // The call blocks until the script exits.
-            p.WaitForExit();
+            // Without redirection the call blocks until the script exits. With redirection the
+            // caller drains the streams, so waiting here could stall on a full pipe.
+            if (!showruntimemsg)
+                p.WaitForExit();
             return p;
         }
 
