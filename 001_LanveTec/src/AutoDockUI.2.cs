@@ -403,9 +403,8 @@ namespace LanveTec
         
         private void button_GenerateEditPrepareReceptorScript_Click(object sender, EventArgs e)
         {
-            // Throws when no receptor has been loaded, since receptor is not checked for null
-            // here.
-            if (receptor.inputFileName == "")
+            // Nothing is done when no receptor has been loaded.
+            if (receptor == null || receptor.inputFileName == "")
                 return;
 
             if (!System.IO.File.Exists(receptor.inputFileName))
@@ -1018,9 +1017,9 @@ namespace LanveTec
                                     }
                                     else
                                     {
-                                        // Text that is not a number throws a FormatException,
-                                        // which this method does not catch.
-                                        j_floatVal = Convert.ToSingle(Current.Text);
+                                        // Text that is not a number is read as zero and refused
+                                        // below.
+                                        float.TryParse(Current.Text, out j_floatVal);
                                     }
                                     if (j_floatVal == 0)
                                     {
