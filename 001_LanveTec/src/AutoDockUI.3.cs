@@ -61,8 +61,8 @@ namespace LanveTec
                         // An empty radius box is stored as 0 rather than being parsed.
                         if (control.Text == "")
                             raduis = 0;
-                        else
-                            raduis = Convert.ToSingle(control.Text);
+                        else if (!float.TryParse(control.Text, out raduis))
+                            raduis = 0;
                     }
                     else if (control.Name.CompareTo("ChkPosInside" + nameSymbolSel) == 0)
                     {
@@ -1010,8 +1010,8 @@ namespace LanveTec
         }
 
         /// <summary>
-        /// Loads the docking controls from template.dpf. The values are applied without range
-        /// clamping, and the parse error is reported only afterwards.
+        /// Loads the docking controls from template.dpf. The values are clamped to each control's
+        /// range, and the parse error is reported only afterwards.
         /// </summary>
         public void updateDPFSettingsFromTemplateFile()
         {
@@ -1030,16 +1030,16 @@ namespace LanveTec
                         case "ga_run":
                             // Unboxes as decimal, so the parsed value has to be stored as a
                             // decimal for this cast to succeed.
-                            numericUpDown_docking.Value = (decimal)dpft.dpfParameters[parameter];
+                            numericUpDown_docking.Value = clampToRange(numericUpDown_docking, (decimal)dpft.dpfParameters[parameter]);
                             break;
                         case "ga_num_evals":
-                            numericUpDown_evaluations.Value = (decimal)dpft.dpfParameters[parameter];
+                            numericUpDown_evaluations.Value = clampToRange(numericUpDown_evaluations, (decimal)dpft.dpfParameters[parameter]);
                             break;
                         case "ga_num_generations":
-                            numericUpDown_generations.Value = (decimal)dpft.dpfParameters[parameter];
+                            numericUpDown_generations.Value = clampToRange(numericUpDown_generations, (decimal)dpft.dpfParameters[parameter]);
                             break;
                         case "ga_pop_size":
-                            numericUpDown_population.Value = (decimal)dpft.dpfParameters[parameter];
+                            numericUpDown_population.Value = clampToRange(numericUpDown_population, (decimal)dpft.dpfParameters[parameter]);
                             break;
                     }
                 }
@@ -1049,6 +1049,11 @@ namespace LanveTec
                     ErrorStatusLog(message);
                 }
             }
+        }
+
+        private static decimal clampToRange(NumericUpDown control, decimal value)
+        {
+            return Math.Min(control.Maximum, Math.Max(control.Minimum, value));
         }
 
         private void button_prepareDPF_Click(object sender, EventArgs e)
