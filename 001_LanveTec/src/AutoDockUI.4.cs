@@ -77,6 +77,12 @@ namespace LanveTec
 
         private void buttonRunAutoGrid_Click(object sender, EventArgs e)
         {
+            if (receptor == null)
+            {
+                ErrorStatusLog("Please prepare the receptor pdbqt file.");
+                return;
+            }
+
             writeAutoGridCommand();
             // The batch file is rewritten on each click, even when the worker is already busy and
             // no new run starts.
