@@ -256,7 +256,7 @@ namespace LanveTec
             if ((keyData & (Keys.F16 | Keys.F17)) == Keys.V && ((keyData & Keys.Control) != 0))
             {
                 string clipText = Clipboard.GetText();
-                if (clipText != null)
+                if (clipText != null && !txtEditor.ReadOnly)
                 {
                     txtEditor.SelectedText = clipText;
                 }
