@@ -606,6 +606,7 @@ namespace LanveTec.EvneRex.GaussianDriver
                 tbLinks.SelectedIndex += 1;
             }
             links.Insert(this.tbLinks.SelectedIndex, link);
+            this.tbLinks_SelectedIndexChanged(this.tbLinks, EventArgs.Empty);
         }
 
         private void btnRemoveLink_Click(object sender, EventArgs e)
