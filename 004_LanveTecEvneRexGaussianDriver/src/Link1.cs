@@ -630,7 +630,11 @@ namespace LanveTec.EvneRex.GaussianDriver
                         cmbSolvation.Items.Add(s);
                 }
                 else if (cmbSolvation.Items.Contains(s))
+                {
                     cmbSolvation.Items.Remove(s);
+                    if (cmbSolvation.SelectedIndex < 0)
+                        cmbSolvation.SelectedItem = kNone;
+                }
             }
         }
 
