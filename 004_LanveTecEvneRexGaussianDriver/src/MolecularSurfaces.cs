@@ -32,7 +32,7 @@ namespace LanveTec.EvneRex.GaussianDriver
 		public override bool Reader(ReaderArgs args, CEXML results)
 		{
 			// Only a checkpoint file that exists on disk is exported; it is never read here.
-			FileStream filestream = args.FChkStream.BaseStream as FileStream;
+			FileStream filestream = args.FChkStream != null ? args.FChkStream.BaseStream as FileStream : null;
 			if( filestream != null && File.Exists( filestream.Name ) )
 			{
 				// The file is copied to a temporary path, and that path is what the result node
