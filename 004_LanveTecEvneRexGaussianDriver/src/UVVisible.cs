@@ -113,9 +113,9 @@ namespace LanveTec.EvneRex.GaussianDriver
 						// The orbital numbers are stored as offsets, for example up 12 with homo
 						// 12 gives 0 and low 14 with lumo 13 gives 1.
 						TProperty.ExcitedState uv = new TProperty.ExcitedState(energy, oscstrength, (up-homo), (low-lumo));
-						// Zero or negative energies are dropped; Add throws on a duplicate energy
-						// key.
-						if (energy > 0.0)
+						// Zero or negative energies are dropped; a repeated energy keeps the first
+						// state.
+						if (energy > 0.0 && !prop.ContainsKey(energy))
 							prop.Add(energy, uv);
 					}
 				}
