@@ -116,23 +116,23 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.ClipboardHelper
                     Formats.CDXLTableFormatString,
                     cdxlContent);
 
-            // Each format is read from the ChemDraw control's data object. A format it lacks is
-            // stored as null.
+            // Each format is read from the ChemDraw control's data object when a structure was
+            // copied. Otherwise, or when the control lacks the format, it is stored as null.
             dataObject.AddFormat(
                 Formats.CDIFFormatString,
-                GetCDAXMemoryStreamFor(Formats.CDIFFormatIdentifier));
+                cdif == null ? null : GetCDAXMemoryStreamFor(Formats.CDIFFormatIdentifier));
 
             dataObject.AddFormat(
                 Formats.CDSDFormatString,
-                GetCDAXMemoryStreamFor(Formats.CDSDFormatIdentifier));
+                cdif == null ? null : GetCDAXMemoryStreamFor(Formats.CDSDFormatIdentifier));
 
             dataObject.AddFormat(
                 Formats.MDLCTFormatString,
-                GetCDAXMemoryStreamFor(Formats.MDLCTFormatIdentifier));
+                cdif == null ? null : GetCDAXMemoryStreamFor(Formats.MDLCTFormatIdentifier));
 
             dataObject.AddFormat(
                 Formats.MDLSKFormatString,
-                GetCDAXMemoryStreamFor(Formats.MDLSKFormatIdentifier));
+                cdif == null ? null : GetCDAXMemoryStreamFor(Formats.MDLSKFormatIdentifier));
 
             // The wrapper keeps the formats already on the clipboard, so the host's own copy must
             // have happened before this call.
