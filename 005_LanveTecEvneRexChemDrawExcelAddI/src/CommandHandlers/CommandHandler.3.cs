@@ -592,6 +592,11 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                         System.Windows.Forms.MessageBox.Show(ClassFactory.Win32hWnd, Resources.Msg_CombiNoReactant, Resources.MsgBoxTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
                         iReturn = 0;
                     }
+                    else
+                    {
+                        Logger.WriteLog("SearchUsingChemFinder", ex, System.Diagnostics.EventLogEntryType.Error);
+                        iReturn = -1;
+                    }
                 }
                 else
                 {
