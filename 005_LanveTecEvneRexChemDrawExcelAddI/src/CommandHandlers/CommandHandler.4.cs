@@ -188,7 +188,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                     // Any nonzero field type is treated as text. Text keys are wrapped in single
                     // quotes, and embedded quotes are doubled. For example, O'Neil becomes
                     // Name='O''Neil'.
-                    string CFSearchCriteria = String.Format("{0}={1}{2}{3}", _SelectedCFPrimaryKey, quoteMark ? string.Empty : "'", quoteMark ? searchCriteria : searchCriteria.ToString().Replace("'", "''"), quoteMark ? string.Empty : "'");
+                    string CFSearchCriteria = String.Format("{0}={1}{2}{3}", _SelectedCFPrimaryKey, quoteMark ? "'" : string.Empty, quoteMark ? searchCriteria.ToString().Replace("'", "''") : searchCriteria, quoteMark ? "'" : string.Empty);
                     try
                     {
                         cfDoc.Search(struc, Type.Missing, Type.Missing, CFSearchCriteria, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
