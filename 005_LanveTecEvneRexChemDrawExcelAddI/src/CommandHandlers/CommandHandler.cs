@@ -850,7 +850,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                             string fieldValue = string.Empty;
                             for (int column = table.Column; column <= table.Column + columnCount - 1; column++)
                             {
-                                fieldName = ((Microsoft.Office.Interop.Excel.Range)fieldNamesRange.Cells[1, column]).Text as string;
+                                fieldName = ((Microsoft.Office.Interop.Excel.Range)fieldNamesRange.Cells[1, column - fieldNamesRange.Column + 1]).Text as string;
                                 // The structure column itself is not written as a field.
                                 if (!fieldName.ToLower().Equals(LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Resources.StructurePrefix.ToLower()))
                                 {
