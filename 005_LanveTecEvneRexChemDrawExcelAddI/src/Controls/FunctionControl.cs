@@ -102,16 +102,23 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Controls
             }
             finally
             {
-                if (!restoreFormula)
+                try
                 {
-                    selectedCell.NumberFormat = originalNumberFormat;
-                    if (hasFormula)
+                    if (!restoreFormula)
                     {
-                        if (selectedCell.Formula != originalFormula)
-                            selectedCell.Formula = originalFormula;
+                        selectedCell.NumberFormat = originalNumberFormat;
+                        if (hasFormula)
+                        {
+                            if (selectedCell.Formula != originalFormula)
+                                selectedCell.Formula = originalFormula;
+                        }
+                        else
+                            selectedCell.Value2 = originalFormula;
                     }
-                    else
-                        selectedCell.Value2 = originalFormula;
+                }
+                catch (Exception ex)
+                {
+                    Logger.WriteLog("frmFloating::lstFunctions_DoubleClick", ex, EventLogEntryType.Error);
                 }
                 // Cleared in finally so double-clicks still work after an error.
                 _displayingDlg = false;
