@@ -33,7 +33,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
 		}
 
         /// <summary>
-        /// Each name array must hold at least as many entries as its count, or CopyTo throws. Only
+        /// Each name array must hold at least as many entries as its count, or the copy throws. Only
         /// the first count names reach the combo boxes.
         /// </summary>
         public frmChoosePrimaryKeys( long gnCFField, long gnExcelCol, string[] gascffieldname, string[] gasexcelcolname )
@@ -42,8 +42,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
 			noofXLField = gnExcelCol;
 			CFFieldName = new string[noofCFField];
 			ExcelColName = new string[noofXLField];
-			gascffieldname.CopyTo(CFFieldName, 0);
-			gasexcelcolname.CopyTo(ExcelColName, 0);
+			Array.Copy(gascffieldname, CFFieldName, noofCFField);
+			Array.Copy(gasexcelcolname, ExcelColName, noofXLField);
 
 			InitializeComponent();
 		}
