@@ -30,14 +30,14 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
 		}
 
         /// <summary>
-        /// The name array must hold at least gnCFField entries, or CopyTo throws. Table is read for
+        /// The name array must hold at least gnCFField entries, or the copy throws. Table is read for
         /// its first row of headers.
         /// </summary>
         public frmChooseUpdateFields(int gnCFField, string[] gasCFFieldName, string gsCFPrimaryKey, Range mngrtable)
 		{
             fField = gnCFField;
             FieldNames = new string[fField];
-            gasCFFieldName.CopyTo(FieldNames, 0);
+            Array.Copy(gasCFFieldName, FieldNames, fField);
             PrimaryKey = gsCFPrimaryKey;
             table = mngrtable;
 
