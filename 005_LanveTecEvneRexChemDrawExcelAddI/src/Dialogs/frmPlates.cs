@@ -129,6 +129,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
 				plates = workbookData._ReactantPlates;
 			else
 				plates = workbookData._ProductPlates;
+			plates = (byte[,])plates.Clone();
 			int colIndex = ClassFactory.CommandHandler.GetColumnIndex(activeWorkSheet, "Well Plate", 4, 1);
 			int plateRows = plates.GetLength(0);
 			int plateColumns = plates.GetLength(1);
@@ -159,7 +160,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
 					// number.
 					if (platevalue.CompareTo(plateNumber.ToString()) != 0)
 						break;
-					platevalue = ((object)((Range)activeWorkSheet.Cells[exptRow, 1]).Value2).ToString();
+					object cellValue = ((Range)activeWorkSheet.Cells[exptRow, 1]).Value2;
+					platevalue = cellValue == null ? null : cellValue.ToString();
 					// The two columns right of Well Plate hold the 1-based well row and column.
 					absoluteRow = Convert.ToInt32(((Range)activeWorkSheet.Cells[exptRow, colIndex + 1]).Value2);
 					absoluteColumn = Convert.ToInt32(((Range)activeWorkSheet.Cells[exptRow, colIndex + 2]).Value2);
