@@ -339,6 +339,10 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
                     UserCancelled = false;
                     result = DialogResult.None;
                 }
+                else if (result == DialogResult.Cancel)
+                {
+                    UserCancelled = true;
+                }
 
                 this.DialogResult = result;
 
