@@ -61,6 +61,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
             if (string.Compare(lstHeaders.SelectedItem.ToString(), Properties.Resources.SelectIDDefaultItemText, true) == 0)
             {
                 Properties.Settings.Default.ReactantIDColumnHeader = string.Empty;
+                Properties.Settings.Default.Save();
             }
             else
             {
