@@ -149,9 +149,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.FileReader
             string tempFile = null;
             if (this.Init(filename))
             {
-                // The target extension replaces every occurrence of the lower-cased extension text
-                // in the path. This applies only when the name's extension is already lower case.
-                tempFile = Path.Combine(Path.GetTempPath(), Path.GetFileName(filename.Replace(Path.GetExtension(filename).ToLower(), targetExtension)));
+                // The target extension replaces the file name's extension, whatever its case.
+                tempFile = Path.Combine(Path.GetTempPath(), Path.GetFileName(Path.ChangeExtension(filename, targetExtension)));
                 if (File.Exists(tempFile))
                 {
                     File.Delete(tempFile);
@@ -345,7 +344,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.FileReader
             {
                 Marshal.FinalReleaseComObject(_cfRecordset);
             }
-            if (_cfDoc != null)
+            if (_cfDoc != null && _cfApp != null)
             {
                 Marshal.FinalReleaseComObject(_cfDoc);
             }
