@@ -77,12 +77,13 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
         public static bool TrueForAll(this Excel.Range selection, Func<Excel.Range, bool> action, bool breakOnFirstMatch)
         {
             // The result is for the last cell visited. With breakOnFirstMatch it is true once any
-            // cell matches; otherwise the last cell decides. An empty selection gives false.
+            // cell matches; otherwise it is true only when every cell matches. An empty selection gives false.
             bool result = false;
             foreach (Excel.Range item in selection)
             {
                 result = action(item);
                 if (result && breakOnFirstMatch) break;
+                if (!result && !breakOnFirstMatch) break;
             }
             return result;
         }
@@ -472,9 +473,9 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 
         public static void WriteToFile(this byte[] array, string filename, bool append, System.Text.Encoding encoding)
         {
-            // FileMode.Create truncates an existing file. The encoding affects only string writes,
+            // With append the bytes are added to an existing file; otherwise it is truncated. The encoding affects only string writes,
             // and the byte array is written as is.
-            using (System.IO.FileStream fileStream = new System.IO.FileStream(filename, System.IO.FileMode.Create))
+            using (System.IO.FileStream fileStream = new System.IO.FileStream(filename, append ? System.IO.FileMode.Append : System.IO.FileMode.Create))
             {
                 using (System.IO.BinaryWriter writer = new System.IO.BinaryWriter(fileStream, encoding))
                 {
