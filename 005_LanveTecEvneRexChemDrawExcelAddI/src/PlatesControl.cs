@@ -76,6 +76,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 			_rows = 1;
 			_columns = 1;
 			this._buttons = new PlateButton[1, 1];
+			CalculateButtonRects();
 			_stringFormat = new StringFormat();
 			_stringFormat.Alignment = StringAlignment.Far;
 			_stringFormat.LineAlignment = StringAlignment.Far;
@@ -189,10 +190,10 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 			if (e.Button == MouseButtons.Left)
 			{
 				// Ceiling gives 1-based indices, e.g. x = 40 gives ceil(40/37) = 2, column 2. A
-				// click in the margin maps to the next cell, and a click at exactly 0 gives 0,
-				// which would index -1.
-				column = (int)Math.Ceiling((e.X + _displayRectangle.X) / ((double)(BUTTON_WIDTH + BUTTON_MARGIN)));
-				row = (int)Math.Ceiling((e.Y + _displayRectangle.Y) / ((double)(BUTTON_HEIGHT + BUTTON_MARGIN)));
+				// click in the margin maps to the next cell, and a click at exactly 0 is raised
+				// to 1.
+				column = Math.Max(1, (int)Math.Ceiling((e.X + _displayRectangle.X) / ((double)(BUTTON_WIDTH + BUTTON_MARGIN))));
+				row = Math.Max(1, (int)Math.Ceiling((e.Y + _displayRectangle.Y) / ((double)(BUTTON_HEIGHT + BUTTON_MARGIN))));
 				if (((column <= _columns) && (row <= _rows)) && (_buttons[row - 1, column - 1]._Enabled == true))
 				{
 					// In configure mode a click selects the well and advances its colour.
@@ -250,9 +251,16 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 					{
 						HorizontalScroll.Value += (_selectedButton._Bounds.Right - _displayRectangle.Right);
 					}
-					// Only horizontal scrolling is calculated; the vertical position is always set
-					// to 1 here.
-					VerticalScroll.Value = 1;
+					// The vertical position is moved only when the well lies above or below the
+					// visible area.
+					if (_selectedButton._Bounds.Y < _displayRectangle.Y)
+					{
+						VerticalScroll.Value -= (_displayRectangle.Y - _selectedButton._Bounds.Y);
+					}
+					else if (_selectedButton._Bounds.Bottom > _displayRectangle.Bottom)
+					{
+						VerticalScroll.Value += (_selectedButton._Bounds.Bottom - _displayRectangle.Bottom);
+					}
 					Refresh();
 				}
 				Invalidate();
