@@ -149,26 +149,31 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Services
             bool result = true;
             try
             {
-                // Only an empty or null structure returns false. Unknown driver types and missing
-                // drivers still return true, so property getters on a null driver can then throw.
+                // An empty or null structure, or a missing driver for a single driver type, returns
+                // false. Unknown driver types still return true.
                 if (!String.IsNullOrEmpty(cexml))
                 {
                     switch (drivertype)
                     {
                         case COEADriverType.ChemPropPro:
                             status = InitChemPropPro(cexml);
+                            result = ChemPropProDriver != null;
                             break;
                         case (COEADriverType.ChemPropStd):
                             status = InitChemPropStd(cexml);
+                            result = ChemPropStdDriver != null;
                             break;
                         case (COEADriverType.LogP):
                             status = InitCLogP(cexml);
+                            result = LogPDriver != null;
                             break;
                         case (COEADriverType.Topological):
                             status = InitTopo(cexml);
+                            result = TopologyDriver != null;
                             break;
                         case (COEADriverType.MolNet):
                             status = InitMolNet(cexml);
+                            result = MolNetDriver != null;
                             break;
                         // Init status for All is dropped; each Init method already logs its own
                         // failures.
