@@ -106,8 +106,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
         {
             IntPtr molPtr = IntPtr.Zero;
             // Default for every value type when the cell has no data or an exception is caught.
-            // The int and double callers cast the result directly, so that string makes their
-            // casts throw. Only the IsStructure and IsReaction paths replace it up front.
+            // The int and double callers check the type before unboxing, so that string makes
+            // them return 0. Only the IsStructure and IsReaction paths replace it up front.
             object returnVal = "N/A";
             ClipboardMol clipboardMol = null;
             try
@@ -220,7 +220,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
         /// <returns>Returns number of atoms in range or 0</returns>
         public int CHEM_NUM_ATOMS(Excel.Range cell, string param)
         {
-            return (int)GetValues(cell, MolValueType.NumAtoms, param);
+            object value = GetValues(cell, MolValueType.NumAtoms, param);
+            return value is int ? (int)value : 0;
         }
 
         /// <summary>
@@ -230,7 +231,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
         /// <returns>Returns molecular weight of structure or 0</returns>
         public double CHEM_MOLWEIGHT(Excel.Range cell)
         {
-            return (double)GetValues(cell, MolValueType.MolWeight, string.Empty);
+            object value = GetValues(cell, MolValueType.MolWeight, string.Empty);
+            return value is double ? (double)value : 0;
         }
 
         /// <summary>
@@ -308,7 +310,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
         /// <returns>Returns number of HB donors in structure or 0</returns>
         public int CHEM_NUM_HBDONORS(Excel.Range cell)
         {
-            return (int)GetValues(cell, MolValueType.HBDonor, string.Empty);
+            object value = GetValues(cell, MolValueType.HBDonor, string.Empty);
+            return value is int ? (int)value : 0;
         }
 
         /// <summary>
@@ -318,7 +321,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
         /// <returns>Returns number of Hydrogen Bond Acceptors in structure.</returns>
         public int CHEM_NUM_HBACCEPTORS(Excel.Range cell)
         {
-            return (int)GetValues(cell, MolValueType.HBAcceptor, string.Empty);
+            object value = GetValues(cell, MolValueType.HBAcceptor, string.Empty);
+            return value is int ? (int)value : 0;
         }
 
         /// <summary>
