@@ -72,14 +72,14 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.UIHandlers.TaskPane
                 // Keeps the form at least 450 points tall before converting to pixels.
                 if (height < 450)
                     height = 450;
-                FloatingForm.Height = (int)(height / ClassFactory.CommandHandler._PixelsPerPoint);
+                FloatingForm.Height = (int)(height * ClassFactory.CommandHandler._PixelsPerPoint);
                 // Places the form 12 pixels in from the right and bottom edges of the Excel
                 // window, converting points to pixels with _PixelsPerPoint.
-                FloatLocation.X = (int)((ClassFactory.ThisApplication.Left + ClassFactory.ThisApplication.Width) / ClassFactory.CommandHandler._PixelsPerPoint) - FloatingForm.Width - 12;
-                FloatLocation.Y = (int)((ClassFactory.ThisApplication.Top + ClassFactory.ThisApplication.Height) / ClassFactory.CommandHandler._PixelsPerPoint) - FloatingForm.Height - 12;
+                FloatLocation.X = (int)((ClassFactory.ThisApplication.Left + ClassFactory.ThisApplication.Width) * ClassFactory.CommandHandler._PixelsPerPoint) - FloatingForm.Width - 12;
+                FloatLocation.Y = (int)((ClassFactory.ThisApplication.Top + ClassFactory.ThisApplication.Height) * ClassFactory.CommandHandler._PixelsPerPoint) - FloatingForm.Height - 12;
                 // Clamps the top edge so a tall form never starts above the Excel window.
-                if (FloatLocation.Y <= ClassFactory.ThisApplication.Top / ClassFactory.CommandHandler._PixelsPerPoint)
-                    FloatLocation.Y = (int)(ClassFactory.ThisApplication.Top / ClassFactory.CommandHandler._PixelsPerPoint);
+                if (FloatLocation.Y <= ClassFactory.ThisApplication.Top * ClassFactory.CommandHandler._PixelsPerPoint)
+                    FloatLocation.Y = (int)(ClassFactory.ThisApplication.Top * ClassFactory.CommandHandler._PixelsPerPoint);
                 FloatingForm.Location = FloatLocation;
             }
 
@@ -100,7 +100,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.UIHandlers.TaskPane
                 // Selecting this tab does nothing visible when CombiChem is not installed and the
                 // tab was never added.
                 case Panes.CombiChem:
-                    FloatingForm.MainTab.SelectTab("tpCombiChem");
+                    if (FloatingForm.MainTab.TabPages.ContainsKey("tpCombiChem"))
+                        FloatingForm.MainTab.SelectTab("tpCombiChem");
                     break;
             }
         }
