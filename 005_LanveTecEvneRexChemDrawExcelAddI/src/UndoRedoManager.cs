@@ -53,11 +53,11 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
                     }
                     else
                     {
-                        // Overwrites the slot after the pointer instead of truncating, so entries
-                        // beyond the new pointer survive in the list. The redo refresh after an
-                        // undo reads the slot at pointer + 1 and can show one of those older
-                        // entries.
-                        _undoRedoList[++_undoRedoListPointer] = CurrentState;
+                        // Drops the entries beyond the pointer, so the abandoned redo branch is
+                        // discarded before the new entry is added.
+                        _undoRedoList.RemoveRange(_undoRedoListPointer + 1, _undoRedoList.Count - _undoRedoListPointer - 1);
+                        _undoRedoList.Add(CurrentState);
+                        _undoRedoListPointer++;
                     }
                     LastSetUndo = CurrentState.UndoState.UndoCommandText;
                     // Registers the entry with Excel's Undo menu. The macro string calls Execute
@@ -223,11 +223,11 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
                         ClassFactory.ThisApplication.OnUndo(string.Empty, string.Empty);
                     }
 
-                    if (_undoRedoList.Count > 0)
+                    if (_undoRedoListPointer < _undoRedoList.Count - 1)
                     {
-                        // With a non-empty list, the pointer after an undo is at most Count - 2,
-                        // so pointer + 1 is a valid index. For example, with 3 entries and the
-                        // pointer at 1, the redo entry shown is index 2.
+                        // A redo entry exists only while the pointer is below the last index. For
+                        // example, with 3 entries and the pointer at 1, the redo entry shown is
+                        // index 2.
                         LastSetRedo = _undoRedoList[_undoRedoListPointer + 1].RedoState.RedoCommandText;
                         ClassFactory.ThisApplication.OnRepeat(LastSetRedo,
                             string.Format("ChemDrawExcel22.xla!'Execute \"1013\", {0}'", 1));

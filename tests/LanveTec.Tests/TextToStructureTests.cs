@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using LanveTec.EvneRex.ChemDrawExcelAddIn;
 using LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers;
@@ -33,6 +35,39 @@ namespace LanveTec.Tests
 			ClassFactory.CommandHandler.Execute(Commands.DoUndo);
 			Assert.Equal("c1ccccc1O", cell.Value2);
 			Assert.Null(cell.Comment);
+		}
+
+		[Fact]
+		public void RedoOffersNoCommandUndoneBeforeANewOne()
+		{
+			ExcelAddIn addIn;
+			ApplicationClass app = AddInTests.Connect(out addIn);
+			Worksheet sheet = (Worksheet)app.ActiveSheet;
+			Action<string, string> convert = (address, smiles) =>
+			{
+				Range cell = sheet.get_Range(address);
+				cell.Value2 = smiles;
+				cell.Select();
+				ClassFactory.CommandHandler.Execute(Commands.SMILESToMolecule);
+			};
+			// Excel's Undo and Repeat items are brought up to date 100 ms after an undo or a redo.
+			Action<Commands> run = command =>
+			{
+				ClassFactory.CommandHandler.Execute(command);
+				Thread.Sleep(300);
+			};
+			convert("A1", "C");
+			convert("A2", "CC");
+			convert("A3", "CCC");
+			run(Commands.DoUndo);
+			run(Commands.DoUndo);
+			// The new command drops the two undone ones, so once it is undone and redone nothing is left to redo.
+			convert("A4", "CCCC");
+			run(Commands.DoUndo);
+			run(Commands.DoRedo);
+			Assert.Equal("C4H10", sheet.get_Range("A4").Value2);
+			Assert.Equal("CCC", sheet.get_Range("A3").Value2);
+			Assert.Equal(string.Empty, app.RepeatText);
 		}
 
 		[Fact]
