@@ -341,9 +341,9 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
                     int row = Target.Rows.Count > ((Excel.Worksheet)Target.Worksheet).UsedRange.Rows.Count ? ((Excel.Worksheet)Target.Worksheet).UsedRange.Rows.Count : Target.Rows.Count;
                     int col = Target.Columns.Count > ((Excel.Worksheet)Target.Worksheet).UsedRange.Columns.Count ? ((Excel.Worksheet)Target.Worksheet).UsedRange.Columns.Count : Target.Columns.Count;
 
-                    // maxRow and maxCol start at 1 and end at the last cell found with a comment,
-                    // in scan order. Example: comments at (2,5) then (4,1) leave maxRow=4 and
-                    // maxCol=1, so the region is the top-left cell through row 4, column 1.
+                    // maxRow and maxCol start at 1 and end at the largest row and column of any
+                    // cell found with a comment. Example: comments at (2,5) then (4,1) leave maxRow=4 and
+                    // maxCol=5, so the region is the top-left cell through row 4, column 5.
                     int maxRow = 1;
                     int maxCol = 1;
 
@@ -353,8 +353,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
                             Excel.Range cell = Target.Cells[rowCount, colCount] as Excel.Range;
                             if (cell.Comment != null)      //If the object is present.
                             {
-                                maxRow = rowCount;
-                                maxCol = colCount;
+                                maxRow = Math.Max(maxRow, rowCount);
+                                maxCol = Math.Max(maxCol, colCount);
 
                                 var cellData = Globals.GetCellData(cell);
                                 // Each pasted cell that carries a comment is written back through
