@@ -68,7 +68,10 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 					for (var n = _ExperimentSheets.Count - 1; n >= 0; n--)
 					{
 						string name = ((Excel._Worksheet)_ExperimentSheets[n]).Name;
-						name = ((Excel._Worksheet)_ProductSheet).Name;
+						if (_ProductSheet != null)
+						{
+							name = ((Excel._Worksheet)_ProductSheet).Name;
+						}
 					}
 				}
 				catch
