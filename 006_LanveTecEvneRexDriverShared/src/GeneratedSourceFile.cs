@@ -44,6 +44,7 @@ namespace LanveTec.EvneRex.DriverShared
             //order of building radio button's checked property is very important to get the right checked
             //status
             rdoLorentzian.Enabled = rdoGaussian.Enabled = true;
+            rdoGaussian.Checked = simulator.functionType == SpectrumSimulationFunctionType.kGaussian;
             rdoEnergyEv.Enabled = rdoEnergyNm.Enabled = rdoEnergyWaveNumber.Enabled = true;
             switch (simulator.energyUnits)
             {
@@ -600,12 +601,12 @@ namespace LanveTec.EvneRex.DriverShared {
                 //the most oppening extram peaks
                 double validContourBoundary = kUVResolution_eV;
                 // With kMaxPeak the highest sample is 1, so the cut is 0.005 of the peak height.
-                // Otherwise 0.005 is scaled by the raw maximum. The comparison is made against
+                // Otherwise 0.005 is scaled by the normalized maximum. The comparison is made against
                 // values that already include yoff.
                 if (normalizeTo != SpectrumSimulationNormalizeTo.kMaxPeak)
                 {
                     //(Current value * Surface) / Surface = 0.005 is the implicit procedure for finding the minimum Y value for the valid contour
-                    validContourBoundary *= maxInt;
+                    validContourBoundary *= maxInt * normFactor;
                 }
                 int ixMin = 0, ixMax = freqRange - 1;
                 iMin = -1;

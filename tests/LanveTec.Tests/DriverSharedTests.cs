@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using LanveTec.EvneRex.COEA;
@@ -60,6 +62,22 @@ namespace LanveTec.Tests
 			Assert.Equal("Og", PeriodTable.GetElement(118).Symbol);
 			Assert.Null(PeriodTable.GetElement("c"));
 			Assert.Null(PeriodTable.GetElement(119));
+		}
+
+		[Fact]
+		public void SpectrumSimulationKeepsItsSettingsAndNormalizesToTheSurface()
+		{
+			SpectrumSimulator simulator = new SpectrumSimulator(SpectrumSimulationSpType.kIR);
+			simulator.SetParams(80, SpectrumSimulationFunctionType.kGaussian, SpectrumSimulationEnergyUnits.kWaveNumber, SpectrumSimulationNormalizeTo.kSurface);
+			// The panel opens on the stored settings; OK writes them back.
+			using (SpectrumSimulationPanel panel = new SpectrumSimulationPanel(simulator))
+				panel.OnHide();
+			Assert.Equal(SpectrumSimulationFunctionType.kGaussian, simulator.functionType);
+
+			double resolution = 0, start = -1;
+			double[] y = simulator.CreatePlotConv(new SortedDictionary<double, double> { { 1000, 50 }, { 1600, 30 } },
+				SpectrumSimulationEnergyUnits.kWaveNumber, ref resolution, ref start, 0, 0);
+			Assert.Equal(1, y.Sum(), 2);
 		}
 
 		[Fact]
