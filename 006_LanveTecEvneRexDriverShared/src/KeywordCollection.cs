@@ -480,7 +480,7 @@ namespace LanveTec.EvneRex.DriverShared
                         if (start < 0)
                                 return null;
                         start += key.Length;
-                        int end = s.IndexOf('\n', start + 1);
+                        int end = s.IndexOf('\n', Math.Min(start + 1, s.Length));
                         //select only this line
                         if (end > start + 1)        //more stuff on this line
                                 s = s.Substring(start, end - start).Trim();

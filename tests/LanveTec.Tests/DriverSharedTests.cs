@@ -29,6 +29,7 @@ namespace LanveTec.Tests
 
 			string route = "# opt=tight freq";
 			Assert.Equal("tight", KeywordGroups.GetKeyValue(route, "opt"));
+			Assert.Equal("", KeywordGroups.GetKeyValue("# freq opt", "opt"));
 			Assert.True(KeywordGroups.SetKeyValue(ref route, "opt", "loose"));
 			Assert.Equal("#  opt=loose freq", route);
 			Assert.False(KeywordGroups.SetKeyValue(ref route, "nmr", "giao"));
