@@ -319,7 +319,7 @@ namespace LanveTec.EvneRex.DriverShared
                         int readLen = kBufferLen / 2;
                         // Near the start of the file only the remaining bytes are read: at
                         // fsPosition 100, 101 bytes from offset 0.
-                        if (fsPosition <= readLen)	//Last is the remainder
+                        if (fsPosition < readLen)	//Last is the remainder
                                 readLen = (int)fsPosition + 1;
                         byte[] buf = new byte[readLen];
                         fileStream.Position = fsPosition - (readLen - 1);

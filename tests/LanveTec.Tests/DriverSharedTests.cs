@@ -106,6 +106,14 @@ namespace LanveTec.Tests
 				Assert.Equal("SCF Done:  E = -2.0", sr.ReadLine());
 				Assert.Equal("-1.0", TextParser.ReadEqualValue(sr, "SCF Done"));
 			}
+			// Read backwards, a last line longer than half the reader's buffer.
+			File.WriteAllText(file, new string('a', 2047) + "\n" + new string('b', 2049));
+			using (FileStream fs = HalfFileStream.OpenSharedFile(file))
+			{
+				RLineReader rl = new RLineReader(fs);
+				Assert.Equal(new string('b', 2049), rl.ReadLine());
+				Assert.Equal(new string('a', 2047), rl.ReadLine());
+			}
 			File.Delete(file);
 		}
 
