@@ -227,7 +227,8 @@ namespace LanveTec.EvneRex.DriverShared
                         // Entry i is the ID of atoms[i]; for atoms loaded by OpenCEXML, which
                         // stores each atom at index ID - 1, this is the identity map.
                         int[] map = new int[AtomCount];
-                        map.SetValue(-1, 0);
+                        if (map.Length > 0)
+                                map.SetValue(-1, 0);
                         int index = 0;
                         foreach (Atom a in atoms)
                                 map[index++] = a.ID;
@@ -243,7 +244,8 @@ namespace LanveTec.EvneRex.DriverShared
                         // 2}, and MapAtomID(1) gives 3. The node count must not exceed AtomCount.
                         int[] map = new int[AtomCount];
                         //initialize the array
-                        map.SetValue(-1, 0);
+                        if (map.Length > 0)
+                                map.SetValue(-1, 0);
                         int index = 0;
                         for (int i = 0; i < zm.NodeCount; ++i)
                         {
