@@ -245,8 +245,18 @@ namespace LanveTec.EvneRex.DriverShared
 			RegistryKey rk = Registry.CurrentUser.OpenSubKey(RegPath(null), true);
 			if (rk != null)
 			{
-				rk.DeleteSubKey(subkey);
-				rk.Close();
+				try
+				{
+					rk.DeleteSubKey(subkey, false);
+				}
+				catch (InvalidOperationException)
+				{
+					return false;
+				}
+				finally
+				{
+					rk.Close();
+				}
 			}
 			return true;
 		}
@@ -259,7 +269,7 @@ namespace LanveTec.EvneRex.DriverShared
 			RegistryKey rk = Registry.CurrentUser.OpenSubKey(RegPath(subkey), true);
 			if (rk != null)
 			{
-				rk.DeleteValue(valuename);
+				rk.DeleteValue(valuename, false);
 				rk.Close();
 			}
 			return true;
