@@ -219,7 +219,7 @@ namespace LanveTec.EvneRex.DriverShared
 				// selection, and returning true stops the default paste. Extra modifiers such as
 				// Shift still match.
 				string data = Clipboard.GetText();
-				if (data != null)
+				if (data != null && !this.txtEditor.ReadOnly)
 					this.txtEditor.SelectedText = data;
 
 				return true;
