@@ -967,7 +967,7 @@ namespace LanveTec.EvneRex.DriverShared {
                                     realspharm = 0.5 * Math.Sqrt(4.7746482927568605) * point.X * point.Z * Math.Pow(r, -2);
                                     break;
                                 case 2:  // dx2-y2
-                                    realspharm = 0.25 * Math.Sqrt(4.7746482927568605) * (Math.Pow(point.Y, 2) - Math.Pow(point.Z, 2)) * Math.Pow(r, -2);
+                                    realspharm = 0.25 * Math.Sqrt(4.7746482927568605) * (Math.Pow(point.X, 2) - Math.Pow(point.Y, 2)) * Math.Pow(r, -2);
                                     break;
                             }
                             break;
