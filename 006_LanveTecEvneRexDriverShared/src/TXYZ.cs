@@ -346,7 +346,9 @@ namespace LanveTec.EvneRex.DriverShared
 							}
 							else
 							{
-								Dihedral = XYZ.Dihedral(A.Coordinate,BondAtom.Coordinate,AngleAtom.Coordinate,DihedralAtom.Coordinate);
+								// Y is mirrored while the nodes are built; with the axis atoms in this order the
+								// sign is turned back here, as the swapped order above does for the chain.
+								Dihedral = -XYZ.Dihedral(A.Coordinate,BondAtom.Coordinate,AngleAtom.Coordinate,DihedralAtom.Coordinate);
 							}
 						}
 
@@ -388,7 +390,7 @@ namespace LanveTec.EvneRex.DriverShared
 	
 				if(i>0)
 				{
-					List<Atom>connected=ChooseAtoms(neighbors.Neighbors(a), a, ba, aa, da);
+					List<Atom>connected=ChooseAtoms(neighbors.Neighbors(a), a, null, null, null);
 
 					// If an atom has no placed neighbour, fall back to purely sequential
 					// references.
@@ -407,7 +409,7 @@ namespace LanveTec.EvneRex.DriverShared
 						{
 							ba = a1;							
                             
-							List<Atom>connected1=ChooseAtoms(neighbors.Neighbors(a1), a, ba, aa, da);
+							List<Atom>connected1=ChooseAtoms(neighbors.Neighbors(a1), a, ba, null, null);
 
 							if(connected1.Count == 0) continue;
 

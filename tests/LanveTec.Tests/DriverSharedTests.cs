@@ -51,8 +51,18 @@ namespace LanveTec.Tests
 			ZMatrix zm = new ZMatrix(mol);
 			Assert.Equal(3, zm.NodeCount);
 			Assert.Equal(0.9572, zm.NthNode(1).BondLength, 3);
-			Assert.Equal(1.5139, zm.NthNode(2).BondLength, 3);
-			Assert.Equal(37.74, zm.NthNode(2).Angle, 1);
+			// The second hydrogen is placed on the oxygen it is bonded to.
+			Assert.Equal(0.9572, zm.NthNode(2).BondLength, 3);
+			Assert.Equal(104.52, zm.NthNode(2).Angle, 1);
+
+			// Ammonia's last hydrogen: bond to N, angle and dihedral to the two other hydrogens.
+			zm = new ZMatrix(new Molecule(new CEXML("<cexml><atom id=\"1\" symbol=\"N\" x=\"0\" y=\"0\" z=\"0.1\"/>" +
+				"<atom id=\"2\" symbol=\"H\" x=\"0.94\" y=\"0\" z=\"-0.28\"/><atom id=\"3\" symbol=\"H\" x=\"-0.47\" y=\"0.81\" z=\"-0.28\"/>" +
+				"<atom id=\"4\" symbol=\"H\" x=\"-0.47\" y=\"-0.81\" z=\"-0.28\"/><bond atom1=\"1\" atom2=\"2\" order=\"single\"/>" +
+				"<bond atom1=\"1\" atom2=\"3\" order=\"single\"/><bond atom1=\"1\" atom2=\"4\" order=\"single\"/></cexml>")));
+			ZMatrix.ZNode last = zm.NthNode(3);
+			Assert.Equal(new[] { 1, 2, 3 }, new[] { last.BondAtom.ID, last.AngleAtom.ID, last.DihedralAtom.ID });
+			Assert.Equal(113.76, last.Dihedral, 1);
 		}
 
 		[Fact]
