@@ -652,7 +652,12 @@ namespace LanveTec.EvneRex.MopacDriver
 			while (numofelements == 0 || numofelements > nTotal) {
 				for (int i = 0; i < 5; i++)
 					sr.ReadLine();
-				n = TextParser.ParseDoubles(sr.ReadLine().Substring(12), out eigei);
+				string line = sr.ReadLine();
+				if (line == null || line.Length < 12)
+					return false;
+				n = TextParser.ParseDoubles(line.Substring(12), out eigei);
+				if (n <= 0 || eigei == null)
+					return false;
 				sr.ReadLine();
 				vectors = TextParser.ReadMatrix(sr, 12, n);
 				if (vectors == null)
