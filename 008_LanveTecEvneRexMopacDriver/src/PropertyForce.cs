@@ -159,12 +159,14 @@ namespace LanveTec.EvneRex.MopacDriver
 					anyNegFreq = true;
 					break;
 				}
-				// Modes with zero frequency or zero intensity are dropped. SortedDictionary.Add
-				// throws on a duplicate frequency.
+				// Modes with zero frequency or zero intensity are dropped. Modes sharing a
+				// frequency have their intensities combined.
 				if (frq != 0.0 && tdp != 0.0)
 				{
 					tdp = Math.Sqrt(tdp);	// The old way
-					idt.Add(frq, tdp);
+					double prev;
+					idt.TryGetValue(frq, out prev);
+					idt[frq] = prev + tdp;
 				}
 				while ((theLine = args.OutStream.ReadLine()) != null && theLine.Length > 0) ;
 			}
