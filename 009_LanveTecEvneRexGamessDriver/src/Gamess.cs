@@ -1949,7 +1949,7 @@ namespace LanveTec.EvneRex.GamessDriver
 			}
 			else if (cmbJobType.Text == TDriver.kComputeProperties)
 			{
-				if (chklstProperties.SelectedItems.Contains(Driver.kPolarizibility))
+				if (chklstProperties.CheckedItems.Contains(Driver.kPolarizibility))
 				{
 					runType = "FFIELD";
 				}
@@ -2411,7 +2411,7 @@ namespace LanveTec.EvneRex.GamessDriver
 			this.chkSoSCF.Enabled = isSCF;
 			this.chkDEM.Enabled = isSCF;
 
-			lblSolventModel.Enabled = isSolventModel;
+			lblSolventModel.Enabled = this.cmbSolventModel.Enabled = isSolventModel;
 			bool isEnabled = !isSemiempirical;
 			this.lblBasisSet.Enabled = this.cmbBasisSet.Enabled = isEnabled;
 			this.lblPolarHeavy.Enabled = this.cmbPolarHeavy.Enabled = isEnabled;
