@@ -285,7 +285,7 @@ namespace LanveTec.EvneRex.GamessDriver
 		
 		/// <summary>
 		/// Falls back to the "ATOM NO. TYPE CHARGE" table only when no Mulliken/Lowdin table was
-		/// found. The fallback's rows do not change the return value.
+		/// found. Any fallback row read also makes the return value true.
 		/// </summary>
 		public override bool Reader(ReaderArgs args, CEXML results)
 		{
@@ -320,6 +320,7 @@ namespace LanveTec.EvneRex.GamessDriver
 						// number in word 0.
 						s = TextParser.GetNthWord(s, 2, ' ');
 						b.AddProperty(TextParser.ToInt(s1), s);
+						bFound = true;
 					}
 				}
 			}
