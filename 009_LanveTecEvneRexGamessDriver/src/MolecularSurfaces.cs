@@ -61,7 +61,7 @@ namespace LanveTec.EvneRex.GamessDriver
 
                     if (!keyWordsStart)
                     {
-                        String firstWord = TextParser.GetNthLine(sTemp, 0);
+                        String firstWord = TextParser.GetNthWord(sTemp, 0, ' ');
                         // Collection starts only at a CONTRL, BASIS or DFT group. Text is then
                         // gathered until a line ending with the END keyword.
                         if (firstWord == Driver.kCONTRL ||
@@ -421,7 +421,7 @@ namespace LanveTec.EvneRex.GamessDriver
                 {
                     s += " ";
                 }
-                s += "I   N=" + string.Format("{0,12}", (len)) + "\n";
+                s += "R   N=" + string.Format("{0,12}", (len)) + "\n";
             }
 
             // fchk real arrays hold five values per line. Example: 12 values give 2 full rows and
