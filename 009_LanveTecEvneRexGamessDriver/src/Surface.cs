@@ -124,9 +124,9 @@ namespace LanveTec.EvneRex.GamessDriver
 
             IParameter resolutionProperty = parameters.Which("Resolution");
             if ( resolutionProperty == null ) return false;
-            // The default "0.1" is parsed as an int, so a resolution below 1 is rejected by the
-            // next check.
-            int resolution = TextParser.ToInt(resolutionProperty.Value.ToString());
+            // The resolution is parsed as a double, so fractional values such as the default "0.1"
+            // pass the next check.
+            double resolution = TextParser.ToDouble(resolutionProperty.Value.ToString());
             if ( resolution <= 0 ) return false;
 
             KeywordGroup surfaceKeywords = kgs.Create(" $GRID ", Driver.kENDCrLf);
