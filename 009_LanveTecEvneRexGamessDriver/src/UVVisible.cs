@@ -111,13 +111,13 @@ namespace LanveTec.EvneRex.GamessDriver
                     return ret;
             }
 
-            // Keyed by wavelength, so two states with the same value would make Add throw.
+            // Keyed by wavelength, so a state with the same value as an earlier one is skipped.
             SortedDictionary<double, TProperty.ExcitedState> spectrum = new SortedDictionary<double, TProperty.ExcitedState>();
             for ( int i = 0; i < energyArray.Count; i ++ )
             {
                 // Indexes the intensity and transition lists in parallel, so every list needs at
                 // least energyArray.Count entries.
-                if ( energyArray[i] > 0 )
+                if ( energyArray[i] > 0 && !spectrum.ContainsKey(energyArray[i]) )
                 {
                     TProperty.ExcitedState state = new TProperty.ExcitedState(energyArray[i], intensityArray[i], fromArray[i], toArray[i]);
                     spectrum.Add(energyArray[i], state);
