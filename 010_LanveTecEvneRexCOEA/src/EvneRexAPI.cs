@@ -148,7 +148,15 @@ namespace LanveTec.EvneRex.COEA
 					}
 				}
 			}
-			Type[] exportedTypes = a.GetExportedTypes();
+			Type[] exportedTypes = null;
+			try
+			{
+				exportedTypes = a.GetExportedTypes();
+			}
+			catch
+			{
+				exportedTypes = null;
+			}
 			IDriver driver = null;
 			if (driverClass != null)
 			{
