@@ -23,9 +23,9 @@ namespace LanveTec.EvneRex.COEA {
 			}
 		}
 		protected override void End(bool getResult) {
-			// A single-property run skips fetching results, since this class's GetResults always
+			// No run fetches results, since this class's GetResults always
 			// returns false.
-			base.End((compute is SingleProperty) == false);
+			base.End(false);
 			if (timeoutBar != null) {
 				// Closing the dialog makes the blocking ShowDialog in Start return.
 				timeoutBar.Close(); // sometimes, call stop().
