@@ -348,8 +348,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 				return;
 			Excel.Application application = ClassFactory.ThisApplication;
 			ResizeDialog = new frmResize();
-			ResizeDialog.Location = new Point((int)((application.Left + application.Width) / _PixelsPerPoint) - ResizeDialog.Width - 12,
-				(int)(application.Top / _PixelsPerPoint) + 12);
+			ResizeDialog.Location = new Point((int)((application.Left + application.Width) * _PixelsPerPoint) - ResizeDialog.Width - 12,
+				(int)(application.Top * _PixelsPerPoint) + 12);
 			ResizeDialog.Show(ClassFactory.Win32hWnd);
 		}
 
