@@ -935,21 +935,9 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 MessageBox.Show(Resources.Msg_WellsNotAssigned, Resources.MsgBoxTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 return;
             }
-            // The dialog shows each plate in the workbook's layout arrays, so the configured
-            // layouts are put back afterwards.
-            WorkbookData workbookData = ClassFactory.WorkbookData[ClassFactory.ThisApplication.ActiveWorkbook.Name];
-            byte[,] productPlates = (byte[,])workbookData._ProductPlates.Clone(), reactantPlates = (byte[,])workbookData._ReactantPlates.Clone();
-            try
+            using (frmPlates dialog = new frmPlates { ConfigureMode = false, PlateCount = plateRows.Count, PlateInfoMap = plateRows })
             {
-                using (frmPlates dialog = new frmPlates { ConfigureMode = false, PlateCount = plateRows.Count, PlateInfoMap = plateRows })
-                {
-                    dialog.ShowDialog(ClassFactory.Win32hWnd);
-                }
-            }
-            finally
-            {
-                workbookData._ProductPlates = productPlates;
-                workbookData._ReactantPlates = reactantPlates;
+                dialog.ShowDialog(ClassFactory.Win32hWnd);
             }
         }
 
