@@ -13,7 +13,7 @@ namespace LanveTec.EvneRex.DriverShared
 		public class Element
 		{
 			private string symbol;
-			private int mass;
+			private int atomicNumber;
 			private string name;
 
 			public string Symbol
@@ -32,18 +32,18 @@ namespace LanveTec.EvneRex.DriverShared
 				}
 			}
 
-			public int Mass
+			public int AtomicNumber
 			{
 				get
 				{
-					return mass;
+					return atomicNumber;
 				}
 			}
 
-			public Element(string _symbol, int _mass, string _name)
+			public Element(string _symbol, int _atomicNumber, string _name)
 			{
 				symbol = _symbol;
-				mass = _mass;
+				atomicNumber = _atomicNumber;
 				name = _name;
 			}
 		}
@@ -81,17 +81,17 @@ namespace LanveTec.EvneRex.DriverShared
 						if(line[0]!=' ')
 						{
 							string symbol = TextParser.GetNthWord(line, 0, ' ');
-							int mass = TextParser.ToInt(TextParser.GetNthWord(line, 1, ' '));
-							// Word 0 is the symbol, word 1 the number stored as mass, and word 4
+							int atomicNumber = TextParser.ToInt(TextParser.GetNthWord(line, 1, ' '));
+							// Word 0 is the symbol, word 1 the atomic number, and word 4
 							// the name.
 							string name = TextParser.GetNthWord(line, 4, ' ');
 							// Rows must be numbered 1, 2, 3 and so on. The first gap stops
 							// loading, which keeps elements[n-1] holding number n.
-							if(mass != (++index)) break;
+							if(atomicNumber != (++index)) break;
 							
-							elements.Add(new Element(symbol, mass, name));
+							elements.Add(new Element(symbol, atomicNumber, name));
 							// A duplicate symbol throws here, and the catch below ends loading.
-							symbolIndex.Add(symbol, mass);
+							symbolIndex.Add(symbol, atomicNumber);
 						}
 					}
 				}
@@ -113,17 +113,17 @@ namespace LanveTec.EvneRex.DriverShared
 			return GetElement(symbolIndex[symbol]);
 		}
 
-		protected Element GetElementByMass(int mass)
+		protected Element GetElementByAtomicNumber(int atomicNumber)
 		{
 			Load();
 			// Valid numbers run from 1 to Count. Anything else gives null.
-			if(mass < 1 || mass > elements.Count)
+			if(atomicNumber < 1 || atomicNumber > elements.Count)
 			{
 				return null;				
 			}
 			else
 			{
-				return elements[mass-1];
+				return elements[atomicNumber-1];
 			}
 		}
 		
@@ -136,10 +136,10 @@ namespace LanveTec.EvneRex.DriverShared
 			return gPeriodTable.GetElementBySymbol(symbol);
 		}
 
-		//the mass starts at 1 and runs up to the number of elements in the table
-		public static Element GetElement(int mass)
+		//the atomic number starts at 1 and runs up to the number of elements in the table
+		public static Element GetElement(int atomicNumber)
 		{
-			return gPeriodTable.GetElementByMass(mass);
+			return gPeriodTable.GetElementByAtomicNumber(atomicNumber);
 		}
 	}
 }

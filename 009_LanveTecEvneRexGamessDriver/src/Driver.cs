@@ -1254,7 +1254,7 @@ namespace LanveTec.EvneRex.GamessDriver {
 						lin = lin.PadRight(10);
 					PeriodTable.Element elem = PeriodTable.GetElement(s);
 					// An unknown symbol, such as the dummy "X", gets 0 in this column.
-					int zn = elem == null ? 0 : elem.Mass;
+					int zn = elem == null ? 0 : elem.AtomicNumber;
 					lin += zn.ToString("0.0").PadLeft(5);
 					lin += Jiggle(a.Coordinate.X, 0.01).ToString("0.0000000000").PadLeft(15);
 					lin += Jiggle(a.Coordinate.Y, 0.01).ToString("0.0000000000").PadLeft(15);

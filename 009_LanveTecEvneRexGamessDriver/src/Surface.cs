@@ -233,10 +233,10 @@ namespace LanveTec.EvneRex.GamessDriver
                             PeriodTable.Element element = PeriodTable.GetElement(words[0]);
                             if ( element == null )
                                 return 0;
-                            int mass = element.Mass;
+                            int atomicNumber = element.AtomicNumber;
 
-                            line = mass.ToString();
-                            // Each atom line is the mass repeated as an integer and as a decimal,
+                            line = atomicNumber.ToString();
+                            // Each atom line is the atomic number repeated as an integer and as a decimal,
                             // followed by x, y and z.
                             geom += (line + " " + line + ".0 " + words[1] + " " + words[2] + " " + words[3] + "\r\n");
                         }
@@ -271,8 +271,8 @@ namespace LanveTec.EvneRex.GamessDriver
                                 cartesianKey = cartesianKey.Substring(spaceIndex).Trim();
                             // The charge is read as a double and rounded to the int that leads the
                             // cube atom line.
-                            int mass = Convert.ToInt32(TextParser.ToDouble(TextParser.GetNthWord(cartesianKey, 0, ' ')));
-                            geom += (mass.ToString().PadRight(5) + cartesianKey + "\n");
+                            int charge = Convert.ToInt32(TextParser.ToDouble(TextParser.GetNthWord(cartesianKey, 0, ' ')));
+                            geom += (charge.ToString().PadRight(5) + cartesianKey + "\n");
                             atomCount ++;
                             cartesianKey = lr.ReadLine();
                             if ( cartesianKey != null )

@@ -68,7 +68,7 @@ namespace LanveTec.Tests
 		[Fact]
 		public void PeriodTableFindsElementsBySymbolAndNumber()
 		{
-			Assert.Equal(6, PeriodTable.GetElement("C").Mass);
+			Assert.Equal(6, PeriodTable.GetElement("C").AtomicNumber);
 			Assert.Equal("Oxygen", PeriodTable.GetElement("O").Name);
 			Assert.Equal("Og", PeriodTable.GetElement(118).Symbol);
 			Assert.Null(PeriodTable.GetElement("c"));
