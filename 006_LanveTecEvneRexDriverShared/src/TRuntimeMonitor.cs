@@ -45,9 +45,10 @@ namespace LanveTec.EvneRex.DriverShared
 		~TRuntimeMonitor()	{Close();}
 
 		/// <summary>
-		/// Default assumes failure; subclasses override to report success.
+		/// True when the finished run did not fail. The default answers true; subclasses look
+		/// for their engine's failure markers.
 		/// </summary>
-		public virtual bool CheckFailed(out string info)
+		public virtual bool CheckSucceeded(out string info)
 		{
 			info = null;
 			return true;

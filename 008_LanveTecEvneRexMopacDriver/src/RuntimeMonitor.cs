@@ -292,7 +292,7 @@ namespace LanveTec.EvneRex.MopacDriver
 			return ret;
 		}
 
-		public override bool CheckFailed (out string info)
+		public override bool CheckSucceeded (out string info)
 		{
 			info = null;
 			// Files of 500 bytes or less are not scanned and count as not failed.
@@ -300,8 +300,8 @@ namespace LanveTec.EvneRex.MopacDriver
 			{
 				RLineReader reader = new RLineReader (outputStream.BaseStream as FileStream);
 				
-				// Scans at most the last 50 lines backwards; true means failure was seen, false
-				// means a stop marker, or the start of the file, was reached first.
+				// Scans at most the last 50 lines backwards; a stop or failure marker, or the start of
+				// the file, gives false, and true means none was reached.
 				for (int i = 0; i < 50; i++)
 				{
 					string lastLine = reader.ReadLine();

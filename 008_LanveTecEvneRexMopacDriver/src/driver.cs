@@ -483,7 +483,7 @@ namespace LanveTec.EvneRex.MopacDriver
 						// One last pass adds the entries the engine does not write itself before
 						// failure is checked.
 						runtimeMonitor.SendIterationInfo();	// add "TOTAL ENERGY" and other keywords which Mopac does not generate
-						succeed = runtimeMonitor.CheckFailed(out strError);
+						succeed = runtimeMonitor.CheckSucceeded(out strError);
 					}
 				}
 			}

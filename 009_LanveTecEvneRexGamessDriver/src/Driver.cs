@@ -438,7 +438,7 @@ namespace LanveTec.EvneRex.GamessDriver {
 					lock (TDriver.runtimeMonitorLOCK)
 					{
 						if (runtimeMonitor != null)
-							okay = runtimeMonitor.CheckFailed(out msg);
+							okay = runtimeMonitor.CheckSucceeded(out msg);
 					}
 			}
 			if (!okay)

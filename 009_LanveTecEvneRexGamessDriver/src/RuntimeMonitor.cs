@@ -40,11 +40,11 @@ namespace LanveTec.EvneRex.GamessDriver
 
 
         /// <summary>
-        /// This is to indicate the error happened when process is still running
+        /// False when the end of the output shows that the run failed.
         /// </summary>
         /// <param name="info"></param>
         /// <returns></returns>
-        public override bool CheckFailed(out string info)
+        public override bool CheckSucceeded(out string info)
         {
             info = null;
             if (lineReader == null || lineReader.BaseStream == null)
