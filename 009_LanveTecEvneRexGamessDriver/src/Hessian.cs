@@ -110,7 +110,7 @@ namespace LanveTec.EvneRex.GamessDriver
                 double amt = TextParser.ToDouble(whichToks[iTok]);
                 // shouldn't happen, but just in case
                 if (freqs.ContainsKey(freq))
-                    freqs[freq] = amt + (double)freqs[freq];
+                    freqs[freq] = amt + freqs[freq];
                 else
                     freqs.Add(freq, amt);
                 // save the absolute frequency
@@ -130,15 +130,15 @@ namespace LanveTec.EvneRex.GamessDriver
             string result;
             string s = null;
             char[] delims = { ' ', '\t' };
-            bool imaginary = true;
+            bool isFirstGroup = true;
             long saved_point = curlr.Position;
-            int iStart = 0;
+            int stopOnBlankLine = 0;
 
-            // This method (re)reads the output file from the beginning, looking for a specific pattern to match
-            // This applies a speed penalty, however it is only called if the spectrum calculation has been run and its results are non-empty
-            while (curlr.SearchLine(keys[X_GAMESS13MAY], ref s, iStart))
+            // This method reads on from the caller's position through this block's rows, looking for a specific pattern to match:
+            // the first search may pass the blank line before the rows, the later ones stop at the blank line after them
+            while (curlr.SearchLine(keys[X_GAMESS13MAY], ref s, stopOnBlankLine))
             {
-                iStart++;
+                stopOnBlankLine++;
                 s = s.Trim();
                 string[] X_vectors = s.Split(delims, StringSplitOptions.RemoveEmptyEntries);
                 int.TryParse(X_vectors[0], out int atomNum);
@@ -166,10 +166,10 @@ namespace LanveTec.EvneRex.GamessDriver
                             if (!isImaginary && amt <= 0)
                                 continue;
                             string dir = "";
-                            if (imaginary)
+                            if (isFirstGroup)
                             {
                                 dir = isImaginary.ToString() + ",";
-                                imaginary = false;
+                                isFirstGroup = false;
                             }
                             dir += atomNum.ToString() + "," + X_vectors[i] + "," + Y_vectors[i - 2] + "," + Z_vectors[i - 2] + ":";
                             if (vectorDict.TryGetValue(frequency, out result))
@@ -234,7 +234,7 @@ namespace LanveTec.EvneRex.GamessDriver
 								more = ReadPropertyLine(toMatch, s, ref freqs, ref freqValues, ref freqImaginary);
 							// When vectors are requested, the result of the vector read replaces
 							// the property-line result.
-							if(vectorDict != null && whichline == 3)
+							if(vectorDict != null && whichline == IRSPECTURMLINE_GAMESS13MAY)
 								more = ReadIRVectors(curlr, freqs, freqValues, freqImaginary, labels, ref vectorDict);
 						}
 					}
