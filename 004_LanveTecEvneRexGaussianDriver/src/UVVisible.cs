@@ -23,8 +23,8 @@ namespace LanveTec.EvneRex.GaussianDriver
 		}
 
 		/// <summary>
-		/// Each excited state's energy and oscillator strength are collected and keyed by energy,
-		/// so the spectrum and the table come out in ascending energy order.
+		/// Each excited state's wavelength and oscillator strength are collected and keyed by
+		/// wavelength, so the spectrum and the table come out in ascending wavelength order.
 		/// </summary>
 		public override bool Reader(ReaderArgs args, CEXML results)
 		{
@@ -59,7 +59,7 @@ namespace LanveTec.EvneRex.GaussianDriver
 					line = args.OutStream.ReadLine();
 					if (line == null || line.IndexOf("Excited State") < 0)
 						break;
-					// The energy word follows "eV"; when "eV" is missing, len is -1, the line is
+					// The wavelength (nm) follows "eV"; when "eV" is missing, len is -1, the line is
 					// still cut and the state is then ignored.
 					int len = line.IndexOf("eV");
 					line = line.Substring(len + 2);
@@ -67,7 +67,7 @@ namespace LanveTec.EvneRex.GaussianDriver
 					{
 						int lambda_len = line.IndexOf("f=");
 						string lambda_str = line.Substring(lambda_len+2);
-						double energy = TextParser.ToDouble(TextParser.GetNthWord(line, 0, ' '));
+						double wavelength = TextParser.ToDouble(TextParser.GetNthWord(line, 0, ' '));
 						double oscstrength;
 						int nBlank = lambda_str.IndexOf(" ");
 						if (nBlank > 0)
@@ -77,8 +77,8 @@ namespace LanveTec.EvneRex.GaussianDriver
 						// now search the coefficient with absolute max value
                         double maxcoef = 0.0;
                         double coef = 0.0;
-                        int up = 0;
-                        int low = 0;
+                        int fromOrbital = 0;
+                        int toOrbital = 0;
                         bool continue_search = true;
                         // Keeps the transition with the largest absolute coefficient; ">=" lets a
                         // later equal coefficient replace an earlier one.
@@ -92,8 +92,8 @@ namespace LanveTec.EvneRex.GaussianDriver
                                     coef = Math.Abs(Convert.ToDouble(TextParser.GetNthWord(line, 3, ' ')));
                                     if (coef >= maxcoef)
                                     {
-                                        up = Convert.ToInt32(TextParser.GetNthWord(line, 0, ' '));
-                                        low = Convert.ToInt32(TextParser.GetNthWord(line, 2, ' '));
+                                        fromOrbital = Convert.ToInt32(TextParser.GetNthWord(line, 0, ' '));
+                                        toOrbital = Convert.ToInt32(TextParser.GetNthWord(line, 2, ' '));
                                         maxcoef = coef;
                                     }
                                 }
@@ -110,13 +110,13 @@ namespace LanveTec.EvneRex.GaussianDriver
                             }
                         }
 
-						// The orbital numbers are stored as offsets, for example up 12 with homo
-						// 12 gives 0 and low 14 with lumo 13 gives 1.
-						TProperty.ExcitedState uv = new TProperty.ExcitedState(energy, oscstrength, (up-homo), (low-lumo));
-						// Zero or negative energies are dropped; a repeated energy keeps the first
-						// state.
-						if (energy > 0.0 && !prop.ContainsKey(energy))
-							prop.Add(energy, uv);
+						// The orbital numbers are stored as offsets, for example from 12 with homo
+						// 12 gives 0 and to 14 with lumo 13 gives 1.
+						TProperty.ExcitedState uv = new TProperty.ExcitedState(wavelength, oscstrength, (fromOrbital-homo), (toOrbital-lumo));
+						// Zero or negative wavelengths are dropped; a repeated wavelength keeps the
+						// first state.
+						if (wavelength > 0.0 && !prop.ContainsKey(wavelength))
+							prop.Add(wavelength, uv);
 					}
 				}
 				
@@ -133,10 +133,10 @@ namespace LanveTec.EvneRex.GaussianDriver
                         while (it.MoveNext())
                         {
                             KeyValuePair<double, TProperty.ExcitedState> pair = it.Current;
-                            double energy = pair.Value.energy;
+                            double wavelength = pair.Value.energy;
                             double oscstrength = pair.Value.intensity;
                             strExcitedStates = strExcitedStates + "\r\n" +
-                                oscstrength.ToString("0.0000").PadLeft(19) + energy.ToString("0.0000").PadLeft(21);
+                                oscstrength.ToString("0.0000").PadLeft(19) + wavelength.ToString("0.0000").PadLeft(21);
                         }
                     }
                     if (strExcitedStates != null)

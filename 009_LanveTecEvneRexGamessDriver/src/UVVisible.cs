@@ -45,22 +45,22 @@ namespace LanveTec.EvneRex.GamessDriver
         {
             bool ret = false;
 
-            string key = "";
+            string line = "";
             bool isTDDFT = false;
             bool isCIS = false;
             int nskiplines = 0;
 
-            List<double> energyArray = new List<double>();
+            List<double> wavelengths = new List<double>();
             List<double> intensityArray = new List<double>();
             List<int> fromArray = new List<int>();
             List<int> toArray = new List<int>();
 
-            if ( TextParser.SearchLine(args.OutStream, "SUMMARY OF TDDFT RESULTS", ref key, true) )
+            if ( TextParser.SearchLine(args.OutStream, "SUMMARY OF TDDFT RESULTS", ref line, true) )
             {
                 isTDDFT = true;
                 nskiplines = 5;
             }
-            else if ( TextParser.SearchLine(args.OutStream, "CI-SINGLES EXCITATION ENERGIES", ref key, true) )
+            else if ( TextParser.SearchLine(args.OutStream, "CI-SINGLES EXCITATION ENERGIES", ref line, true) )
             {
                 isCIS = true;
                 nskiplines = 3;
@@ -70,57 +70,57 @@ namespace LanveTec.EvneRex.GamessDriver
             // neither heading, nskiplines stays 0 and nothing is parsed.
             for ( int i = 1; i <= nskiplines; i++ )
             {
-                key = args.OutStream.ReadLine();
+                line = args.OutStream.ReadLine();
             }
 
             if ( isTDDFT )
             {
-                while ( key != null && key.Trim().Length != 0 )
+                while ( line != null && line.Trim().Length != 0 )
                 {
                     // Converts eV to nm: with hc = 1239.84 eV·nm, 3.0 eV gives about 413.3 nm.
-                    double waveLength = 1239.8424121/TextParser.ToDouble(TextParser.GetNthWord(key, 3, ' '));
-                    double intensity = TextParser.ToDouble(TextParser.GetNthWord(key, 7, ' '));
-                    energyArray.Add(waveLength);
+                    double waveLength = 1239.8424121/TextParser.ToDouble(TextParser.GetNthWord(line, 3, ' '));
+                    double intensity = TextParser.ToDouble(TextParser.GetNthWord(line, 7, ' '));
+                    wavelengths.Add(waveLength);
                     intensityArray.Add(intensity);
-                    key = args.OutStream.ReadLine();
+                    line = args.OutStream.ReadLine();
                 }
 
-                if ( GetTDDFTMOTransitions(energyArray.Count, out fromArray, out toArray, args) == false )
+                if ( GetTDDFTMOTransitions(wavelengths.Count, out fromArray, out toArray, args) == false )
                     return ret;
             }
             else if ( isCIS )
             {
-                while ( key != null && key.Trim().Length != 0 )
+                while ( line != null && line.Trim().Length != 0 )
                 {
                     // CIS keeps the sixth column as printed, with no eV conversion applied.
-                    energyArray.Add(Convert.ToDouble(TextParser.GetNthWord(key, 5, ' ')));
-                    key = args.OutStream.ReadLine();
+                    wavelengths.Add(Convert.ToDouble(TextParser.GetNthWord(line, 5, ' ')));
+                    line = args.OutStream.ReadLine();
                 }
 
-                for ( int i = 0; i < energyArray.Count; i ++)
+                for ( int i = 0; i < wavelengths.Count; i ++)
                 {
                     // Each state's strength comes from the next "OSCILLATOR STRENGTH" line, in the
                     // same order as the energies.
-                    if ( TextParser.SearchLine(args.OutStream, "OSCILLATOR STRENGTH", ref key) )
+                    if ( TextParser.SearchLine(args.OutStream, "OSCILLATOR STRENGTH", ref line) )
                     {
-                        intensityArray.Add(TextParser.ToDouble(TextParser.GetNthWord(key, 3, ' ')));
-                        key = null;
+                        intensityArray.Add(TextParser.ToDouble(TextParser.GetNthWord(line, 3, ' ')));
+                        line = null;
                     }
                 }
-                if ( GetCISMOTransitions(energyArray.Count, out fromArray, out toArray, args) == false )
+                if ( GetCISMOTransitions(wavelengths.Count, out fromArray, out toArray, args) == false )
                     return ret;
             }
 
             // Keyed by wavelength, so a state with the same value as an earlier one is skipped.
             SortedDictionary<double, TProperty.ExcitedState> spectrum = new SortedDictionary<double, TProperty.ExcitedState>();
-            for ( int i = 0; i < energyArray.Count; i ++ )
+            for ( int i = 0; i < wavelengths.Count; i ++ )
             {
                 // Indexes the intensity and transition lists in parallel, so every list needs at
-                // least energyArray.Count entries.
-                if ( energyArray[i] > 0 && !spectrum.ContainsKey(energyArray[i]) )
+                // least wavelengths.Count entries.
+                if ( wavelengths[i] > 0 && !spectrum.ContainsKey(wavelengths[i]) )
                 {
-                    TProperty.ExcitedState state = new TProperty.ExcitedState(energyArray[i], intensityArray[i], fromArray[i], toArray[i]);
-                    spectrum.Add(energyArray[i], state);
+                    TProperty.ExcitedState state = new TProperty.ExcitedState(wavelengths[i], intensityArray[i], fromArray[i], toArray[i]);
+                    spectrum.Add(wavelengths[i], state);
                 }
             }
 
