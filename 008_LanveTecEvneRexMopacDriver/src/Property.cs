@@ -158,12 +158,12 @@ namespace LanveTec.EvneRex.MopacDriver
 				minX * 1.889725989,
 				minY * 1.889725989,
 				minZ * 1.889725989);
-			// m is the first word of flag and code is the text after the last '=' in kind; both
-			// must be integers or Convert throws.
-			int m = Convert.ToInt32(TextParser.GetNthWord(flag, 0, ' '));
-			int code = Convert.ToInt32(TextParser.GetLastWord(kind, '='));
+			// The resolution is the first word of flag and the orbital the text after the last '='
+			// in kind; both must be integers or Convert throws.
+			int resolution = Convert.ToInt32(TextParser.GetNthWord(flag, 0, ' '));
+			int orbital = Convert.ToInt32(TextParser.GetLastWord(kind, '='));
 			TProperty.CubeGenerator cubeGenerator = new TProperty.CubeGenerator(type, s, d);
-			if (!cubeGenerator.Generate(code, checkpoint, output, m))
+			if (!cubeGenerator.Generate(orbital, checkpoint, output, resolution))
 				return "Failed";
 			if (!System.IO.File.Exists(output))
 				return "Failed";

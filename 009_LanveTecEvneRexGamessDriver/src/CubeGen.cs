@@ -94,14 +94,14 @@ namespace LanveTec.EvneRex.GamessDriver
             // a 2.0 edge becomes about 3.78 bohr.
             XYZ delta = new XYZ(((x2 - x1) * 1.889725989), ((y2 - y1) * 1.889725989), ((z2 - z1) * 1.889725989));
             XYZ baseXYZ = new XYZ(x1 * 1.889725989, y1 * 1.889725989, z1 * 1.889725989);
-            // The charge is taken from the first space-separated word of flag, and the point count
-            // from the text after the last '=' in kind; a non-integer in either throws.
-            int charge = Convert.ToInt32(TextParser.GetNthWord(flag, 0, ' '));
-            int numPoint = Convert.ToInt32(TextParser.GetLastWord(kind, '='));
+            // The resolution is taken from the first space-separated word of flag, and the orbital
+            // number from the text after the last '=' in kind; a non-integer in either throws.
+            int resolution = Convert.ToInt32(TextParser.GetNthWord(flag, 0, ' '));
+            int orbital = Convert.ToInt32(TextParser.GetLastWord(kind, '='));
 
             CubeGenerator cg = new CubeGenerator(CubeGenerator.BasisType.GAMESS, baseXYZ, delta);
 
-            bool boolres = cg.Generate(numPoint, checkpointfile, output, charge);
+            bool boolres = cg.Generate(orbital, checkpointfile, output, resolution);
             if (!boolres)
             {
                 return "Failed";

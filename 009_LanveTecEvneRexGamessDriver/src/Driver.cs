@@ -340,15 +340,15 @@ namespace LanveTec.EvneRex.GamessDriver {
 		public override Boolean OnComputePrepare(String cmd, IAppAgent appAgent, Messager _messager) {
 			if (cmd == kParseOutputFile)
 				SetReParseAndloadMinimizedModel(true);
-			Boolean canceled = false;
+			Boolean proceed = false;
 			if (cmd == kInstallGamess) {
 				GamessInstall gi = new GamessInstall(this);
 				gi.ShowDialog();
 				gi.Dispose();
-				return canceled;
+				return proceed;
 			}
-			canceled = base.OnComputePrepare(cmd, appAgent, _messager);
-			return canceled;
+			proceed = base.OnComputePrepare(cmd, appAgent, _messager);
+			return proceed;
 		}
 		public override Boolean OnCompute() {
 			// Close any leftover processes

@@ -57,7 +57,6 @@ namespace LanveTec.EvneRex.GamessDriver
                 if (lr.SearchLine(key, true))
                 {
                     LineReader curlr = lr.GetLineReader();
-                    long curpos = curlr.Position;
 
                     // Unlike Reader, this passes true as the last ReadCoord argument. Reader
                     // passes false on the same header.

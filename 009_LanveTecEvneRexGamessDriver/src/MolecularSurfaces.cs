@@ -134,8 +134,6 @@ namespace LanveTec.EvneRex.GamessDriver
             // If no keyword group was echoed, or the stream is not a file, nothing is produced.
             if (InputKeywords != null && fs != null)
             {
-                LineReader reader = new LineReader(fs);
-
                 string fchk;
                 // get the MO info.
                 if (!MOInFChkFormat(fs, out fchk))
@@ -508,11 +506,11 @@ namespace LanveTec.EvneRex.GamessDriver
 
         private String FChkFormat(List<List<double>> matrix, String label)
         {
-            // All vectors are assumed to be the same length as the first, which ReadVectors
-            // checks. Values are written vector after vector in one continuous stream, five per
-            // line.
-            int nRow = matrix[0].Count;
-            int n = matrix.Count * nRow;
+            // All vectors are assumed to be the same length as the first, which the punch file
+            // reader checks. Values are written vector after vector in one continuous stream,
+            // five per line.
+            int vectorLength = matrix[0].Count;
+            int n = matrix.Count * vectorLength;
             String s = label;
             if (label.Length > 0)
             {
@@ -528,7 +526,7 @@ namespace LanveTec.EvneRex.GamessDriver
             int nRows = (n - nRest) / 5;
 
             int nCol = 0;
-            int nRow1 = 0;
+            int vectorIndex = 0;
             double val = 0;
             if (nRows > 0)
             {
@@ -536,16 +534,16 @@ namespace LanveTec.EvneRex.GamessDriver
                 {
                     for (int j = 0; j < 5; ++j)
                     {
-                        val = matrix[nRow1][nCol];
+                        val = matrix[vectorIndex][nCol];
                         s += Math.Abs(val).ToString(
                             val < 0 ? " -0.00000000E+00" : "  0.00000000E+00");
                         
                         // When the last entry of a vector has been written, the index moves on to
                         // the start of the next vector.
-                        if (nCol == nRow - 1)
+                        if (nCol == vectorLength - 1)
                         {
                             nCol = 0;
-                            ++nRow1;
+                            ++vectorIndex;
                         }
                         else
                         {
@@ -560,13 +558,13 @@ namespace LanveTec.EvneRex.GamessDriver
             {
                 for (int i = 0; i < nRest; ++i)
                 {
-                    val = matrix[nRow1][nCol];
+                    val = matrix[vectorIndex][nCol];
                     s += Math.Abs(val).ToString(
                         val < 0 ? " -0.00000000E+00" : "  0.00000000E+00");
-                    if (nCol == nRow - 1)
+                    if (nCol == vectorLength - 1)
                     {
                         nCol = 0;
-                        ++nRow1;
+                        ++vectorIndex;
                     }
                     else
                     {
@@ -792,11 +790,11 @@ namespace LanveTec.EvneRex.GamessDriver
             {
                 return false;
             }
-            int i1 = 1;
+            int currentOrbital = 1;
             List<double> vector = new List<double>();
 
             AlphaMOMatrix = new List<List<double>>();
-            bool doingAlpha = false;
+            bool doingBeta = false;
             while (true)
             {
                 strTemp = reader.ReadLine();
@@ -809,7 +807,7 @@ namespace LanveTec.EvneRex.GamessDriver
                 // above does not cover this line, so the file must contain the closing marker.
                 if (strTemp.IndexOf('$') != -1)
                 {
-                    if (doingAlpha)
+                    if (doingBeta)
                     {
                         BetaMOMatrix.Add(vector);
                     }
@@ -825,7 +823,7 @@ namespace LanveTec.EvneRex.GamessDriver
                 // If the index drops, for example from 12 back to 1, the alpha set has ended and
                 // the beta set begins.
                 int nIndex = Convert.ToInt32(strTemp.Substring(0, 3));
-                if (i1 != nIndex)
+                if (currentOrbital != nIndex)
                 {
                     // Every completed vector must hold exactly nMolecularOrbitals coefficients,
                     // the count read from the header. Otherwise the matrix written later would be
@@ -835,7 +833,7 @@ namespace LanveTec.EvneRex.GamessDriver
                         return false;
                     }
 
-                    if (doingAlpha)
+                    if (doingBeta)
                     {
                         BetaMOMatrix.Add(vector);
                     }
@@ -844,13 +842,13 @@ namespace LanveTec.EvneRex.GamessDriver
                         AlphaMOMatrix.Add(vector);
                     }
 
-                    if (i1 > nIndex)
+                    if (currentOrbital > nIndex)
                     {
                         BetaMOMatrix = new List<List<double>>();
-                        doingAlpha = true;
+                        doingBeta = true;
                     }
                     vector = new List<double>();
-                    i1 = nIndex;
+                    currentOrbital = nIndex;
                 }
 
                 strTemp = strTemp.Substring(5);
