@@ -1812,16 +1812,16 @@ namespace LanveTec.EvneRex.GamessDriver
 			string basisname = null;
 
 			KeywordGroups keywords = new KeywordGroups();
-			KeywordGroup system = keywords.Create(Driver.kCONTRL1, Driver.kENDCrLf);
+			KeywordGroup contrl = keywords.Create(Driver.kCONTRL1, Driver.kENDCrLf);
 
-			string hatree = null;
+			string scfPrefix = null;
 			if (cmbWaveFunction.Enabled)
 			{
-				hatree = cmbWaveFunction.Text;
-				int idx = hatree.IndexOf('-');
+				scfPrefix = cmbWaveFunction.Text;
+				int idx = scfPrefix.IndexOf('-');
 				if (idx >= 0)
 				{
-					hatree = hatree.Substring(0, idx);
+					scfPrefix = scfPrefix.Substring(0, idx);
 				}
 			}
 
@@ -1832,26 +1832,26 @@ namespace LanveTec.EvneRex.GamessDriver
 				gbasis.Create("GBASIS", cmbMethod.Text);
 
 				methodname = cmbMethod.Text;
-                system.Create("SCFTYP", hatree + "HF");
+                contrl.Create("SCFTYP", scfPrefix + "HF");
 			}
 			else if (ContainsMethod(ci, cmbMethod.Text))
 			{
 				// CI method
 				if (cmbJobType.Text == TDriver.kMinimization && cmbMethod.Text == "ALDET")
 				{
-					system.Create("NUMGRD", kTrue);
+					contrl.Create("NUMGRD", kTrue);
 				}
 
-				system.Create("CITYP", cmbMethod.Text);
+				contrl.Create("CITYP", cmbMethod.Text);
 				methodname = cmbMethod.Text;
-				system.Create("SCFTYP", "RHF");
+				contrl.Create("SCFTYP", "RHF");
 			}
 			else if (ContainsMethod(cc, cmbMethod.Text))
 			{
 				// Coujpled cluster method
-				system.Create("CCTYP", cmbMethod.Text);
+				contrl.Create("CCTYP", cmbMethod.Text);
 				methodname = cmbMethod.Text;
-				system.Create("SCFTYP", "RHF");
+				contrl.Create("SCFTYP", "RHF");
 			}
 			else if (cmbMethod.Text.IndexOf(kDFTKeyword) == 0)
 			{
@@ -1863,18 +1863,18 @@ namespace LanveTec.EvneRex.GamessDriver
 				DFT dft = (DFT) popupDFT.ContentPanel;
 				dft.GetKeywords(keywords.Create(Driver.kDFT1, Driver.kENDCrLf));
 				methodname = dft.GetDFTName();
-                system.Create("SCFTYP", hatree + "HF");
+                contrl.Create("SCFTYP", scfPrefix + "HF");
 			}
 			else if (cmbMethod.Text == "MP2")
 			{
-                system.Create("MPLEVL", "2");
+                contrl.Create("MPLEVL", "2");
 				methodname = "MP2";
-                system.Create("SCFTYP", hatree + "HF");
+                contrl.Create("SCFTYP", scfPrefix + "HF");
 			}
 			else
 			{
-				methodname = ((cmbMethod.Text == "HF") ? hatree : "") + cmbMethod.Text;
-				system.Create("SCFTYP", methodname);
+				methodname = ((cmbMethod.Text == "HF") ? scfPrefix : "") + cmbMethod.Text;
+				contrl.Create("SCFTYP", methodname);
 			}
 
 			// GVB, MCSCF
@@ -1907,11 +1907,11 @@ namespace LanveTec.EvneRex.GamessDriver
 				bool isTD = ((cmbMethod.Text == "HF" && chkTD.Checked) || (cmbMethod.Text.IndexOf(kDFTKeyword) == 0 && chkTD.Checked));
 				if (isTD)
 				{
-                    system.Create(kTDDFTKeyword, "EXCITE");
+                    contrl.Create(kTDDFTKeyword, "EXCITE");
 				}
 				else
 				{
-                    system.Create("CITYP", "CIS");
+                    contrl.Create("CITYP", "CIS");
 				}
 
 				if (popupExc == null)
@@ -1924,10 +1924,10 @@ namespace LanveTec.EvneRex.GamessDriver
 			}
 			#endregion
 
-            system.Create("UNITS", "ANGS");
-            system.Create("COORD", (UseZMatrix) ? "ZMT" : "UNIQUE");
-            system.Create("ICHARG", (chkUseFormalCharge.Checked) ? "[FormalCharge]" : numNetCharge.Value.ToString());
-            system.Create("MULT", numSpin.Value.ToString());
+            contrl.Create("UNITS", "ANGS");
+            contrl.Create("COORD", (UseZMatrix) ? "ZMT" : "UNIQUE");
+            contrl.Create("ICHARG", (chkUseFormalCharge.Checked) ? "[FormalCharge]" : numNetCharge.Value.ToString());
+            contrl.Create("MULT", numSpin.Value.ToString());
 
 			string runType = "ENERGY";
 			if (cmbJobType.Text == TDriver.kMinimization)
@@ -1958,14 +1958,14 @@ namespace LanveTec.EvneRex.GamessDriver
 					runType = "ENERGY";
 				}				
 			}
-            system.Create("RUNTYP", runType);
+            contrl.Create("RUNTYP", runType);
 
 			if (numMaxIt.Enabled)
 			{
-                system.Create("MAXIT", numMaxIt.Value.ToString());
+                contrl.Create("MAXIT", numMaxIt.Value.ToString());
 			}
 
-            system.Create("PLTORB", ".TRUE.");
+            contrl.Create("PLTORB", ".TRUE.");
 			
 			string strPolar = null;
 

@@ -47,13 +47,13 @@ namespace LanveTec.EvneRex.GamessDriver
 		{
 			if (kgs.Contains(Driver.kCONTRL1))
 				return false;
-			KeywordGroup system = kgs.Create(Driver.kCONTRL1, Driver.kENDCrLf);
-			system.Create("SCFTYP", parameters.Which("Wave Function").Value + "HF");
-			system.Create("RUNTYP", "ENERGY");
-			system.Create("UNITS", "ANGS");
-			system.Create("COORD", "UNIQUE");
-			system.Create("ICHARG", "[FormalCharge]");
-			system.Create("MULT", "1");
+			KeywordGroup contrl = kgs.Create(Driver.kCONTRL1, Driver.kENDCrLf);
+			contrl.Create("SCFTYP", parameters.Which("Wave Function").Value + "HF");
+			contrl.Create("RUNTYP", "ENERGY");
+			contrl.Create("UNITS", "ANGS");
+			contrl.Create("COORD", "UNIQUE");
+			contrl.Create("ICHARG", "[FormalCharge]");
+			contrl.Create("MULT", "1");
 			Gamess.ParseBasisSet(parameters.Which("Basis Set").Value.ToString(), kgs.Create(Driver.kBASIS1, Driver.kENDCrLf));
 			return true;
 		}
