@@ -56,7 +56,7 @@ namespace LanveTec.EvneRex.GaussianDriver
 				{
 					// Converts back to Hartrees for the message; for example -62750.8955 Kcal/Mol
 					// gives -100 Hartrees.
-					double hartrees = e/627.508955;
+					double hartrees = e/TextParser.kHartree_KCalMol;
 					results.AddMessage("Finished @ Energy = " +
 						e.ToString("0.##") + " Kcal/Mol (" + hartrees.ToString("0.######") + " Hartrees)");
 				}
@@ -91,7 +91,7 @@ namespace LanveTec.EvneRex.GaussianDriver
 					{
 						// Coordinates are in bohr and are scaled to angstroms; atoms are numbered
 						// from 1.
-						result.AddAtom(i+1, TextParser.ToDouble(coord[i*3])*0.52917715, TextParser.ToDouble(coord[i*3+1])*0.52917715, TextParser.ToDouble(coord[i*3+2])*0.52917715, null, null);
+						result.AddAtom(i+1, TextParser.ToDouble(coord[i*3])*TextParser.kBohrRadius, TextParser.ToDouble(coord[i*3+1])*TextParser.kBohrRadius, TextParser.ToDouble(coord[i*3+2])*TextParser.kBohrRadius, null, null);
 					}
 					return true;
 				}
@@ -106,7 +106,7 @@ namespace LanveTec.EvneRex.GaussianDriver
 			if (TextParser.SearchLine(sr, "Total Energy", ref line))
 			{
 				line = TextParser.GetLastWord(line.Trim(), ' ');
-				return TextParser.ToDouble(line) * 627.508955;
+				return TextParser.ToDouble(line) * TextParser.kHartree_KCalMol;
 			}
 
 			return 0.0f;

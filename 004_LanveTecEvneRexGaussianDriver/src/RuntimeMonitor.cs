@@ -141,7 +141,7 @@ namespace LanveTec.EvneRex.GaussianDriver
 							nrg = TextParser.ToDouble(TextParser.GetLastWord(line, ' '));
 						// Hartree to kcal/mol, e.g. -76.4 Hartree * 627.508955 = about -47941.7
 						// kcal/mol.
-						nrg = nrg * 627.508955;		// Hartree to KCal/mol								
+						nrg = nrg * TextParser.kHartree_KCalMol;		// Hartree to KCal/mol								
 					}
 				}
 			}

@@ -197,7 +197,7 @@ namespace LanveTec.EvneRex.GaussianDriver
 				if (value != 0.0)
 				{
 					// 627.508955 Kcal/Mol per Hartree, so 0.1 Hartree gives 62.7508955.
-					value *= 627.508955;
+					value *= TextParser.kHartree_KCalMol;
 					results.AddMolProperty(TagName, value.ToString("0.######"), Unit);
 					return true;
 				}

@@ -134,7 +134,7 @@ namespace LanveTec.EvneRex.GamessDriver
                             }
                             // Hartree to kcal/mol. For example -1.0 Hartree becomes -627.508955
                             // Kcal/Mol.
-                            double dblEnergyKcal = dblEnergy * 627.508955;
+                            double dblEnergyKcal = dblEnergy * TextParser.kHartree_KCalMol;
                             energy = "Finish @ energy = " + dblEnergyKcal.ToString("0.######") + " Kcal/Mol (" + dblEnergy.ToString("0.######") + " Hartrees)";
                             results.AddMessage(energy);
                         }
@@ -805,7 +805,7 @@ namespace LanveTec.EvneRex.GamessDriver
 					if (dbl != 0)
 					{
 						bFound = true;
-						dbl *= 627.508955;
+						dbl *= TextParser.kHartree_KCalMol;
 						results.AddMolProperty(TagName, dbl.ToString("0.####"), Unit);
 					}
 				}

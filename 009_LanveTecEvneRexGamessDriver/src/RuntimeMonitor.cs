@@ -102,7 +102,7 @@ namespace LanveTec.EvneRex.GamessDriver
             String coordline = "ATOM      ATOMIC                      COORDINATES (BOHR)";
             // The first structure is read in bohr from the start of the output and multiplied by
             // 0.52917715 to give angstroms, so 1.0 bohr becomes about 0.529.
-            if (ReadCoord(lineReader, result, coordline, 1, true, 0.52917715))
+            if (ReadCoord(lineReader, result, coordline, 1, true, TextParser.kBohrRadius))
             {
                 return results.AddModel(result, title);
             }
