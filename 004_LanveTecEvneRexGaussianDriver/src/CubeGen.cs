@@ -9,7 +9,7 @@ namespace LanveTec.EvneRex.GaussianDriver
 {
 	class CubeGen : TProperty, IProperty
 	{
-		public CubeGen(Driver driver): base((TDriver)driver) //properties must be derived from TDriver, Gaussian needs the Driver cast
+		public CubeGen(Driver driver): base(driver)
 		{
 			// Each value is read back by name in ComputeValue, so these names must match there.
 			parameters.Add(new Parameter("checkpoint", null, null));

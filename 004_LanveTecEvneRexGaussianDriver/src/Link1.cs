@@ -1501,7 +1501,7 @@ namespace LanveTec.EvneRex.GaussianDriver
             List<TProperty> props = new List<TProperty>();
             // A job type listed in the descriptors must be selected, because the Dictionary
             // indexer throws otherwise.
-            JobDescriptor jd = jobTypeDescriptor[cmbJobType.Text] as JobDescriptor;
+            JobDescriptor jd = jobTypeDescriptor[cmbJobType.Text];
             if (jd != null && jd.Property != null)
                 props.Add(jd.Property);
             IProperties all = driver.Properties();

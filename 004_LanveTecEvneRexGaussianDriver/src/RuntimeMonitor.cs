@@ -65,7 +65,7 @@ namespace LanveTec.EvneRex.GaussianDriver
 		{
 			if (outStream == null)
 			{
-				outStream = TReaderArgs.GetTextStream((Stream)HalfFileStream.OpenSharedFile(outFile));
+				outStream = TReaderArgs.GetTextStream(HalfFileStream.OpenSharedFile(outFile));
 			}
 			return (outStream != null);
 		}

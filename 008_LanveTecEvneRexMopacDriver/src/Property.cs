@@ -92,11 +92,11 @@ namespace LanveTec.EvneRex.MopacDriver
 		public CubeGen(Driver driver)
 			: base(driver)
 		{
-			parameters.Add(new Parameter("checkpoint", null, (string)null));
-			parameters.Add(new Parameter("output", null, (string)null));
-			parameters.Add(new Parameter("kind", null, (string)null));
-			parameters.Add(new Parameter("flag", null, (string)null));
-			parameters.Add(new Parameter("Bounds", null, (string)null));
+			parameters.Add(new Parameter("checkpoint", null, null));
+			parameters.Add(new Parameter("output", null, null));
+			parameters.Add(new Parameter("kind", null, null));
+			parameters.Add(new Parameter("flag", null, null));
+			parameters.Add(new Parameter("Bounds", null, null));
 		}
 		public string HelpString
 		{ get { return null; } }

@@ -173,7 +173,7 @@ namespace LanveTec.EvneRex.MopacDriver
 			if (anyNegFreq)
 				results.AddError("Negative frequencies are found!", CEXML.ErrorLevel.Warning);
 			else
-				ReportIRSpectrum(idt, (SortedDictionary<double, string>)null, true, results);
+				ReportIRSpectrum(idt, null, true, results);
 			// Returns false when no peaks were found, even if no negative frequency was seen.
 			return idt.Count > 0 && !anyNegFreq;
 		}

@@ -214,7 +214,7 @@ namespace LanveTec.EvneRex.GamessDriver
 			{
 				// The same spectrum reporter as the IR spectrum is used, with no intensities and
 				// the flag false to mark a non-IR spectrum.
-				ret = ReportIRSpectrum(freqResults, (SortedDictionary<double, string>)null, false, results);
+				ret = ReportIRSpectrum(freqResults, null, false, results);
 			}
 			
 			return ret;
