@@ -472,7 +472,7 @@ namespace LanveTec.EvneRex.DriverShared {
                     kDefaultWidth_cm = kIRRamanDefaultWidth_cm;
                     kDefaultWidth_eV = kIRRamanDefaultWidth_eV;
                     kDefaultWidth_Nm = kIRRamanDefaultWidth_Nm;
-                    kResolution_cm = 1;
+                    kResolution_cm = kIRRamanResolution_cm;
                     kResolution_eV = kIRRamanResolution_eV;
                     kResolution_Nm = kIRRamanResolution_Nm;
                     energyUnits = SpectrumSimulationEnergyUnits.kWaveNumber;
@@ -483,7 +483,7 @@ namespace LanveTec.EvneRex.DriverShared {
                     kDefaultWidth_cm = kIRRamanDefaultWidth_cm;
                     kDefaultWidth_eV = kIRRamanDefaultWidth_eV;
                     kDefaultWidth_Nm = kIRRamanDefaultWidth_Nm;
-                    kResolution_cm = 1;
+                    kResolution_cm = kIRRamanResolution_cm;
                     kResolution_eV = kIRRamanResolution_eV;
                     kResolution_Nm = kIRRamanResolution_Nm;
                     energyUnits = SpectrumSimulationEnergyUnits.kWaveNumber;
@@ -668,7 +668,7 @@ namespace LanveTec.EvneRex.DriverShared {
             {
                 absc = it.Current.Key;
             }
-            end = (double)absc;
+            end = absc;
             // end is never below minEndPos, even when every peak lies below it.
             if (end < minEndPos) {//Force ending at the minimum end position to match UV and IR-Raman range
                 end = minEndPos;

@@ -389,8 +389,8 @@ namespace LanveTec.EvneRex.DriverShared {
                 // Entries whose text contains "True" are looked up under the negated frequency in
                 // freqs, so both dictionaries must use the same sign convention or the indexer
                 // throws.
-                bool bReal = (st.Value.IndexOf("True") > -1);
-                double val = freqs[(bReal ? -1 : 1) * freq];
+                bool isImaginary = (st.Value.IndexOf("True") > -1);
+                double val = freqs[(isImaginary ? -1 : 1) * freq];
                 vectorStr += "{" + freq.ToString() + ":" + val.ToString() + ":" + st.Value + "}" + "\r\n";
             }
             return vectorStr;
@@ -756,13 +756,8 @@ namespace LanveTec.EvneRex.DriverShared {
                                 if (!orderAtAtom.TryGetValue(a, out order))
                                     break;
                                 ppmOrders.Add(order);
-                                // Indexing ppms throws when the order is absent; the boxed double
-                                // is never null, so the check below has no effect.
-                                object ord = ppms[order];
-
-                                if (ord == null)
-                                    break;
-                                sum += (double)ord;
+                                // Indexing ppms throws when the order is absent.
+                                sum += ppms[order];
 
                             }
 

@@ -80,7 +80,8 @@ namespace LanveTec.EvneRex.DriverShared
 
 			double len1 = v1.Length();
 			double len2 = v2.Length();
-			// With a zero-length vector the angle is undefined, so 0 degrees is returned.
+			// With one zero-length vector the angle is undefined and 0 degrees is returned; with two,
+			// 180.
 			if (len1 ==0 )
 			{
 				if (len2>0) cosValue= 1.0;
@@ -102,7 +103,6 @@ namespace LanveTec.EvneRex.DriverShared
 					// Acos returns NaN.
 					if (cosValue<-1.0 ) cosValue = -1.0;
 					else if (cosValue>1.0 ) cosValue = 1.0;
-					else cosValue=cosValue;
 				}
 			}
 		
@@ -176,7 +176,7 @@ namespace LanveTec.EvneRex.DriverShared
             Dictionary<Atom, List<Atom>>.Enumerator itor = dic.GetEnumerator();
             while (itor.MoveNext())
             {
-                List<Atom> list = (List<Atom>)itor.Current.Value;
+                List<Atom> list = itor.Current.Value;
                 Atom[] atoms = new Atom[list.Count];
                 list.CopyTo(atoms,0);
                 atomneighbors.Add(itor.Current.Key, atoms);                  
@@ -386,7 +386,7 @@ namespace LanveTec.EvneRex.DriverShared
 				Atom ba = nodes.Count-1 < 0 ? null : nodes[nodes.Count-1].A;
 				Atom aa = nodes.Count-2 < 0 ? null : nodes[nodes.Count-2].A;
 				Atom da = nodes.Count-3 < 0 ? null : nodes[nodes.Count-3].A;
-				bool isS=false;
+				bool isBranched=false;
 	
 				if(i>0)
 				{
@@ -427,7 +427,7 @@ namespace LanveTec.EvneRex.DriverShared
                                     aa = connected1[0];
 									da = connected1[1];
 
-									isS = true;
+									isBranched = true;
 									break;
 								}
 								else
@@ -455,7 +455,7 @@ namespace LanveTec.EvneRex.DriverShared
 					}
 				}
 
-                zn = new ZNode(a, ba, aa, da, !isS);
+                zn = new ZNode(a, ba, aa, da, !isBranched);
                 nodes.Add(zn);
 
                 a.Flag = true;
@@ -487,9 +487,9 @@ namespace LanveTec.EvneRex.DriverShared
 				Atom ba = nodes.Count-1 < 0 ? null : nodes[nodes.Count-1].A;
 				Atom aa = nodes.Count-2 < 0 ? null : nodes[nodes.Count-2].A;
 				Atom da = nodes.Count-3 < 0 ? null : nodes[nodes.Count-3].A;
-				bool isS=false;
+				bool isBranched=false;
 
-				zn = new ZNode(a,ba,aa,da,!isS);
+				zn = new ZNode(a,ba,aa,da,!isBranched);
 				nodes.Add(zn);
 
 				a.Flag = true;
@@ -552,7 +552,7 @@ namespace LanveTec.EvneRex.DriverShared
 					i = 0;
 				}
 
-				ZNode zn1 = (ZNode)nodes[i];
+				ZNode zn1 = nodes[i];
 				while ((zn = NextNode(anb_pos, zn1, usedatoms,heavyatomfirst)) != null)
 				{
 					nodes.Add(zn); 
@@ -582,7 +582,7 @@ namespace LanveTec.EvneRex.DriverShared
 
 			int index = nodes.Count>=4 ? 3 : nodes.Count-1;
 
-			ZNode	n = (ZNode)nodes[index];
+			ZNode	n = nodes[index];
 
 			if(ba == n.A)	// same as last A, it's the bond
 			{
