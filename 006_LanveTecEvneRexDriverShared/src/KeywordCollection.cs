@@ -488,7 +488,7 @@ namespace LanveTec.EvneRex.DriverShared
                                 s = s.Substring(start).Trim();
                         if (s.Length == 0 || s[0] != '=')	//no more
                                 return "";
-                        s = s.Substring(1).Trim();			//skip the key
+                        s = s.Substring(1).Trim();			//skip the '='
 
                         //get the value
                         start = s.IndexOf(' ');

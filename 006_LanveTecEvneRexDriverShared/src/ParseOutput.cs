@@ -300,7 +300,7 @@ namespace LanveTec.EvneRex.DriverShared
 					p0 = p1;
 					if((count) >= 19)
 						break;
-					p1 = (int)text.IndexOf('\n', p0);
+					p1 = text.IndexOf('\n', p0);
 				}
 				// With fewer than 19 lines, the rest of the window is shown. Otherwise " ..."
 				// marks that more text follows.

@@ -75,7 +75,7 @@ namespace LanveTec.EvneRex.DriverShared
 			else if(!show && Visible)
 			{
 				// Goes through the same path as the ok button, so OnHide always follows Hide.
-				butDFT_Click(null, EventArgs.Empty);
+				butClose_Click(null, EventArgs.Empty);
 			}
 		}
 
@@ -97,7 +97,7 @@ namespace LanveTec.EvneRex.DriverShared
 			this.butClose.Size = new System.Drawing.Size(32, 16);
 			this.butClose.TabIndex = 0;
 			this.butClose.Text = "ok";
-			this.butClose.Click += new System.EventHandler(this.butDFT_Click);
+			this.butClose.Click += new System.EventHandler(this.butClose_Click);
 			// 
 			// PopupContainer
 			// 
@@ -125,10 +125,10 @@ namespace LanveTec.EvneRex.DriverShared
 			}
 
 			// Losing activation hides the popup just as the ok button does.
-			butDFT_Click(null, EventArgs.Empty);
+			butClose_Click(null, EventArgs.Empty);
 		}
 
-		private void butDFT_Click(object sender, System.EventArgs e)
+		private void butClose_Click(object sender, System.EventArgs e)
 		{
 			Hide();
 			popupPanel.OnHide();

@@ -33,7 +33,6 @@ namespace LanveTec.EvneRex.DriverShared
 		{
 			writable = _writable;
 			// Returns false when the path does not exist, since OpenSubKey does not create keys.
-			// Opening LocalMachine for writing can throw without the needed rights.
 			regKey = Registry.CurrentUser.OpenSubKey(path, writable);
 			return regKey != null;
 		}
@@ -46,6 +45,7 @@ namespace LanveTec.EvneRex.DriverShared
 		public bool OpenLocalMachine(string path, bool _writable)
 		{
 			writable = _writable;
+			// Opening LocalMachine for writing can throw without the needed rights.
 			regKey = Registry.LocalMachine.OpenSubKey(path, writable);
 			return regKey != null;
 		}

@@ -121,7 +121,7 @@ namespace LanveTec.EvneRex.COEA
 
 		internal IAppProxy AppProxy { get { return appProxy; } }
 
-		private IDriver IsValidDriver(Assembly a)
+		private IDriver CreateDriver(Assembly a)
 		{
 			if (a == null)
 				return null;
@@ -192,7 +192,7 @@ namespace LanveTec.EvneRex.COEA
 		/// <summary> Answer the driver. </summary>
 		private IDriver AddDriver(Assembly a)
 		{
-			IDriver driver = IsValidDriver(a);
+			IDriver driver = CreateDriver(a);
 			if (AddDriver(driver))
 				return driver;
 			return null;

@@ -22,7 +22,7 @@ namespace LanveTec.EvneRex.COEA
 		{
 			if (driverAgent != null)
 			{
-				bool b = driverAgent.Stop();
+				driverAgent.Stop();
 				driverAgent = null;
 			}
 			if (appAgent != null)

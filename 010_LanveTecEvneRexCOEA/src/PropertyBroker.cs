@@ -67,7 +67,7 @@ namespace LanveTec.EvneRex.COEA
 			bool selected = (ith >= 0 && ith < Count);
 			if (selected)
 			{
-				Property p = (Property)properties[ith];
+				Property p = properties[ith];
 				driverAgent = p.driver;
 				proptery = p.property;
 			}
@@ -217,7 +217,7 @@ namespace LanveTec.EvneRex.COEA
 				currentDriver = null;
 				for (int j = 0; j < nprops; j++)
 				{
-					Property prop = (Property)properties[j];
+					Property prop = properties[j];
 					currentDriver = prop.driver;
 
 					CEXML reslt = new CEXML();

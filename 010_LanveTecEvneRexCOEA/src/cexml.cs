@@ -148,7 +148,6 @@ namespace LanveTec.EvneRex.COEA
 		/// </summary>
 		private bool WriteXmlNode(XmlNode node, ref StringWriter sw, Messager messager)
 		{
-			int capacity = sw.GetStringBuilder().Capacity;
 			// With a null messager, as in Xml(), the whole document stays in one string.
 			if (sw.GetStringBuilder().Length > 1024 * 100 && messager !=null)
 			{				
