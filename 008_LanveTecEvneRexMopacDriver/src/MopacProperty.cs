@@ -32,13 +32,13 @@ namespace LanveTec.EvneRex.MopacDriver
 
 		public override void AddKeywords(DriverShared.KeywordGroup kg)
 		{
-			bool bExcitedState = ((Driver)driver).Use1SCF();
+			bool bUse1SCF = ((Driver)driver).Use1SCF();
 			bool bExtraKeywords = ((Driver)driver).UseExtraKeywords();
 
 			// The base keywords (method and UHF) go first, so the optional 1SCF, MMOK and GEO-OK
 			// follow the method on the keyword line.
 			base.AddKeywords(kg);
-			if (bExcitedState)
+			if (bUse1SCF)
 				kg.Create("1SCF");
 			if (bExtraKeywords) {
 				kg.Create("MMOK");

@@ -158,14 +158,14 @@ namespace LanveTec.EvneRex.MopacDriver
 		{
 			// Read before base.AddKeywords so it can decide below whether the input and geometry
 			// checks are bypassed.
-			bool ChemDraw = ((Driver)driver).UseExtraKeywords();
+			bool bExtraKeywords = ((Driver)driver).UseExtraKeywords();
 			base.AddKeywords(kg);		// Add 'method', '1SCF' and others to the keyword group
 			IParameter methodP = parameters.Which("Minimization Type");
 			IParameter gnormP = parameters.Which("GNORM");
 			// Optimisation has to iterate, so the single-SCF keyword added by the base class is
 			// removed.
 			kg.Remove("1SCF");
-			if(ChemDraw)
+			if(bExtraKeywords)
 			{	kg.Create("MMOK");			// Required: 'MMOK' keyword to bypass input check
 				kg.Create("GEO-OK");			// Required: 'GEO-OK' keyword to bypass geometry check 
 			}

@@ -324,8 +324,8 @@ namespace LanveTec.EvneRex.MopacDriver
 			int header		= br.ReadInt32();
 			int cycle		= br.ReadInt32();
 			int natoms		= br.ReadInt32();
-			int error		= br.ReadInt32();	//cycle
-			if(header!=error)
+			int trailer		= br.ReadInt32();	//cycle
+			if(header!=trailer)
 			{
 				return false;
 			}
@@ -350,9 +350,9 @@ namespace LanveTec.EvneRex.MopacDriver
 				xyz[i,1] = Math.Round(br.ReadDouble (), 4);
 				xyz[i,2] = Math.Round(br.ReadDouble (), 4);
 			}
-			error = br.ReadInt32();	//x,y,z
+			trailer = br.ReadInt32();	//x,y,z
 
-			if(header!=error)
+			if(header!=trailer)
 			{
 				return false;
 			}
