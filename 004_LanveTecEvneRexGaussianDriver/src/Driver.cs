@@ -629,14 +629,13 @@ namespace LanveTec.EvneRex.GaussianDriver
 
                 if (isRunInputFile)  // if the job is set as "run input file" 
                 {
-                    string fCheckKey = CHKKEY;
                     string[] oneLine = inputFile.Split('\n');
                     foreach (string s in oneLine)
                     {
                         s.Trim();
-                        if (s.StartsWith(fCheckKey) == true)
+                        if (s.StartsWith(CHKKEY) == true)
                         {
-                            fCheckNameRead = s.Substring(fCheckKey.Length).Trim();
+                            fCheckNameRead = s.Substring(CHKKEY.Length).Trim();
                             if (fCheckNameRead != "" )
                             {
                                 break;
@@ -929,16 +928,16 @@ namespace LanveTec.EvneRex.GaussianDriver
             {
                 // Every process started from an exe in the Gaussian folder, checked by its full
                 // module path, is killed, since a job may have spawned several of them.
-                string[] wineRunFolders = System.IO.Directory.GetFiles(this.gaussianDir, "*.exe", System.IO.SearchOption.TopDirectoryOnly);
-                foreach (string wineRunFolder in wineRunFolders)
+                string[] exeFiles = System.IO.Directory.GetFiles(this.gaussianDir, "*.exe", System.IO.SearchOption.TopDirectoryOnly);
+                foreach (string exeFile in exeFiles)
                 {
-                    string procName = System.IO.Path.GetFileNameWithoutExtension(wineRunFolder);
+                    string procName = System.IO.Path.GetFileNameWithoutExtension(exeFile);
                     Process[] parallelProcs = Process.GetProcessesByName(procName);
                     if( parallelProcs.Length > 0 )
                     {
                         foreach(Process parallelProc in parallelProcs)
                         {
-                            if( parallelProc.MainModule.FileName == wineRunFolder )
+                            if( parallelProc.MainModule.FileName == exeFile )
                             {
                                 parallelProc.Kill();
                             }
@@ -1145,7 +1144,7 @@ namespace LanveTec.EvneRex.GaussianDriver
                     gG09RunTimeMonitor = new RuntimeMonitor(extensionProcess, this, InputFile(), OutputFile(), InputFile());
                 }
 
-                bool stuffNotFound = false;
+                bool monitorFailed = false;
 
                 try
                 {
@@ -1164,14 +1163,14 @@ namespace LanveTec.EvneRex.GaussianDriver
                 }
                 catch (System.Exception)
                 {
-                    stuffNotFound = true;
+                    monitorFailed = true;
                 }
 
                 // wait for exit (if not already done)
                 extensionProcess.WaitForExit();
                 // An exception while monitoring counts as failure even if the process exits
                 // cleanly; otherwise only exit code 0 counts.
-                if (!stuffNotFound)
+                if (!monitorFailed)
                     success = extensionProcess != null && extensionProcess.ExitCode == 0;
             }
 
