@@ -177,29 +177,28 @@ namespace LanveTec
             // An empty stored value leaves the label at its designer text.
             if (autodockEXEDir != "")
             {
-                // prob2 means autodock4.exe is missing and prob3 means autogrid4.exe is missing.
-                // prob1 means either one is, and adds the shared "not found." ending.
-                bool prob1 = false, prob2 = false, prob3 = false;
+                // Either missing file adds the shared "not found." ending.
+                bool anyMissing = false, autodockMissing = false, autogridMissing = false;
                 labelAutodockExe.Text = autodockEXEDir;
                 if (!System.IO.File.Exists(autodockEXEDir + "\\autodock4.exe"))
                 {
                     labelAutodockExe.Text += " - autodock4.exe ";
-                    prob1 = prob2 = true;
+                    anyMissing = autodockMissing = true;
                 }
                 if (!System.IO.File.Exists(autodockEXEDir + "\\autogrid4.exe"))
                 {
                     labelAutodockExe.Text += " - autogrid4.exe";
-                    prob1 = prob3 = true;
+                    anyMissing = autogridMissing = true;
                 }
 
-                if (prob1)
+                if (anyMissing)
                 {
                     labelAutodockExe.Text += " not found.";
-                    prob1 = false;
+                    anyMissing = false;
                 }
 
                 // With both missing, the pieced-together text is replaced by a single message.
-                if (prob2 & prob3)
+                if (autodockMissing & autogridMissing)
                 {
                     labelAutodockExe.Text = autodockEXEDir + ": autodock4.exe and autogrid4.exe not found";
                 }
@@ -242,7 +241,7 @@ namespace LanveTec
                 // writeToRegistry returns true, so a failed write leaves it as it was.
                 if (System.IO.File.Exists(autoDockExe) && System.IO.File.Exists(autoGridExe))
                 {
-                    if (writeToRegistry(AutoDockPaths.regAutodockKey, "EXEPath", (String)autoDockDir))
+                    if (writeToRegistry(AutoDockPaths.regAutodockKey, "EXEPath", autoDockDir))
                     {
                         labelAutodockExe.ForeColor = System.Drawing.Color.Black;
                         labelAutodockExe.Text = autoDockExe + ", " + autoGridExe;
@@ -270,7 +269,7 @@ namespace LanveTec
                 // reported as missing, although the constructor checks existence only.
                 if (System.IO.Directory.Exists(scopeDir) && System.IO.Directory.GetFiles(scopeDir).Length > 7)
                 {
-                    if (writeToRegistry(AutoDockPaths.regAutodockKey, "TOOLSPath", (String)autoDockToolsDir))
+                    if (writeToRegistry(AutoDockPaths.regAutodockKey, "TOOLSPath", autoDockToolsDir))
                     {
                         label_AutodockToolsDir.ForeColor = System.Drawing.Color.Black;
                         label_AutodockToolsDir.Text = "Required scripts found at: \n" + scopeDir;

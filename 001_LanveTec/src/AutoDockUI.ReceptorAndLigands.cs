@@ -602,7 +602,7 @@ namespace LanveTec
 
             //sample : 2 C             0.3320    -2.2140     0.8578 C.ar    2 LIG     0.0000
             // 1. Find the atom names of the atoms forming particular functional group (XX)
-            System.Collections.Generic.Dictionary<string,System.Collections.Generic.List<string>> newAtomNames = 
+            System.Collections.Generic.Dictionary<string,System.Collections.Generic.List<string>> atomIdsByName = 
                 new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> ();
             // First pass groups atom ids by atom name, e.g. ids 2, 5 and 9 all named "C" give C ->
             // [2, 5, 9].
@@ -612,23 +612,23 @@ namespace LanveTec
                 // name at index 1 and the type at index 5; a line with fewer fields throws here.
                 string[] trimmedAtom = System.Text.RegularExpressions.Regex.Split (atom.Trim(), "\\s+");// Remove any whitespaces
 
-                if (newAtomNames.ContainsKey (trimmedAtom[1]))
+                if (atomIdsByName.ContainsKey (trimmedAtom[1]))
                 {
-                    newAtomNames[trimmedAtom[1]].Add (trimmedAtom[0]) ; 
+                    atomIdsByName[trimmedAtom[1]].Add (trimmedAtom[0]) ; 
                 }
                 else
                 {
-                    System.Collections.Generic.List<String> count = new System.Collections.Generic.List<string> () ;
-                    count.Add (trimmedAtom[0]) ;
-                    newAtomNames.Add (trimmedAtom[1], count) ;
+                    System.Collections.Generic.List<String> atomIds = new System.Collections.Generic.List<string> () ;
+                    atomIds.Add (trimmedAtom[0]) ;
+                    atomIdsByName.Add (trimmedAtom[1], atomIds) ;
 
                 }
             }
             // Maps each atom id to its new unique name; it is keyed by id, so a repeated atom id
             // makes Add throw.
-            System.Collections.Generic.Dictionary<string,string> newAtomChars = new System.Collections.Generic.Dictionary<string, string> () ;
+            System.Collections.Generic.Dictionary<string,string> newNameByAtomId = new System.Collections.Generic.Dictionary<string, string> () ;
             // Change the atom names
-            foreach (var item in newAtomNames)
+            foreach (var item in atomIdsByName)
             {
                 // Assign new atom number
                 if (item.Value.Count > 1)
@@ -641,7 +641,7 @@ namespace LanveTec
                         String z = item.Key + s.ToString () ;
                         // A generated name that equals a name already in the file is extended with
                         // the counter again (C1 -> C11 -> C111) until it is unused.
-                        while (newAtomNames.Keys.Contains (z))
+                        while (atomIdsByName.Keys.Contains (z))
                         {
                             z = z + s.ToString () ;
                             // Multiple subscripting not available in GA, so return null (skip ligand for preparation)
@@ -651,7 +651,7 @@ namespace LanveTec
                                 return null;
                             }
                         }
-                        newAtomChars.Add(x,z) ;
+                        newNameByAtomId.Add(x,z) ;
                         s++ ;
                     }
                 }
@@ -663,7 +663,7 @@ namespace LanveTec
                     // id was already mapped.
                     try
                     {
-                        newAtomChars.Add(item.Value[0], item.Key) ;
+                        newNameByAtomId.Add(item.Value[0], item.Key) ;
                     }
                     catch
                     {
@@ -685,10 +685,10 @@ namespace LanveTec
                 atomTmp.aNm = trimmedAtom[1].Trim() ;
                 // Lookup relies on every atom id having been mapped in the first pass; both passes
                 // read the same lines, so the key is present.
-                atomTmp.uAtNm = newAtomChars[trimmedAtom[0]];
+                atomTmp.uAtNm = newNameByAtomId[trimmedAtom[0]];
                 // Pick the right atom type for functional groups. (So Ex: C.ar will be taken instead of C.1 from original file)
                 atomTmp.aTp = trimmedAtom[5];
-                trimmedAtom[1] = newAtomChars[trimmedAtom[0]] ;
+                trimmedAtom[1] = newNameByAtomId[trimmedAtom[0]] ;
                 String item1 = string.Join (System.Convert.ToString ('\t'), trimmedAtom);
 
                 newAtomTemplate.Add (item1);
@@ -985,7 +985,7 @@ namespace LanveTec
                         }
                         String txtAtomLabel = null;
                         String txtStr_GrpName = null;
-                        float j_floatVal = 0;
+                        float radius = 0;
                         bool j_isChkPosInside = false;
                         bool j_isChkPosOutside = false;
 
@@ -1013,15 +1013,15 @@ namespace LanveTec
                                 {
                                     if (Current.Text == "")
                                     {
-                                        j_floatVal = 0;
+                                        radius = 0;
                                     }
                                     else
                                     {
                                         // Text that is not a number is read as zero and refused
                                         // below.
-                                        float.TryParse(Current.Text, out j_floatVal);
+                                        float.TryParse(Current.Text, out radius);
                                     }
-                                    if (j_floatVal == 0)
+                                    if (radius == 0)
                                     {
                                         MessageBox.Show("Radius should be > 0", "ChemBio3D Ultra", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
                                         return false;
@@ -1047,7 +1047,7 @@ namespace LanveTec
                             DefinedGroup objGroupObject = new DefinedGroup();
                             objGroupObject.atomName = txtAtomLabel;
                             objGroupObject.Groupname = txtStr_GrpName;
-                            objGroupObject.raduis = j_floatVal;
+                            objGroupObject.raduis = radius;
                             objGroupObject.posinside = j_isChkPosInside;
                             objGroupObject.posOutside = j_isChkPosOutside;
                             // Names are appended on every save, so the list can hold the same

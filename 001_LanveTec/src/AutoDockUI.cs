@@ -256,12 +256,12 @@ namespace LanveTec
         {
             if (showruntimemsg)
             {
-                string resultfile = System.IO.Path.GetFileNameWithoutExtension(batFile);
+                string scriptName = System.IO.Path.GetFileNameWithoutExtension(batFile);
                 try
                 {
                     // Only the docking script records its process ID and the Running status in the
                     // lock file, and starts the elapsed-time timer.
-                    if (resultfile != null && resultfile == "prepareAutoDock")
+                    if (scriptName != null && scriptName == "prepareAutoDock")
                     {
                         // AppendText creates the lock file if it is absent and otherwise adds to
                         // its end. Earlier lines are kept.
@@ -393,8 +393,8 @@ namespace LanveTec
         int actual_secs =   timeFromSeconds.Seconds;
         // Built from the hand-kept counters rather than from timeFromSeconds, so hours and minutes
         // come only from the rollover detection above.
-        TimeSpan timeStringInHrMinSec = new TimeSpan(hours, minutes, actual_secs);
-        string time = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", timeStringInHrMinSec.Hours, timeStringInHrMinSec.Minutes, timeStringInHrMinSec.Seconds);
+        TimeSpan elapsed = new TimeSpan(hours, minutes, actual_secs);
+        string time = string.Format("{0:D2}h:{1:D2}m:{2:D2}s", elapsed.Hours, elapsed.Minutes, elapsed.Seconds);
         /*------------------------------------------------------------*/
 
          string message = "AutoDock Computation - Elapsed Time: " + time;
