@@ -724,8 +724,7 @@ namespace LanveTec
                     // A parse error leaves the controls unchanged.
                     if (gpft.error != null)
                     {
-                        string message = String.Format("Error in template file. Please verify the file template.gpf in the working directory.");
-                        ErrorStatusLog(message);
+                        ErrorStatusLog("Error in template file. Please verify the file template.gpf in the working directory.");
                         return;
                     }
                     bool templateFileEdited = false;
@@ -735,9 +734,9 @@ namespace LanveTec
                         switch (parameter)
                         {
                             case "gridcenter":
-                               numericUpDown_centerX.Value= (decimal)(float)gpft.gpfParameters[parameter][0];
-                            numericUpDown_centerY.Value= (decimal)(float)gpft.gpfParameters[parameter][1];
-                            numericUpDown_centerZ.Value= (decimal)(float)gpft.gpfParameters[parameter][2];    
+                               numericUpDown_centerX.Value= (decimal)gpft.gpfParameters[parameter][0];
+                            numericUpDown_centerY.Value= (decimal)gpft.gpfParameters[parameter][1];
+                            numericUpDown_centerZ.Value= (decimal)gpft.gpfParameters[parameter][2];    
                                 break;
                             case "spacing":
                                 textBox_spacing.Text = gpft.gpfParameters[parameter][0].ToString();
@@ -745,55 +744,55 @@ namespace LanveTec
                             case "npts":
                                 // Grid points are clamped to 2..126 per axis. For example, 200
                                 // becomes 126 and 1 becomes 2, and the clamp is logged.
-                                if ((decimal)(float)gpft.gpfParameters[parameter][0] > 126)
+                                if ((decimal)gpft.gpfParameters[parameter][0] > maxNPTSX)
                                 {
-                                    numericUpDown_numberOfPointsX.Value = 126;
+                                    numericUpDown_numberOfPointsX.Value = maxNPTSX;
                                     templateFileEdited = true;
                                     ErrorStatusLog("Number of points set in the template file for X direction of the grid exceeds the maximum limit. Setting to the maximum value.");
                                 }
-                                 else if((decimal)(float)gpft.gpfParameters[parameter][0] < 2)
+                                 else if((decimal)gpft.gpfParameters[parameter][0] < minNPTSX)
                                 {
-                                    numericUpDown_numberOfPointsX.Value = 2;
+                                    numericUpDown_numberOfPointsX.Value = minNPTSX;
                                     templateFileEdited = true;
                                     ErrorStatusLog("Number of points set in the template file for X direction of the grid is less than the minimum value. Setting to the minimum value.");
                                    }
                                 else
                                 {
-                                    numericUpDown_numberOfPointsX.Value = (decimal)(float)gpft.gpfParameters[parameter][0];
+                                    numericUpDown_numberOfPointsX.Value = (decimal)gpft.gpfParameters[parameter][0];
                                 }
 
-                                if ((decimal)(float)gpft.gpfParameters[parameter][1] > 126)
+                                if ((decimal)gpft.gpfParameters[parameter][1] > maxNPTSY)
                                 {
-                                    numericUpDown_numberOfPointsY.Value = 126;
+                                    numericUpDown_numberOfPointsY.Value = maxNPTSY;
                                     templateFileEdited = true;
                                     ErrorStatusLog("Number of points set in the template file for Y direction of the grid exceeds the maximum limit. Setting to the maximum value.");
                                 }
-                                else if((decimal)(float)gpft.gpfParameters[parameter][1] < 2)
+                                else if((decimal)gpft.gpfParameters[parameter][1] < minNPTSY)
                                 {
-                                    numericUpDown_numberOfPointsY.Value = 2;
+                                    numericUpDown_numberOfPointsY.Value = minNPTSY;
                                     templateFileEdited = true;
                                     ErrorStatusLog("Number of points set in the template file for Y direction of the grid is less than the minimum value. Setting to the minimum value.");
                                 }
                                 else
                                 {
-                                    numericUpDown_numberOfPointsY.Value = (decimal)(float)gpft.gpfParameters[parameter][1];
+                                    numericUpDown_numberOfPointsY.Value = (decimal)gpft.gpfParameters[parameter][1];
                                 }
 
-                                if ((decimal)(float)gpft.gpfParameters[parameter][2] > 126)
+                                if ((decimal)gpft.gpfParameters[parameter][2] > maxNPTSZ)
                                 {
-                                    numericUpDown_numberOfPointsZ.Value = 126;
+                                    numericUpDown_numberOfPointsZ.Value = maxNPTSZ;
                                     templateFileEdited = true;
                                     ErrorStatusLog("Number of points set in the template file for Z direction of the grid exceeds the maximum limit. Setting to the maximum value.");
                                 }
-                                else if((decimal)(float)gpft.gpfParameters[parameter][2] < 2)
+                                else if((decimal)gpft.gpfParameters[parameter][2] < minNPTSZ)
                                 {
-                                    numericUpDown_numberOfPointsZ.Value = 2;
+                                    numericUpDown_numberOfPointsZ.Value = minNPTSZ;
                                     templateFileEdited = true;
                                     ErrorStatusLog("Number of points set in the template file for Z direction of the grid is less than the minimum value. Setting to the minimum value.");
                                 }
                                 else
                                 {
-                                    numericUpDown_numberOfPointsZ.Value = (decimal)(float)gpft.gpfParameters[parameter][2];
+                                    numericUpDown_numberOfPointsZ.Value = (decimal)gpft.gpfParameters[parameter][2];
                                 }
                                 break;
                         }
@@ -845,8 +844,7 @@ namespace LanveTec
                 }
             }
 
-            string message = String.Format("You are modifying the script manually. If done incorrectly, this may cause the job to not be performed properly.");
-            ErrorStatusLog(message);
+            ErrorStatusLog("You are modifying the script manually. If done incorrectly, this may cause the job to not be performed properly.");
         }
 
         /// <summary>
@@ -856,8 +854,7 @@ namespace LanveTec
         {
             if (receptor == null || !receptorPrepared)
             {
-                string message = String.Format("Please prepare the receptor pdbqt file.");
-                ErrorStatusLog(message);
+                ErrorStatusLog("Please prepare the receptor pdbqt file.");
                 return;
             }
 
@@ -881,8 +878,7 @@ namespace LanveTec
                 }
                 else
                 {
-                    string message = String.Format("Please create the commands for grid parameter file creation.");
-                    ErrorStatusLog(message);
+                    ErrorStatusLog("Please create the commands for grid parameter file creation.");
                 }
             }
             catch
@@ -1028,25 +1024,22 @@ namespace LanveTec
                     switch (parameter)
                     {
                         case "ga_run":
-                            // Unboxes as decimal, so the parsed value has to be stored as a
-                            // decimal for this cast to succeed.
-                            numericUpDown_docking.Value = clampToRange(numericUpDown_docking, (decimal)dpft.dpfParameters[parameter]);
+                            numericUpDown_docking.Value = clampToRange(numericUpDown_docking, dpft.dpfParameters[parameter]);
                             break;
                         case "ga_num_evals":
-                            numericUpDown_evaluations.Value = clampToRange(numericUpDown_evaluations, (decimal)dpft.dpfParameters[parameter]);
+                            numericUpDown_evaluations.Value = clampToRange(numericUpDown_evaluations, dpft.dpfParameters[parameter]);
                             break;
                         case "ga_num_generations":
-                            numericUpDown_generations.Value = clampToRange(numericUpDown_generations, (decimal)dpft.dpfParameters[parameter]);
+                            numericUpDown_generations.Value = clampToRange(numericUpDown_generations, dpft.dpfParameters[parameter]);
                             break;
                         case "ga_pop_size":
-                            numericUpDown_population.Value = clampToRange(numericUpDown_population, (decimal)dpft.dpfParameters[parameter]);
+                            numericUpDown_population.Value = clampToRange(numericUpDown_population, dpft.dpfParameters[parameter]);
                             break;
                     }
                 }
                 if (dpft.error != null)
                 {
-                    string message = String.Format("Error in template file. Please verify the file template.dpf in the working directory.");
-                    ErrorStatusLog(message);
+                    ErrorStatusLog("Error in template file. Please verify the file template.dpf in the working directory.");
                 }
             }
         }
@@ -1089,8 +1082,7 @@ namespace LanveTec
             }
             else
             {
-                string message = String.Format("Please create the commands for docking parameter file creation.");
-                ErrorStatusLog(message);
+                ErrorStatusLog("Please create the commands for docking parameter file creation.");
             }
         }
 
@@ -1235,8 +1227,7 @@ namespace LanveTec
                 myProcess.WaitForExit();
             }
 
-            string message = String.Format("You are modifying the script manually. If done incorrectly, this may cause the job to not be performed properly.");
-            ErrorStatusLog(message);
+            ErrorStatusLog("You are modifying the script manually. If done incorrectly, this may cause the job to not be performed properly.");
         }
 
         /// <summary>
