@@ -126,7 +126,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 			if (isCdxlSheet)
 			{
 				application.OnKey("{ESC}", string.Format(ExecuteMacro, 1001));
-				application.OnKey("{DEL}", string.Format(ExecuteMacro, 1002));
+				application.OnKey("{DEL}", string.Format(ExecuteMacro, VBACommandId.DeleteFormulas));
 			}
 			else if (LastWorksheetWasCdxl)
 			{

@@ -605,7 +605,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
                     case 1001:
                         Globals.EscapeKeyPressed = true;
                         break;
-                    case 1002:
+                    case VBACommandId.DeleteFormulas:
                          Excel.Range rgSelection = ClassFactory.ThisApplication.Selection as Excel.Range;
                         if (rgSelection != null)
                         {
@@ -719,13 +719,13 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
                                 shp.TopLeftCell.Select();
                         }
                         break;
-                    case 1004:
+                    case VBACommandId.Cut:
                         ClassFactory.CommandHandler.Execute(Commands.CutMolecule);
                         break;
-                    case 1005:
+                    case VBACommandId.Copy:
                         ClassFactory.CommandHandler.Execute(Commands.CopyMolecule);
                         break;
-                    case 1006:
+                    case VBACommandId.Paste:
                         ClassFactory.CommandHandler.Execute(Commands.PasteMolecule);
                         break;                    
                     case 1010:
@@ -775,7 +775,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
             // is actually sorted.
             state.UndoState.SaveRangeState(cells);
 
-            if (commandId == 1007)
+            if (commandId == VBACommandId.Sort)
             {
                 if (!Convert.ToBoolean(ClassFactory.ThisApplication.Dialogs[Excel.XlBuiltInDialog.xlDialogSort].Show(
                     Excel.XlSortOrientation.xlSortColumns, cellRange, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing,
@@ -787,13 +787,13 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
                     return;
                 }
             }//asc
-            else if (commandId == 1008)
+            else if (commandId == VBACommandId.SortAscending)
             {
                 cellRange.Sort(cellRange, Excel.XlSortOrder.xlAscending, Type.Missing, Type.Missing, Excel.XlSortOrder.xlAscending, Type.Missing,
                     Excel.XlSortOrder.xlAscending, Excel.XlYesNoGuess.xlGuess, Type.Missing, Type.Missing, Excel.XlSortOrientation.xlSortColumns,
                     Excel.XlSortMethod.xlPinYin, Excel.XlSortDataOption.xlSortNormal, Excel.XlSortDataOption.xlSortNormal, Excel.XlSortDataOption.xlSortNormal);
             }//desc
-            else if (commandId == 1009)
+            else if (commandId == VBACommandId.SortDescending)
             {
                 cellRange.Sort(cellRange, Excel.XlSortOrder.xlDescending, Type.Missing, Type.Missing, Excel.XlSortOrder.xlAscending, Type.Missing,
                     Excel.XlSortOrder.xlAscending, Excel.XlYesNoGuess.xlGuess, Type.Missing, Type.Missing, Excel.XlSortOrientation.xlSortColumns,

@@ -537,7 +537,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 
             bool isMasterReactant = _ActiveSheet.GetCdxlProperty().SheetType == EvneRexSheetType.MasterReactant;
 
-            if (LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Settings.Default.ImportTableType == 1 &&
+            if (LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Settings.Default.ImportTableType == (int)optImportTables.AppendToTable &&
                 rangeTable.Cells.Count > numberOfRecords)// the result table has extra space for appending.
             {
                 // Offset 1 steers row writes back by one, so the first record goes to the first
@@ -751,7 +751,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
             if (CheckAndClearArea(rangeResult))
                 return 0;
 
-            if (LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Settings.Default.ImportTableType != 1)
+            if (LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Settings.Default.ImportTableType != (int)optImportTables.AppendToTable)
             {
                 // Remove all Chemdraw picture in current sheet starting from range(_nRow,_nColumn)
                 DeletePicture(_ActiveSheet, rangeResult.Cells[1, 1] as ExcelInterop.Range);
@@ -770,7 +770,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 FormatFormulaColumn(rangeResultFormula);
             }
 
-            if (LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Settings.Default.ImportTableType == 1)
+            if (LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Settings.Default.ImportTableType == (int)optImportTables.AppendToTable)
                 rangeResult = GetTable();
             if (rangeResult.Cells.Count > 1)
             {

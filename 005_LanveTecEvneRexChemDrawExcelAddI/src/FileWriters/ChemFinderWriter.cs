@@ -21,7 +21,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.FileWriters
         public ChemFinderWriter()
         {
             // Setting value 0 picks V2000 connection tables; any other value picks V3000.
-            _sdfWriter = new SDFWriter(Settings.Default.MDLConnTabVersion == 0 ? 
+            _sdfWriter = new SDFWriter(Settings.Default.MDLConnTabVersion == (int)optMDLConnTabVersion.V2000 ? 
                 GlobalTypes.MDLConnTabVersion.enConnTabV2000 : GlobalTypes.MDLConnTabVersion.enConnTabV3000);
         }
 

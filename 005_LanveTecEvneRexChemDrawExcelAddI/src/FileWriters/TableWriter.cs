@@ -22,7 +22,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.FileWriters
                 case ".sdf":
                 case ".sd":
                     // A setting of 0 selects V2000, and any other value selects V3000.
-                    GlobalTypes.MDLConnTabVersion version = Settings.Default.MDLConnTabVersion == 0 ? GlobalTypes.MDLConnTabVersion.V2000 : GlobalTypes.MDLConnTabVersion.V3000;
+                    GlobalTypes.MDLConnTabVersion version = Settings.Default.MDLConnTabVersion == (int)optMDLConnTabVersion.V2000 ? GlobalTypes.MDLConnTabVersion.V2000 : GlobalTypes.MDLConnTabVersion.V3000;
                     return new SDFWriter(version);
                 case ".cfx":
                     return new ChemFinderWriter();
