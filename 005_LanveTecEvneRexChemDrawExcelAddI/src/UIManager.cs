@@ -265,8 +265,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 
       this.SetIfAvailable(Commands.NameMolecule, selectionHasMultipleMolecule);
 
-      var isNameMoleculeMuliple = isValidMolecule && selectionHasMultipleMolecule;
-      this.IsNameMoleculeMultiple = isNameMoleculeMuliple;
+      var isNameMoleculeMultiple = isValidMolecule && selectionHasMultipleMolecule;
+      this.IsNameMoleculeMultiple = isNameMoleculeMultiple;
 
       this.SetIfAvailable(Commands.ExportTable, rangeInTable);
       this.SetIfAvailable(Commands.CopyAsWordTable, rangeInTable);

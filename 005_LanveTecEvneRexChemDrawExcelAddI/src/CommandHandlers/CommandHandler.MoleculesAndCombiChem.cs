@@ -254,8 +254,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 
         void MoleculeProperties()
         {
-            CellData cdxData = Globals.GetCellData(_ActiveCell);
-            if (cdxData.Data != null) Globals.ShowProperties(cdxData.Data);
+            CellData cellData = Globals.GetCellData(_ActiveCell);
+            if (cellData.Data != null) Globals.ShowProperties(cellData.Data);
         }
 
         void Preferences()
@@ -1192,7 +1192,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 //Worksheets for each generic ID (reactant structure) needs to be added and formatted
                 for (short idx = 1; idx <= workbookData._CSEnumerator.GenericComponents ().Count; idx++)
                 {
-                    IntVector genmComps = workbookData._CSEnumerator.GenericComponents ();
+                    IntVector genericComponents = workbookData._CSEnumerator.GenericComponents ();
                     //Add, rename and prepare reactant sheets.
                     newReactantSheet = AddWorksheet(EvneRexSheetType.MasterReactant);
                     newReactantSheet.Name = string.Format("{0}{1}", Resources.ReactantWorksheetName, idx);
@@ -1204,7 +1204,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 
                     //Paste the clipboatd molecule on the 2nd row of the sheet.
                     byte[] reactantData = 
-                        System.Convert.FromBase64String(((ChemicalData)reactionData.Components [genmComps[idx - 1]]).CDXBase64);
+                        System.Convert.FromBase64String(reactionData.Components [genericComponents[idx - 1]].CDXBase64);
                     cell = newReactantSheet.Cells[2, 1] as Range;
                     Shape reactionAddedToNewSheet = 
                         AddPicture(newReactantSheet,
@@ -1271,12 +1271,12 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
             //Find a combination of the stem and integers that has not been used as a worksheet name in 
             //this workbook.
             int index = 1;
-            bool exitLoop = true;
+            bool nameTaken = true;
             // Names are tried in the order stem1, stem2, and so on, until one matches no worksheet
             // name in the active workbook. A match restarts the scan with the next index.
-            while (exitLoop)
+            while (nameTaken)
             {
-                exitLoop = false;
+                nameTaken = false;
                 addedSheetName = Resources.WorksheetName + (index++).ToString();
                 foreach (Worksheet worksheet in ClassFactory.ThisApplication.Worksheets)
                 {
@@ -1284,7 +1284,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                     if (worksheet.Name.CompareTo(addedSheetName) == 0)
                     {
                         //it does, try again.
-                        exitLoop = true;
+                        nameTaken = true;
                         break;
                     }
                     Marshal.ReleaseComObject(worksheet);

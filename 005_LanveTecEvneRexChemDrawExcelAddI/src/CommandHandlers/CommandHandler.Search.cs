@@ -483,7 +483,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
             Int32 iReturn = 0;
             string tempCdxFileName = null;
             string tempDbFileFolder = null;
-            ChemFinder.Document cfKind = null;
+            ChemFinder.Document cfDoc = null;
             ChemFinder.Documents cfDocs = null;
             ChemFinder.Application cfApp;
 
@@ -501,18 +501,18 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 // form is opened directly.
                 if (ext.Equals(".xml") || ext.Equals(".sdf"))
                 {
-                    cfKind = cfApp.Documents.Add();//kind of dragging and dropping the database file
+                    cfDoc = cfApp.Documents.Add();//kind of dragging and dropping the database file
                     // A fresh GUID folder keeps the imported .mdb and .log, named after the source
                     // file, apart from earlier imports of a file with the same name.
                     tempDbFileFolder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString());
                     System.IO.Directory.CreateDirectory(tempDbFileFolder);
                     string filename = System.IO.Path.GetFileNameWithoutExtension(databaseFile);
-                    cfKind.Import(databaseFile, string.Format(@"{0}\{1}.mdb", tempDbFileFolder, filename), string.Format(@"{0}\{1}.log", tempDbFileFolder, filename), ChemFinder.CFTargetAction.cfTargetReplace, ChemFinder.CFDuplicateAction.cfImportDuplicateRename);
+                    cfDoc.Import(databaseFile, string.Format(@"{0}\{1}.mdb", tempDbFileFolder, filename), string.Format(@"{0}\{1}.log", tempDbFileFolder, filename), ChemFinder.CFTargetAction.cfTargetReplace, ChemFinder.CFDuplicateAction.cfImportDuplicateRename);
                 }
                 else if (ext.Equals(".cfx"))
                 {
                     cfDocs = cfApp.Documents;
-                    cfKind = cfDocs.Open(databaseFile);
+                    cfDoc = cfDocs.Open(databaseFile);
                 }
                 else
                 {
@@ -540,13 +540,13 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 molecule.DataObject.SetData(reactantCdxData, ClipboardHelper.ClipboardManager.Formats.CDIFFormatIdentifier);//because this is for cfx Connect it expects data in objects of the type Molecule
 
                 Int32 query = 622897;
-                cfKind.Recordset.MoveFirst();
-                cfKind.Search(molecule, string.Empty, string.Empty, string.Empty, query);
+                cfDoc.Recordset.MoveFirst();
+                cfDoc.Search(molecule, string.Empty, string.Empty, string.Empty, query);
                 System.Runtime.InteropServices.Marshal.FinalReleaseComObject(molecule);
                 
-                cfKind.Recordset.MoveFirst();//to enable the reaction scheme format
-                cfKind.Recordset.MoveNext();
-                cfKind.Recordset.MoveFirst();
+                cfDoc.Recordset.MoveFirst();//to enable the reaction scheme format
+                cfDoc.Recordset.MoveNext();
+                cfDoc.Recordset.MoveFirst();
                 _CFReactantSearch = true;
                 //in interactive mode calling #ChemFinder.Recordset.Count will fail for ChemFinder object
                 //so here might not be a way to check for no hits, we have to rely on the error code.
@@ -554,9 +554,9 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 System.Windows.Forms.MessageBox.Show(ClassFactory.Win32hWnd, Resources.Msg_ReactantSearchComplete, Resources.MsgBoxTitle, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
                 iReturn = 1;
                 cfApp.Visible = true;
-                cfKind.ExecuteCALCommand("INTERACTIVE ON");
+                cfDoc.ExecuteCALCommand("INTERACTIVE ON");
                 
-                cfKind.Activate();
+                cfDoc.Activate();
                 // Only one ChemFinder application is kept per reactant index. Any earlier one is
                 // released before the new one is stored, and the new one stays open and visible
                 // for the user.
@@ -577,8 +577,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                     {
                         if (cfApp != null)
                         {
-                            if (cfKind != null)
-                                cfKind.Close(false);//only close the doc keep the application alive. 
+                            if (cfDoc != null)
+                                cfDoc.Close(false);//only close the doc keep the application alive. 
                             // Closes the documents, quits the application and then ends the
                             // process, so no hidden ChemFinder instance is left running.
                             cfApp.Documents.Close();
@@ -614,8 +614,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 // search has already stored cfApp in the map.
                 if (cfDocs != null)
                     System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cfDocs);
-                if (cfKind != null)
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cfKind);
+                if (cfDoc != null)
+                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(cfDoc);
 
             }
 

@@ -163,7 +163,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
             int NumberOfRecords;
             int NumberOfCols;
             LanveTec.EvneRex.Interop.ChemFinder.Molecule struc = null;
-            int CurrentRow;
+            int fieldIndex;
 
             int PrimaryKey_XLColNum = IndexOfLinkColumn(_SelectedExcelPrimaryKey);
             if (PrimaryKey_XLColNum < 0)
@@ -202,12 +202,12 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                     {
                         if (_UpdateThisExcelColumn[j])
                         {
-                            // If no field name matches the header, CurrentRow ends at Fields.Count
+                            // If no field name matches the header, fieldIndex ends at Fields.Count
                             // + 1 and get_Value is called with that index.
-                            for (CurrentRow = 1; CurrentRow <= cfDoc.Fields.Count; CurrentRow++)
-                                if (((Microsoft.Office.Interop.Excel.Range)Table.Cells[1, j + 1]).Value2.ToString().Equals(cfDoc.Fields.Item(CurrentRow).Name, StringComparison.CurrentCultureIgnoreCase))
+                            for (fieldIndex = 1; fieldIndex <= cfDoc.Fields.Count; fieldIndex++)
+                                if (((Microsoft.Office.Interop.Excel.Range)Table.Cells[1, j + 1]).Value2.ToString().Equals(cfDoc.Fields.Item(fieldIndex).Name, StringComparison.CurrentCultureIgnoreCase))
                                     break;
-                            ((Microsoft.Office.Interop.Excel.Range)Table.Cells[i, j + 1]).Value2 = cfDoc.Recordset.get_Value(CurrentRow);
+                            ((Microsoft.Office.Interop.Excel.Range)Table.Cells[i, j + 1]).Value2 = cfDoc.Recordset.get_Value(fieldIndex);
                         }
                     }
                 }

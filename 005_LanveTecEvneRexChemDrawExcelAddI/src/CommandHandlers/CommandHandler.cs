@@ -773,7 +773,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                     // Now reassign the fieldNamesRange
                     fieldNamesRange = _ActiveSheet.get_Range(table.Cells[1, 1], table.Cells[1, table.Columns.Count]);
                 }
-                Microsoft.Office.Interop.Excel.Range cdxmlRange;
+                Microsoft.Office.Interop.Excel.Range rowRange;
                 if (_Selection.Columns.Count > 1 || _Selection.Rows.Count > 1 || _Selection.Areas.Count > 1)
                 {
                     // For a multi-area selection the export covers the bounding box of all areas,
@@ -801,8 +801,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                         table = _Selection;
                     }
                 }
-                cdxmlRange = null;
-                Microsoft.Office.Interop.Excel.Range wCell2 = null;
+                rowRange = null;
+                Microsoft.Office.Interop.Excel.Range lastCell = null;
                 // Row and column counts are capped at the used range, so selecting whole columns
                 // does not walk every row of the sheet.
                 int usedRowCount = ((Microsoft.Office.Interop.Excel.Worksheet)ClassFactory.ThisApplication.ActiveSheet).UsedRange.Rows.Count;
@@ -827,24 +827,24 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 for (int row = table.Row; row <= table.Row + rowCount - 1; row++)
                 {
                     firstCell = (Microsoft.Office.Interop.Excel.Range)table.Cells[row - table.Row + 1, 1]; // Offset
-                    wCell2 = (Microsoft.Office.Interop.Excel.Range)table.Cells[row - table.Row + 1, table.Columns.Count]; // Offset
-                    cdxmlRange = ClassFactory.ThisApplication.get_Range(firstCell, wCell2);
-                    if (RowIsSelected(cdxmlRange))
+                    lastCell = (Microsoft.Office.Interop.Excel.Range)table.Cells[row - table.Row + 1, table.Columns.Count]; // Offset
+                    rowRange = ClassFactory.ThisApplication.get_Range(firstCell, lastCell);
+                    if (RowIsSelected(rowRange))
                     {
-                        string cdxmlFieldName = ((Microsoft.Office.Interop.Excel.Range)table.Cells[row - table.Row + 1, 1]).Text as string; // Offset
+                        string firstCellText = ((Microsoft.Office.Interop.Excel.Range)table.Cells[row - table.Row + 1, 1]).Text as string; // Offset
                         // A row whose first cell is the structure header becomes the field-name
                         // row for the rows below it, and it is not exported itself.
-                        if (!string.IsNullOrEmpty(cdxmlFieldName) && cdxmlFieldName.ToLower().Equals(LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Resources.StructurePrefix.ToLower()))
+                        if (!string.IsNullOrEmpty(firstCellText) && firstCellText.ToLower().Equals(LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Resources.StructurePrefix.ToLower()))
                         {
-                            fieldNamesRange = cdxmlRange;
+                            fieldNamesRange = rowRange;
                             continue;
                         }
-                        else if ((double)cdxmlRange.Height != 0.0)
+                        else if ((double)rowRange.Height != 0.0)
                         {
-                            LanveTec.EvneRex.ChemDrawExcelAddIn.CellData obj = Globals.GetCellData((Microsoft.Office.Interop.Excel.Range)cdxmlRange.Cells[1, 1]);
+                            LanveTec.EvneRex.ChemDrawExcelAddIn.CellData cellData = Globals.GetCellData((Microsoft.Office.Interop.Excel.Range)rowRange.Cells[1, 1]);
                             // The cell text is used as the molecule name only when the cell holds
                             // add-in structure data.
-                            tableWriter.WriteMolecule(obj.Data, obj.IsCDXLComment ? cdxmlFieldName : string.Empty, LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Settings.Default.MDLStructureComment);
+                            tableWriter.WriteMolecule(cellData.Data, cellData.IsCDXLComment ? firstCellText : string.Empty, LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Settings.Default.MDLStructureComment);
                             recordCount++;
                             string fieldName = string.Empty;
                             string fieldValue = string.Empty;
@@ -861,8 +861,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                             tableWriter.EndRecord();
                             ClassFactory.ThisApplication.StatusBar = string.Format(LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Resources.Msg_ReadingMolecule, row);
                             Marshal.ReleaseComObject(firstCell);
-                            Marshal.ReleaseComObject(wCell2);
-                            Marshal.ReleaseComObject(cdxmlRange);
+                            Marshal.ReleaseComObject(lastCell);
+                            Marshal.ReleaseComObject(rowRange);
                         }
                     }
                 }

@@ -67,17 +67,17 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
         {
             if (MessageBox.Show(Resources.Msg_ResetToDefault, Resources.MsgBoxTitle, MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                var objectToRemvove = addInOptionBindingSource[0] as AddInOption;
-                if (objectToRemvove != null)
+                var addInOption = addInOptionBindingSource[0] as AddInOption;
+                if (addInOption != null)
                 {
-                    objectToRemvove.SetGeneralDefaultValues();
+                    addInOption.SetGeneralDefaultValues();
                 }
 
                 // Removing and reinserting the same object makes the binding source raise
                 // list-change events, so the bound controls re-read the values that
                 // SetGeneralDefaultValues changed in place.
                 addInOptionBindingSource.RemoveAt(0);
-                addInOptionBindingSource.Insert(0, objectToRemvove);
+                addInOptionBindingSource.Insert(0, addInOption);
             }
         }
 

@@ -134,12 +134,12 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
 			int plateRows = plates.GetLength(0);
 			int plateColumns = plates.GetLength(1);
 
-			for (int ductRow = 0; ductRow < plateRows; ductRow++)
+			for (int wellRow = 0; wellRow < plateRows; wellRow++)
 			{
-				for (int productColumn = 0; productColumn < plateColumns; productColumn++)
+				for (int wellColumn = 0; wellColumn < plateColumns; wellColumn++)
 				{
 					// Every well starts at 255, so wells with no sheet row keep that state.
-					plates[ductRow, productColumn] = 255;
+					plates[wellRow, wellColumn] = 255;
 				}
 			}
 			
@@ -155,7 +155,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Dialogs
 
 				for (int exptRow = startRow; exptRow <= endRow; exptRow++)
 				{
-					platevalue = ((object)((Range)activeWorkSheet.Cells[exptRow, colIndex]).Value2).ToString();
+					platevalue = ((Range)activeWorkSheet.Cells[exptRow, colIndex]).Value2.ToString();
 					// Scanning stops at the first row whose Well Plate cell differs from the plate
 					// number.
 					if (platevalue.CompareTo(plateNumber.ToString()) != 0)
