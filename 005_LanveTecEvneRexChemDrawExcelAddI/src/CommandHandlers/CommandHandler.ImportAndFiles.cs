@@ -774,7 +774,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 rangeResult = GetTable();
             if (rangeResult.Cells.Count > 1)
             {
-                rangeResult.AutoFormat((ExcelInterop.XlRangeAutoFormat)(int)LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Settings.Default.TableHeaderFormatStyle,
+                rangeResult.AutoFormat((ExcelInterop.XlRangeAutoFormat)LanveTec.EvneRex.ChemDrawExcelAddIn.Properties.Settings.Default.TableHeaderFormatStyle,
                     false, true, false, true, true, false);
 
                 // Autofit skips the structure column, and also the leading column on

@@ -116,7 +116,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                 if (updateFields[n].EndsWith(" (New)"))
                 {
                     LengthOfHeader = updateFields[n].Length - NewMarkLength;
-                    updateFields[n] = updateFields[n].Substring(0, Convert.ToInt32(LengthOfHeader));
+                    updateFields[n] = updateFields[n].Substring(0, LengthOfHeader);
                     LastCol = LastCol + 1;
                     Table = Table.Resize[LastRow, LastCol];
                     Table.Cells[1, LastCol] = updateFields[n];

@@ -466,7 +466,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
                                 FormatFormulaColumn(wCell);
                             }
                         }
-                        csTable.AutoFormat((XlRangeAutoFormat)(int)Properties.Settings.Default.TableHeaderFormatStyle, Type.Missing, Type.Missing, Type.Missing, true);
+                        csTable.AutoFormat((XlRangeAutoFormat)Properties.Settings.Default.TableHeaderFormatStyle, Type.Missing, Type.Missing, Type.Missing, true);
                         foreach (Microsoft.Office.Interop.Excel.Range columnData in csTable.Columns)
                         {
                             // Fitting once with wrapping off and again with it on lets columns

@@ -79,7 +79,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.Controls
                     hasFormula = (bool)selectedCell.HasFormula;
                     // The formula or value, plus the number format, is kept so a cancelled wizard
                     // can put the cell back.
-                    originalFormula = (object)(hasFormula ? selectedCell.Formula : selectedCell.Value2);
+                    originalFormula = hasFormula ? selectedCell.Formula : selectedCell.Value2;
                     originalNumberFormat = selectedCell.NumberFormat as string;
                     restoreFormula = false;
 
