@@ -46,19 +46,14 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
             {
                 if (CurrentState != null)
                 {
-                    if (_undoRedoList.Count == 0 || _undoRedoListPointer == _undoRedoList.Count - 1)
-                    {
-                        _undoRedoList.Add(CurrentState);
-                        _undoRedoListPointer++;
-                    }
-                    else
+                    if (_undoRedoList.Count != 0 && _undoRedoListPointer != _undoRedoList.Count - 1)
                     {
                         // Drops the entries beyond the pointer, so the abandoned redo branch is
                         // discarded before the new entry is added.
                         _undoRedoList.RemoveRange(_undoRedoListPointer + 1, _undoRedoList.Count - _undoRedoListPointer - 1);
-                        _undoRedoList.Add(CurrentState);
-                        _undoRedoListPointer++;
                     }
+                    _undoRedoList.Add(CurrentState);
+                    _undoRedoListPointer++;
                     LastSetUndo = CurrentState.UndoState.UndoCommandText;
                     // Registers the entry with Excel's Undo menu. The macro string calls Execute
                     // "1013" in the add-in with 0 for undo; the redo registrations pass 1.
