@@ -233,7 +233,7 @@ namespace LanveTec
             else
             {
                 MessageBox.Show("Please install python 2.5", "Error");
-                this.Close();
+                this.Load += (sender, e) => this.Close();
             }
             // The script key must be registered before AutoDockTools_PATH is set, because the
             // setter only resolves keys already present.
@@ -268,6 +268,7 @@ namespace LanveTec
             catch (Exception ex)
             {
                 string err = ex.Message;
+                return proc;
             }
             // This blocks the UI thread until the script exits.
             proc.WaitForExit();
@@ -430,9 +431,7 @@ namespace LanveTec
                 toolStripStatusLabel1.Text = "Importing docking results to the model window...";
             }
             catch
-            { }
-            // resultDirectory is returned even when the outer catch swallowed an error. The
-            // specific failures above return "" instead.
+            { return ""; }
             return resultDirectory;
         }
 

@@ -316,10 +316,9 @@ namespace LanveTec
             {
                 if (File.Exists(WorkingDIR + "NamedGroups.json"))
                 {
-                    // WriteDefinedGroupToFile stores the inside button under "outside" and the
-                    // outside one under "inside"; each group becomes one row of the form below.
+                    // Each saved group becomes one row of the form below.
                     DefinedGroups saved = (DefinedGroups)createJSONObjectBy<DefinedGroups>(WorkingDIR + "NamedGroups.json");
-                    string[] readText = saved.namedgroups.Select(g => String.Join(",", String.Join(".", g.atomDetails) + ":" + String.Join("\n", g.atomPose) + ":" + g.groupID, g.name, g.outside, g.inside, g.radius)).ToArray();
+                    string[] readText = saved.namedgroups.Select(g => String.Join(",", String.Join(".", g.atomDetails) + ":" + String.Join("\n", g.atomPose) + ":" + g.groupID, g.name, g.inside, g.outside, g.radius)).ToArray();
                     string[] datavalues;
                     foreach (string _ in readText)
                     {
@@ -508,8 +507,8 @@ namespace LanveTec
                     grp.atomPose = new List<string>();
 
                     grp.name = dGroup.Groupname;
-                    grp.inside = dGroup.posOutside;
-                    grp.outside = dGroup.posinside;
+                    grp.inside = dGroup.posinside;
+                    grp.outside = dGroup.posOutside;
                     grp.radius = dGroup.raduis;
                     {
                     string[] datavalues;

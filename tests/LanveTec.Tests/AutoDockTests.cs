@@ -227,7 +227,7 @@ namespace LanveTec.Tests
 			ui.WriteDefinedGroupToFile();
 			DefinedGroups saved = (DefinedGroups)ui.createJSONObjectBy<DefinedGroups>(wd + "NamedGroups.json");
 			NamedgroupProperties group = saved.namedgroups.Single();
-			Assert.Equal(new object[] { "Group 0", 3.5, 7, "N,CA", "pose1" }, new object[] { group.name, group.radius, group.groupID, string.Join(",", group.atomDetails), group.atomPose.Single() });
+			Assert.Equal(new object[] { "Group 0", 3.5, 7, "N,CA", "pose1", false, true }, new object[] { group.name, group.radius, group.groupID, string.Join(",", group.atomDetails), group.atomPose.Single(), group.inside, group.outside });
 
 			AutoDockUI again = NewWindow();
 			again.tabControl1.SelectedIndex = 2;
@@ -281,6 +281,9 @@ namespace LanveTec.Tests
 
 			AutoDockResults results = new AutoDockResults();
 			string dir = results.prepareResult(wd + "lig_rec_adv.dlg");
+			// A log whose name has no '_' names no receptor: the preparation fails.
+			File.Copy(Data("lig_rec_adv.dlg"), wd + "lig.dlg");
+			Assert.Equal("", new AutoDockResults().prepareResult(wd + "lig.dlg"));
 
 			Assert.True(File.Exists(Path.Combine(dir, "rec_adv_DockedReceptor.c3xml")));
 			string[] pose = File.ReadAllLines(Path.Combine(dir, "lig_rec_adv_2_DockedLigand.mol2"));
@@ -295,6 +298,23 @@ namespace LanveTec.Tests
 			Assert.Equal(new[] { "1", "2" }, energy.Energy.Select(m => m.model));
 			Assert.Equal("101", first.group);
 			Assert.Equal(new[] { -2.95, -3.25, -0.15, -0.12, 0.30, -0.12 }, new[] { first.binding, first.intermolecular, first.electrostatic, first.intern, first.torsional, first.unbound });
+
+			// Without Python the form says so and, once shown, closes.
+			const string installPath = "SOFTWARE\\Python\\PythonCore\\2.5\\InstallPath";
+			object python = Registry.LocalMachine.OpenSubKey(installPath).GetValue(null);
+			Registry.LocalMachine.DeleteSubKeyTree("SOFTWARE\\Python");
+			try
+			{
+				AutoDockResults noPython = null;
+				Assert.Equal(new[] { "Please install python 2.5" }, AddInTests.Answering(() => noPython = new AutoDockResults()));
+				noPython.Show();
+				Application.DoEvents();
+				Assert.False(noPython.Visible);
+			}
+			finally
+			{
+				Registry.LocalMachine.CreateSubKey(installPath).SetValue(null, python);
+			}
 		}
 	}
 }
