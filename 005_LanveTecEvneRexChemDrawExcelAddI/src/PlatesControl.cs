@@ -275,9 +275,11 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn
 			{
 				for (int j = 0; j < _columns; ++j)
 				{
-					// Anything other than Green or White maps to 2. Disabled wells have no code of
-					// their own and are read back as their brush colour.
-					if (_buttons[i, j]._StatusColorBrush == Brushes.Green)
+					// A disabled well maps to 255; of the others, anything other than Green or
+					// White maps to 2.
+					if (!_buttons[i, j]._Enabled)
+						stateArray[i, j] = 255;
+					else if (_buttons[i, j]._StatusColorBrush == Brushes.Green)
 						stateArray[i, j] = 0;
 					else if (_buttons[i, j]._StatusColorBrush == Brushes.White)
 						stateArray[i, j] = 1;

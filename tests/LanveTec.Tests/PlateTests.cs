@@ -95,12 +95,13 @@ namespace LanveTec.Tests
 			Run(Commands.CombiPlatesBrowse, form =>
 			{
 				PlatesControl wells = (PlatesControl)form.Controls.Find("platesBrowse", true).Single();
-				shown = wells.GetControlStateArray().Cast<byte>().Take(6).ToArray();
+				shown = wells.GetControlStateArray().Cast<byte>().Take(7).ToArray();
 				// A click on the third well selects its row.
 				ClickWell(wells, 3);
 				form.AcceptButton.PerformClick();
 			});
-			Assert.Equal(new byte[] { 0, 2, 0, 1, 0, 0 }, shown);
+			// The seventh well holds no row and is disabled.
+			Assert.Equal(new byte[] { 0, 2, 0, 1, 0, 0, 255 }, shown);
 			Assert.Equal(7, ((Range)ClassFactory.ThisApplication.Selection).Row);
 			Assert.Equal(configured, Data._ProductPlates);
 		}

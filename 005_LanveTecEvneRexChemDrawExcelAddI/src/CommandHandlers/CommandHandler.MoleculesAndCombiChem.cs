@@ -105,10 +105,7 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.CommandHandlers
 				}
 				finally
 				{
-					// The buffer is restored only when one was set before, so a null original
-					// never replaces the style that was just loaded.
-					if (null != originalStyleBuffer)
-						Globals.StyleBuffer = originalStyleBuffer;
+					Globals.StyleBuffer = originalStyleBuffer;
 				}
             }
         }

@@ -16,12 +16,6 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.OfficeCOM
         public interface _CustomTaskPane
 
         {
-            /// <summary>
-            /// DispId 9 is declared first here, but dispatch uses the ids, not the order of the
-            /// members.
-            /// </summary>
-            [DispId(9)] 
-            void Delete();
             [DispId(0)] 
             string Title { [return: MarshalAs(UnmanagedType.BStr)] get; }
             [DispId(1)] 
@@ -40,6 +34,8 @@ namespace LanveTec.EvneRex.ChemDrawExcelAddIn.OfficeCOM
             MsoCTPDockPosition DockPosition { get; set; }
             [DispId(8)] 
             MsoCTPDockPositionRestrict DockPositionRestrict { get; set; }
+            [DispId(9)] 
+            void Delete();
         }
 
 	//We have to replace the Office's definition with the complete definition below.
