@@ -56,7 +56,7 @@ namespace LanveTec.EvneRex.DriverShared
 
 		/// <summary>
 		/// Maps upper-cased names of running processes that match any pattern, case-insensitively,
-		/// to whole seconds of user CPU time.
+		/// to seconds of user CPU time.
 		/// </summary>
 		public static Dictionary<string,double> GetProcesses(string[] processNamePatterns)
 		{            
@@ -81,10 +81,8 @@ namespace LanveTec.EvneRex.DriverShared
 					{
 						if(re.Match(p.ProcessName).Success)
 						{
-							// Add throws on a duplicate key, so two processes with the same name
-							// make the whole lookup throw. Seconds is the seconds part only: 75
-							// seconds of CPU gives 15.
-							ret.Add(p.ProcessName.ToUpper(),p.UserProcessorTime.Seconds);
+							// Processes of the same name share one entry, the last one's time.
+							ret[p.ProcessName.ToUpper()] = p.UserProcessorTime.TotalSeconds;
 							break;
 						}
 					}

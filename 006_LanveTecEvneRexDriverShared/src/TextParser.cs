@@ -156,10 +156,10 @@ namespace LanveTec.EvneRex.DriverShared
 				}
 			}
 			if(end == -1)
-				line = buf;
+				line = buf.Substring(startPos);
 			else
 			{
-				int lineLength = end - startPos - (buf[end-1] == '\r'? 1:0);	
+				int lineLength = end - startPos - (end > startPos && buf[end-1] == '\r'? 1:0);	
 				line = buf.Substring(startPos, lineLength);
 				end++;
 				if(end >= buf.Length)end = -1;
@@ -265,7 +265,7 @@ namespace LanveTec.EvneRex.DriverShared
 					return null;
 				}
 				
-				all.AddRange(vals);
+				all.AddRange(new ArraySegment<double>(vals, 0, n));
 				line = sr.ReadLine();
 			}
 			

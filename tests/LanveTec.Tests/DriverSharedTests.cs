@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -125,6 +126,36 @@ namespace LanveTec.Tests
 				Assert.Equal(new string('a', 2047), rl.ReadLine());
 			}
 			File.Delete(file);
+
+			// A buffer's lines: the last one without a newline, an empty first one, an empty one after "\r".
+			string buffer = "a\nbc", read = null;
+			Assert.Equal(-1, TextParser.ReadALine(ref buffer, 2, ref read));
+			Assert.Equal("bc", read);
+			buffer = "\nx";
+			Assert.Equal(1, TextParser.ReadALine(ref buffer, 0, ref read));
+			Assert.Equal("", read);
+			buffer = "a\r\n\nb";
+			Assert.Equal(3, TextParser.ReadALine(ref buffer, 2, ref read));
+			Assert.Equal("", read);
+
+			// Matrix lines with a word after their numbers.
+			using (StreamReader sr = new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes("1 2 x\n3 4 y\n"))))
+				Assert.Equal(new double[] { 1, 2, 3, 4 }, TextParser.ReadMatrix(sr, 0, 2));
+		}
+
+		[Fact]
+		public void RunningProcessesAreFoundByName()
+		{
+			Process[] sleeps = { Process.Start("sleep", "30"), Process.Start("sleep", "30") };
+			try
+			{
+				Assert.Contains("SLEEP", TRuntimeMonitor.GetProcesses(new[] { "^sleep$" }).Keys);
+			}
+			finally
+			{
+				foreach (Process sleep in sleeps)
+					sleep.Kill();
+			}
 		}
 
 		[Fact]
